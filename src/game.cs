@@ -309,7 +309,7 @@ public class game
     {
         this.mGameRelive = false;
         CSaveSprite sprite = gDefine.gPlayerData.GetSprite(gDefine.gCurSpriteId);
-        CResSpriteLvLData cResSpriteLvLData = gDefine.gResSpritelvl.Get(gDefine.gCurSpriteId, sprite.id);
+        CResSpriteLvLData cResSpriteLvLData = gDefine.gResSpritelvl.Get(gDefine.gCurSpriteId, sprite.lvl);
         gDefine.gBlock.ReInit();
         gDefine.gBlock.Clear();
         this.mGameBeginStep = game.eGameBeginStep.Three;

@@ -542,8 +542,8 @@ public class ui_cardmap
 						this.mBigCard.mIsDrySon = false;
 						uinode uinode = this.mBigCard.FindById(6, true);
 						uinode.mFrameImageId = gDefine.gCardMapBrowSE;
-						Rect mFrameTexRect;
-						uinode.mFrameTex = gDefine.gCImage.GetTex(gDefine.gCardMapBrowSE, out mFrameTexRect);
+						Rect mFrameTexRect = new Rect();
+						uinode.mFrameTex = gDefine.gCImage.GetTex(gDefine.gCardMapBrowSE, ref mFrameTexRect);
 						uinode.mFrameTexRect = mFrameTexRect;
 						uinode.mFrameAnim = gDefine.gAnim.CreateAnim(gDefine.gCardMapBrowSE, false);
 						uinode.mFrameAnim.Begin(false);

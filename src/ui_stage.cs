@@ -593,7 +593,7 @@ public class ui_stage
             return;
         }
 
-        mShouShi.Update();
+        mShouShi.Update(null);
         // Swipes starting over the enemy strip are excluded so dragging it does not change stage.
         mShouShi.mForbidArea = mScrollCtl.mCurRect;
         if (mShouShi.GetLastShouShi() == CShoushi.eShouShi.eShouShi_Left)

@@ -1,0 +1,40 @@
+using Mono.Xml;
+using Xunit;
+
+public class RuleTests
+{
+    [Fact]
+    public void SecurityParserGivesTheElementTree()
+    {
+        SecurityParser parser = new SecurityParser();
+        parser.LoadXml("<?xml version=\"1.0\"?><root><!-- rows --><row ID=\"7\" name=\"a&amp;b\"><sub/></row><row ID=\"8\"/></root>");
+        System.Security.SecurityElement root = parser.ToXml();
+        Assert.Equal("root", root.Tag);
+        Assert.Equal(2, root.Children.Count);
+        System.Security.SecurityElement row = (System.Security.SecurityElement)root.Children[0];
+        Assert.Equal("7", row.Attribute("ID"));
+        Assert.Equal("a&b", row.Attribute("name"));
+        Assert.Null(row.Attribute("missing"));
+        Assert.Single(row.Children);
+    }
+
+    [Fact]
+    public void ParserReportsWhereTheTextIsBroken()
+    {
+        SecurityParser parser = new SecurityParser();
+        System.Exception e = Assert.ThrowsAny<System.Exception>(() => parser.LoadXml("<root>\n<row></root>"));
+        Assert.Contains("At (2,", e.Message);
+    }
+
+    [Fact]
+    public void CardCoolDownShortensWithEachStar()
+    {
+        gDefine.gResCard.mCard[90] = new CResCard { id = 90, pinzhi = 4, CD = 20, add_CD = -2 };
+        gDefine.gPlayerData.Load();
+        gDefine.gPlayerData.AddCard(90);
+        Assert.Equal(20f, gDefine.GetCardCoolDown(90));
+        gDefine.gPlayerData.AddCard(90);
+        gDefine.gPlayerData.AddCard(90);
+        Assert.Equal(16f, gDefine.GetCardCoolDown(90));
+    }
+}
