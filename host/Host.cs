@@ -1,0 +1,166 @@
+// The start: does for the game's one scene what the Unity engine does. It makes the main camera
+// with the `main` component, calls Start, then runs frames of 1/60 s (input, Update, OnGUI) as
+// the commands read from standard input ask, and prints what the last frame drew.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+public static class Host
+{
+    const float FrameTime = 1f / 60f;
+    static main game;
+    static bool pressed;
+    static Vector2 pointer;
+
+    static void Main(string[] args)
+    {
+        int width = args.Length > 1 ? int.Parse(args[0]) : 640;
+        int height = args.Length > 1 ? int.Parse(args[1]) : 960;
+        Start(width, height);
+        string line;
+        while ((line = Console.ReadLine()) != null && Execute(line, Console.Out))
+        {
+        }
+    }
+
+    /// <summary>
+    /// The scene: engine paths and screen size, the camera object holding a Camera and `main`
+    /// with what the inspector gives it, then Start and one first frame.
+    /// </summary>
+    public static void Start(int width, int height)
+    {
+        string root = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(root, "src", "resources")))
+            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+        Application.dataPath = Path.Combine(root, "src");
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-host-" + Environment.ProcessId);
+        Directory.CreateDirectory(Application.persistentDataPath);
+        Screen.width = width;
+        Screen.height = height;
+
+        GameObject camera = new GameObject();
+        camera.AddComponent<Camera>();
+        game = camera.AddComponent<main>();
+        game.mComShader = new Shader();
+        game.mSeShader = new Shader();
+        game.mSkin = new GUISkin();
+        Call("Start");
+        Frame();
+    }
+
+    /// <summary>
+    /// Runs one command; false for quit. Taps and drags take screen pixels from the top left.
+    /// </summary>
+    public static bool Execute(string line, TextWriter output)
+    {
+        string[] a = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (a.Length == 0)
+            return true;
+        switch (a[0])
+        {
+            case "tap":
+                Press(Num(a[1]), Num(a[2]));
+                Release();
+                break;
+            case "hold":
+                Press(Num(a[1]), Num(a[2]));
+                Frames(Num(a[3]));
+                Release();
+                break;
+            case "drag":
+                Press(Num(a[1]), Num(a[2]));
+                for (int i = 1; i <= 6; i++)
+                {
+                    pointer = new Vector2(Num(a[1]) + (Num(a[3]) - Num(a[1])) * i / 6, Num(a[2]) + (Num(a[4]) - Num(a[2])) * i / 6);
+                    Frame();
+                }
+                Release();
+                break;
+            case "type":
+                GUI.TypeText(line.Trim().Substring(4).TrimStart());
+                Frame();
+                break;
+            case "wait":
+                Frames(Num(a[1]));
+                break;
+            case "screen":
+                Print(output);
+                break;
+            case "quit":
+                return false;
+            default:
+                output.WriteLine("unknown command: " + a[0]);
+                break;
+        }
+        output.Flush();
+        return true;
+    }
+
+    static float Num(string s)
+    {
+        return float.Parse(s, CultureInfo.InvariantCulture);
+    }
+
+    static void Press(float x, float y)
+    {
+        pointer = new Vector2(x, y);
+        pressed = true;
+        Frame();
+    }
+
+    static void Release()
+    {
+        pressed = false;
+        Frame();
+    }
+
+    static void Frames(float seconds)
+    {
+        for (int i = 0; i < (int)Math.Round(seconds / FrameTime); i++)
+            Frame();
+    }
+
+    static void Frame()
+    {
+        Time.deltaTime = FrameTime;
+        Time.smoothDeltaTime = FrameTime;
+        Input.SetPointer(pressed, new Vector3(pointer.x, Screen.height - pointer.y, 0));
+        Call("Update");
+        GUI.BeginFrame();
+        Call("OnGUI");
+    }
+
+    // As the engine does, a script's exception is reported and the next frame runs.
+    static void Call(string method)
+    {
+        try
+        {
+            typeof(main).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(game, null);
+        }
+        catch (TargetInvocationException e)
+        {
+            Console.Error.WriteLine("exception in " + method + ": " + e.InnerException);
+        }
+    }
+
+    /// <summary>
+    /// What the last frame drew, one a line: texts, buttons and images with their screen rects.
+    /// </summary>
+    static void Print(TextWriter output)
+    {
+        output.WriteLine("screen " + Screen.width + "x" + Screen.height + ", " + GUI.drawn.Count + " drawn:");
+        foreach (GUI.Drawn d in GUI.drawn)
+        {
+            Rect r = d.rect;
+            string at = string.Format(CultureInfo.InvariantCulture, " at {0:0},{1:0} size {2:0}x{3:0}", r.x, r.y, r.width, r.height);
+            if (d.kind == "texture")
+                output.WriteLine("image " + d.texture + at);
+            else if (d.kind == "button")
+                output.WriteLine("button" + at);
+            else
+                output.WriteLine(d.kind + " \"" + d.text.Replace("\n", "\\n") + "\"" + at);
+        }
+    }
+}
