@@ -2,6 +2,8 @@
 // with the `main` component, calls Start, then runs frames of 1/60 s (input, Update, OnGUI) as
 // the commands read from standard input ask, and prints what the last frame drew.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -146,12 +148,17 @@ public static class Host
     }
 
     /// <summary>
-    /// What the last frame drew, one a line: texts, buttons and images with their screen rects.
+    /// What the last frame drew on the screen, one a line: texts, buttons and images with their
+    /// screen rects.
     /// </summary>
     static void Print(TextWriter output)
     {
-        output.WriteLine("screen " + Screen.width + "x" + Screen.height + ", " + GUI.drawn.Count + " drawn:");
-        foreach (GUI.Drawn d in GUI.drawn)
+        // A text drawn again within two pixels is its outline: only the last pass is printed.
+        List<GUI.Drawn> shown = GUI.drawn.Where((d, i) => d.visible && !(d.kind == "text" && i + 1 < GUI.drawn.Count &&
+            GUI.drawn[i + 1].kind == "text" && GUI.drawn[i + 1].text == d.text &&
+            Mathf.Abs(GUI.drawn[i + 1].rect.x - d.rect.x) <= 2 && Mathf.Abs(GUI.drawn[i + 1].rect.y - d.rect.y) <= 2)).ToList();
+        output.WriteLine("screen " + Screen.width + "x" + Screen.height + ", " + shown.Count + " drawn:");
+        foreach (GUI.Drawn d in shown)
         {
             Rect r = d.rect;
             string at = string.Format(CultureInfo.InvariantCulture, " at {0:0},{1:0} size {2:0}x{3:0}", r.x, r.y, r.width, r.height);

@@ -51,16 +51,10 @@ namespace UnityEngine
             /// <summary>Label text, button caption, or field text as shown (masked for passwords).</summary>
             public string text { get; internal set; }
             public Rect rect { get; internal set; }
-            /// <summary>The part of the screen the enclosing groups and scroll views let show.</summary>
-            public Rect clip { get; internal set; }
-            /// <summary>True when some of rect lies inside clip.</summary>
+            /// <summary>True when some of rect shows through the enclosing groups and scroll views.</summary>
             public bool visible { get; internal set; }
             /// <summary>The texture's name (for a button, its style's background), or null.</summary>
             public string texture { get; internal set; }
-            /// <summary>The part of the texture drawn, in 0..1 texture coordinates.</summary>
-            public Rect texCoords { get; internal set; }
-            /// <summary>The colour it is drawn with: GUI.color, and for text also the text and content colours.</summary>
-            public Color color { get; internal set; }
         }
 
         struct Area { public Vector2 offset; public Rect clip; }
@@ -151,14 +145,14 @@ namespace UnityEngine
             Rect r = ToScreen(position);
             bool hit = TakeClick(r);
             if (hit) changed = true;
-            Record("button", text, r, style?.normal?.background, new Rect(0, 0, 1, 1), color);
+            Record("button", text, r, style?.normal?.background);
             return hit;
         }
 
         public static void Label(Rect position, string text, GUIStyle style)
         {
             if (string.IsNullOrEmpty(text)) return;
-            Record("text", text, ToScreen(position), null, new Rect(0, 0, 1, 1), TextColor(style));
+            Record("text", text, ToScreen(position), null);
         }
 
         public static void DrawTexture(Rect position, Texture image) =>
@@ -167,7 +161,7 @@ namespace UnityEngine
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords)
         {
             if (!image) return;   // nothing to draw
-            Record("texture", null, ToScreen(position), image, texCoords, color);
+            Record("texture", null, ToScreen(position), image);
         }
 
         public static string TextField(Rect position, string text) => Field(position, text, null, null, false);
@@ -199,12 +193,9 @@ namespace UnityEngine
                 if (value.ToString() != text) { text = value.ToString(); changed = true; }
             }
             string shown = mask.HasValue ? new string(mask.Value, text.Length) : text;
-            Record("field", shown, r, style?.normal?.background, new Rect(0, 0, 1, 1), TextColor(style));
+            Record("field", shown, r, style?.normal?.background);
             return text;
         }
-
-        static Color TextColor(GUIStyle style) =>
-            (style?.normal?.textColor ?? Color.white) * color * contentColor;
 
         /// <summary>
         /// Whether this control takes this frame's click: the pointer was released, press and
@@ -222,14 +213,14 @@ namespace UnityEngine
             return true;
         }
 
-        static void Record(string kind, string text, Rect r, Texture tex, Rect texCoords, Color c)
+        static void Record(string kind, string text, Rect r, Texture tex)
         {
             Rect seen = Intersect(r, area.clip);
             records.Add(new Drawn
             {
-                kind = kind, text = text, rect = r, clip = area.clip,
+                kind = kind, text = text, rect = r,
                 visible = seen.width > 0 && seen.height > 0,
-                texture = tex ? tex.name : null, texCoords = texCoords, color = c
+                texture = tex ? tex.name : null
             });
         }
 

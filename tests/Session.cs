@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+/// <summary>
+/// The program as a user runs it: the host started in its own process, fed commands on standard
+/// input, read back through `screen`. Disposing quits it and fails on any exception it reported.
+/// </summary>
+public sealed class Session : IDisposable
+{
+    public sealed class Item
+    {
+        public string Kind, Text;
+        public float X, Y, W, H;
+        public float CX => X + W / 2;
+        public float CY => Y + H / 2;
+    }
+
+    readonly Process process;
+    readonly StringBuilder errors = new StringBuilder();
+
+    public Session(int width = 640, int height = 960)
+    {
+        var start = new ProcessStartInfo("dotnet", "exec \"" + typeof(Host).Assembly.Location + "\" " + width + " " + height)
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            StandardOutputEncoding = Encoding.UTF8,
+        };
+        process = Process.Start(start);
+        process.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
+        process.BeginErrorReadLine();
+    }
+
+    public Session Do(string command)
+    {
+        process.StandardInput.WriteLine(command);
+        return this;
+    }
+
+    public List<Item> Screen()
+    {
+        Do("screen");
+        string head = process.StandardOutput.ReadLine();
+        int n = int.Parse(head.Split(", ")[1].Split(' ')[0]);
+        var items = new List<Item>();
+        for (int i = 0; i < n; i++)
+        {
+            string line = process.StandardOutput.ReadLine();
+            int at = line.LastIndexOf(" at ");
+            string[] pos = line.Substring(at + 4).Replace(" size ", ",").Replace('x', ',').Split(',');
+            string kind = line.Split(' ')[0];
+            string text = kind == "text" || kind == "field" ? line.Substring(kind.Length + 2, at - kind.Length - 3) : line.Substring(kind.Length, at - kind.Length).Trim();
+            float[] v = pos.Select(p => float.Parse(p, CultureInfo.InvariantCulture)).ToArray();
+            items.Add(new Item { Kind = kind, Text = text, X = v[0], Y = v[1], W = v[2], H = v[3] });
+        }
+        return items;
+    }
+
+    /// <summary>The last drawn text that holds s (the topmost), or null.</summary>
+    public Item Find(string s)
+    {
+        return Screen().LastOrDefault(i => i.Kind == "text" && i.Text.Contains(s));
+    }
+
+    /// <summary>Taps the middle of the text holding s, then lets the frames after it run.</summary>
+    public Session Tap(string s, float wait = 1)
+    {
+        Item item = Find(s);
+        Assert.True(item != null, "no \"" + s + "\" on the screen");
+        return Do(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", item.CX, item.CY)).Do("wait " + wait.ToString(CultureInfo.InvariantCulture));
+    }
+
+    public void Dispose()
+    {
+        Do("quit");
+        process.WaitForExit();
+        lock (errors)
+            Assert.True(errors.ToString().Trim().Length == 0, errors.ToString());
+    }
+}
