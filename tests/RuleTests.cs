@@ -1,6 +1,7 @@
 using Mono.Xml;
 using Xunit;
 
+[Collection("game")]
 public class RuleTests
 {
     [Fact]
@@ -30,7 +31,6 @@ public class RuleTests
     public void CardCoolDownShortensWithEachStar()
     {
         gDefine.gResCard.mCard[90] = new CResCard { id = 90, pinzhi = 4, CD = 20, add_CD = -2 };
-        gDefine.gPlayerData.Load();
         gDefine.gPlayerData.AddCard(90);
         Assert.Equal(20f, gDefine.GetCardCoolDown(90));
         gDefine.gPlayerData.AddCard(90);
