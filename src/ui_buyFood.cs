@@ -39,6 +39,7 @@ public class ui_buyFood
             }
             else
             {
+                Show(false);
                 gDefine.gBuyCrystalUI.mIsFormBuyTiLi = true;
                 gDefine.gBuyCrystalUI.Show(true);
             }
