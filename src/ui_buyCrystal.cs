@@ -64,6 +64,10 @@ public class ui_buyCrystal
             {
                    gDefine.gLoseUI.Show(true);
             }
+            else if (mIsFromMain)
+            {
+                gDefine.mMainUI.Show(true);
+            }
         }
         
         mChange = true;
