@@ -1265,10 +1265,11 @@ public class ui_BigTip
     {
         if (id == 3)
         {
-        	// 取消
+        	// 取消; also closes the prompt after a slot is opened
             Show(false);
 			if(mIsFromChangeCard)
 			{
+				mIsFromChangeCard = false;
 				gDefine.gChangeCard.Show();
 			}
         }
@@ -1286,7 +1287,7 @@ public class ui_BigTip
         			cs.used = true;
         			gDefine.gPrepareUI.mChange = true;
         			
-        			Show(false);
+        			CallBack(3, ref node);
         		}
         		else
         		{
@@ -1306,7 +1307,7 @@ public class ui_BigTip
         			cs.used = true;
         			gDefine.gPrepareUI.mChange = true;
         			gDefine.mMainUI.mChange = true;
-        			Show(false);
+        			CallBack(3, ref node);
         		}
         		else
         		{
