@@ -331,6 +331,7 @@ public class ui_main
             // Slots are numbered 1 to 3 and map to card view i-1, frame 41+i-1 and lock marker
             // 46+i-1.
             CSaveSolt cs = gDefine.gPlayerData.GetSlot(i);
+            mNode.FindById(41 + i - 1, false).mIsButton = false;
             if (cs.used == false) //没开启
             {
                 mCardNode[i - 1].mVisible = false;
