@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>
+/// The shops, the slot-open prompt and screen sizes, run as a user does: taps and drags at the
+/// rects the frame drew. Crystals start at 0 and money at 5000.
+/// </summary>
+public class ShopTests
+{
+    internal static string At(Session.Item i)
+    {
+        return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", i.CX, i.CY);
+    }
+
+    static void TapAt(Session s, Session.Item i)
+    {
+        s.Do(At(i)).Do("wait 0.7");
+    }
+
+    /// <summary>The button drawn in the same row as, and right of, the last text holding text.</summary>
+    static Session.Item ButtonBy(Session s, string text)
+    {
+        List<Session.Item> all = s.Screen();
+        Session.Item t = all.Last(i => i.Kind == "text" && i.Text.Contains(text));
+        return all.Last(i => i.Kind == "button" && Math.Abs(i.CY - t.CY) < 40 && i.X >= t.X);
+    }
+
+    static Session.Item Nth(Session s, string text, int n)
+    {
+        return s.Screen().Where(i => i.Kind == "text" && i.Text == text).ElementAt(n);
+    }
+
+    // The main menu's slot 3 frame is a button (150 high) only while the slot is locked.
+    static Session.Item Slot3(Session s)
+    {
+        return s.Screen().SingleOrDefault(i => i.Kind == "button" && i.H == 150);
+    }
+
+    // The change-cards screen's slot 2 (its slots are 140 high).
+    static Session.Item Slot2(Session s)
+    {
+        return s.Screen().Where(i => i.Kind == "button" && i.H == 140).ElementAt(1);
+    }
+
+    [Fact]
+    public void StaminaIsBoughtForCrystals()
+    {
+        using (Session s = new Session())
+        {
+            s.Do("wait 1").Tap("开始游戏").Tap("开始冒险").Tap("进入关卡");
+            string enter = At(s.Find("进入关卡"));
+            s.Tap("进入关卡", 0.1f);
+            string back = At(s.Find("返回"));
+            s.Tap("返回", 0.1f);
+            for (int i = 1; i < 10; i++)
+                s.Do(enter).Do("wait 0.1").Do(back).Do("wait 0.1");
+            s.Tap("进入关卡").Tap("购买");
+            // The pack's button lies over the energy shop's close button.
+            TapAt(s, ButtonBy(s, "￥ 10.00"));
+            s.Tap("返回");
+            Assert.NotNull(s.Find("1000"));
+            s.Tap("购买");
+            Assert.NotNull(s.Find("10/10"));
+            Assert.Null(s.Find("购买体力"));
+        }
+    }
+
+    [Fact]
+    public void PackAddsItsCrystals()
+    {
+        using (Session s = new Session())
+        {
+            s.Do("wait 1").Tap("开始游戏").Tap("+");
+            Assert.Null(s.Find("￥ 30.00"));
+            s.Do("drag 320 800 320 300").Do("wait 0.2");
+            TapAt(s, ButtonBy(s, "￥ 30.00"));
+            Assert.NotNull(s.Find("3000"));
+            s.Do("drag 320 300 320 800").Do("wait 0.2");
+            TapAt(s, ButtonBy(s, "￥ 1.00"));
+            Assert.Null(s.Find("首充"));
+            s.Tap("返回");
+            Assert.NotNull(s.Find("3200"));
+            Assert.NotNull(s.Find("6000"));
+            Assert.NotNull(s.Find("19"));
+        }
+    }
+
+    [Fact]
+    public void ItemsAreBoughtForCrystals()
+    {
+        using (Session s = new Session())
+        {
+            s.Do("wait 1").Tap("开始游戏").Tap("升级");
+            TapAt(s, Nth(s, "使用", 0));
+            s.Tap("+");
+            TapAt(s, ButtonBy(s, "￥ 1.00"));
+            s.Tap("返回");
+            TapAt(s, Nth(s, "购买", 2));
+            Assert.NotNull(s.Find("150"));
+            s.Tap("返回");
+            Assert.NotNull(s.Find("x12"));
+        }
+    }
+
+    [Fact]
+    public void SlotIsOpenedThroughThePrompt()
+    {
+        using (Session s = new Session())
+        {
+            s.Do("wait 1").Tap("开始游戏").Tap("+");
+            TapAt(s, ButtonBy(s, "￥ 1.00"));
+            TapAt(s, ButtonBy(s, "￥ 2.00"));
+            s.Tap("返回");
+            TapAt(s, Slot3(s));
+            s.Tap("确定");
+            Assert.NotNull(s.Find("100"));
+            Assert.Null(Slot3(s));
+        }
+    }
+
+    [Fact]
+    public void ScreensAreLaidOutForAnotherSize()
+    {
+        using (Session s = new Session(480, 800))
+        {
+            s.Do("wait 1").Tap("开始游戏");
+            List<Session.Item> main = s.Screen();
+            Assert.All(main, i => Assert.True(i.X >= 0 && i.Y >= 0 && i.X + i.W <= 481 && i.Y + i.H <= 801, i.Text));
+            // The design screen (640 x 960) at 0.75, centred in height.
+            Session.Item go = main.Last(i => i.Text == "开始冒险");
+            Assert.Equal((128f, 573f, 225f, 68f), (go.X, go.Y, go.W, go.H));
+            s.Tap("成就");
+            Assert.NotNull(s.Find("初出茅庐"));
+        }
+    }
+
+    [Fact]
+    public void TooFewCrystalsOpenTheCrystalShopAndBackReturns()
+    {
+        using (Session s = new Session())
+        {
+            s.Do("wait 1").Tap("开始游戏").Tap("升级");
+            TapAt(s, Nth(s, "使用", 0));
+            TapAt(s, Nth(s, "购买", 0));
+            Assert.NotNull(s.Find("钻石商店"));
+            Assert.Null(s.Find("购买经验道具"));
+            s.Tap("返回");
+            Assert.NotNull(s.Find("购买经验道具"));
+            s.Tap("返回").Tap("返回");
+            TapAt(s, Slot3(s));
+            s.Tap("确定");
+            Assert.NotNull(s.Find("钻石商店"));
+            s.Tap("返回");
+            Assert.NotNull(s.Find("是否消耗水晶"));
+            s.Tap("取消");
+            Assert.NotNull(Slot3(s));
+        }
+    }
+
+    [Fact]
+    public void PromptReturnsToTheScreenThatAsked()
+    {
+        using (Session s = new Session())
+        {
+            s.Do("wait 1").Tap("开始游戏").Tap("换卡");
+            TapAt(s, Slot2(s));
+            Assert.NotNull(s.Find("通关第一章"));
+            s.Tap("取消");
+            Assert.NotNull(s.Find("关闭"));
+            TapAt(s, Slot2(s));
+            s.Tap("确定");
+            Assert.NotNull(s.Find("关闭"));
+            Assert.Null(s.Find("收集25颗星星"));
+            s.Tap("关闭");
+            Assert.NotNull(s.Find("3000"));
+            TapAt(s, Slot3(s));
+            s.Tap("取消");
+            Assert.Null(s.Find("关闭"));
+        }
+    }
+}
+
+/// <summary>
+/// Achievements in the game started in the test process, with stars set on the player's data:
+/// each test starts from new player data (the game's own is put back after it) and taps through the
+/// host's frame loop.
+/// </summary>
+[Collection("game")]
+public class AchievementTests : IDisposable
+{
+    readonly GameFixture game;
+    readonly PlayerData saved = gDefine.gPlayerData;
+
+    public AchievementTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    public void Dispose()
+    {
+        gDefine.gPlayerData = saved;
+    }
+
+    List<Session.Item> Screen()
+    {
+        StringWriter w = new StringWriter();
+        Host.Execute("screen", w);
+        List<Session.Item> items = new List<Session.Item>();
+        foreach (Match m in Regex.Matches(w.ToString(), "^(\\w+) ?(?:\"(.*)\")?.* at (-?\\d+),(-?\\d+) size (\\d+)x(\\d+)$", RegexOptions.Multiline))
+            items.Add(new Session.Item { Kind = m.Groups[1].Value, Text = m.Groups[2].Value, X = int.Parse(m.Groups[3].Value),
+                Y = int.Parse(m.Groups[4].Value), W = int.Parse(m.Groups[5].Value), H = int.Parse(m.Groups[6].Value) });
+        return items;
+    }
+
+    Session.Item Text(string text)
+    {
+        return Screen().LastOrDefault(i => i.Kind == "text" && i.Text.Contains(text));
+    }
+
+    void Tap(Session.Item i)
+    {
+        game.Run(ShopTests.At(i), "wait 0.7");
+    }
+
+    /// <summary>New player data with these stars, then the main menu.</summary>
+    void Start(params (int stage, int stars)[] stars)
+    {
+        gDefine.gPlayerData = new PlayerData();
+        gDefine.gPlayerData.Load();
+        foreach (var s in stars)
+            gDefine.gPlayerData.AddStageStar(s.stage, s.stars);
+        game.Run("wait 0.7");
+        if (Text("开始游戏") != null)
+            Tap(Text("开始游戏"));
+        gDefine.mMainUI.Show(true);
+        game.Run("wait 0.1");
+    }
+
+    /// <summary>The claim button in the row titled name, or null.</summary>
+    Session.Item Claim(string name)
+    {
+        Session.Item row = Text(name);
+        return Screen().LastOrDefault(i => i.Kind == "button" && i.Y >= row.Y && i.Y < row.Y + 100);
+    }
+
+    // The main menu's mark sits on the corner of the achievements button.
+    bool Marked()
+    {
+        Session.Item b = Text("成就");
+        return Screen().Any(i => i.Kind == "image" && i.X == b.X + 150 && i.Y == b.Y - 6);
+    }
+
+    [Fact]
+    public void AchievementIsClaimedForItsAward()
+    {
+        Start((1, 3));
+        int money = gDefine.gPlayerData.mPlayerMoney;
+        Assert.True(Marked());
+        Tap(Text("成就"));
+        Tap(Claim("初出茅庐"));
+        Assert.Equal(money + 500, gDefine.gPlayerData.mPlayerMoney);
+        Assert.Null(Claim("初出茅庐"));
+        Tap(Text("返回"));
+        Assert.False(Marked());
+    }
+
+    [Fact]
+    public void AchievementIsClaimedOnlyOnce()
+    {
+        Start((1, 3), (2, 3), (3, 3), (4, 3), (5, 3), (6, 3), (7, 3));
+        int crystals = gDefine.gPlayerData.mPlayerRedCrystal;
+        Tap(Text("成就"));
+        Session.Item claim = Claim("小有成就");
+        Tap(claim);
+        Tap(claim);
+        Assert.Equal(crystals + 50, gDefine.gPlayerData.mPlayerRedCrystal);
+        Tap(Claim("渐入佳境"));
+        Tap(Text("返回"));
+        Tap(Text("成就"));
+        Assert.Null(Claim("小有成就"));
+        Assert.Null(Claim("渐入佳境"));
+        Assert.Equal(5, gDefine.gPlayerData.GetItemData(201).itemNum);
+        Tap(Text("返回"));
+    }
+
+    [Fact]
+    public void ProgressComesFromTheChaptersStars()
+    {
+        Start((13, 2));
+        Assert.False(Marked());
+        Tap(Text("成就"));
+        Assert.Equal("0/3", Screen().First(i => i.Text.Contains("/3")).Text);
+        Assert.NotNull(Text("2/3"));
+        Assert.Null(Claim("再接再厉"));
+        Tap(Text("返回"));
+        gDefine.gPlayerData.AddStageStar(14, 1);
+        gDefine.mMainUI.Show(true);
+        game.Run("wait 0.1");
+        Assert.True(Marked());
+        Tap(Text("成就"));
+        Assert.NotNull(Text("3/3"));
+        Assert.NotNull(Claim("再接再厉"));
+        Tap(Text("返回"));
+    }
+}
