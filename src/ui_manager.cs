@@ -792,10 +792,10 @@ public class ui_31
     		else if(mSpriteId == 2)
     		{
     			// 检测精灵是否可用
-    			CSaveSprite sp = gDefine.gPlayerData.GetSprite(mSpriteId);
+    			CSaveSprite sp = gDefine.gPlayerData.GetSprite(1);
     			CResSpriteLvLData lvdata = gDefine.gResSpritelvl.Get(mSpriteId, sp.lvl);
-    			// The gate uses the level from the resource table for the saved level, not the
-    			// saved value itself.
+    			// The gate is hero 1's level (the unlock text names it), read from the resource
+    			// table for the saved level, not the saved value itself.
     			if(lvdata.lvl >= 3)
     			{
     				gDefine.gCurSpriteId = mSpriteId;
@@ -907,7 +907,7 @@ public class ui_31
     		else if(mSpriteId == 2)
     		{
     			// 检测精灵是否可用
-    			CSaveSprite sp = gDefine.gPlayerData.GetSprite(mSpriteId);
+    			CSaveSprite sp = gDefine.gPlayerData.GetSprite(1);
     			CResSpriteLvLData lvdata = gDefine.gResSpritelvl.Get(mSpriteId, sp.lvl);
     			if(lvdata.lvl >= 3)
     			{
@@ -1108,7 +1108,7 @@ public class ui_31
     	string str = skill.text;
     	int value_1 = (int)(skill.value_1 + skill.add_1 * lvdata.skilllvl);
     	str = str.Replace("<<value_1>>", value_1.ToString() + "%");
-    	int value_2 = (int)(skill.value_1 + skill.add_1 * lvdata.skilllvl);
+    	int value_2 = (int)(skill.value_2 + skill.add_2 * lvdata.skilllvl);
     	str = str.Replace("<<value_2>>", value_2.ToString());
     	n.mText = str;
     	
