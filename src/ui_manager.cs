@@ -1287,6 +1287,8 @@ public class ui_BigTip
         			gDefine.gPrepareUI.mChange = true;
         			
         			Show(false);
+        			if(mIsFromChangeCard)
+        				gDefine.gChangeCard.Show();
         		}
         		else
         		{
@@ -1307,6 +1309,8 @@ public class ui_BigTip
         			gDefine.gPrepareUI.mChange = true;
         			gDefine.mMainUI.mChange = true;
         			Show(false);
+        			if(mIsFromChangeCard)
+        				gDefine.gChangeCard.Show();
         		}
         		else
         		{
