@@ -303,8 +303,7 @@ public class ui_ChangeCard
             nn.mIsButton = true;
             nn.mParamValue = cardId;
             nn.mCallBack = SelectCallBack;
-            // The lock level is set on the item root, not on the button child nn.
-            n.mButtonLockLVL = 1;
+            nn.mButtonLockLVL = 1;
 
             nn = n.FindById(2, true);
             nn.mComImageId = gDefine.GetStarIconByStarNum(rec.starnum);
@@ -540,8 +539,9 @@ public class ui_ChangeCard
                 Show();
             }
 			
-			// While another screen holds the button lock, long presses are not tracked.
-			if (gDefine.gUIManager.GetLockButtonLvL() >= 1)
+			// While another screen holds a lock above this screen's own level 1, long presses are
+			// not tracked.
+			if (gDefine.gUIManager.GetLockButtonLvL() > 1)
 				return;
 			
 			if(mMouseDown)

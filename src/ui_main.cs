@@ -95,6 +95,7 @@ public class ui_main
         }
         else if (id == 44) //更换卡片
         {
+            Show(false);
             gDefine.gChangeCard.Show(true);
             return;
         }
