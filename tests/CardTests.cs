@@ -1,0 +1,275 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>Heroes and cards as a user reaches them: level-up, hero choice, draws, album, change cards.</summary>
+public class CardTests
+{
+    static Session.Item Exact(Session s, string text, int nth = 0)
+    {
+        return s.Screen().Where(i => i.Kind == "text" && i.Text == text).OrderBy(i => i.Y).ThenBy(i => i.X).ElementAt(nth);
+    }
+
+    static void TapAt(Session s, Session.Item i, float wait = 1)
+    {
+        s.Do(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", i.CX, i.CY)).Do("wait " + wait.ToString(CultureInfo.InvariantCulture));
+    }
+
+    static Session StartGame()
+    {
+        Session s = new Session();
+        s.Do("wait 1");
+        s.Tap("开始游戏");
+        return s;
+    }
+
+    // The crystal shop's first-purchase pack: 200 crystals, 1000 coins, ten tickets 301 and two items 201.
+    static void BuyFirstPack(Session s)
+    {
+        TapAt(s, Exact(s, "购买"));
+        s.Tap("返回");
+    }
+
+    static string TicketCount(Session s)
+    {
+        List<Session.Item> items = s.Screen();
+        Session.Item label = items.Last(i => i.Text == "中级抽卡券");
+        return items.Where(i => i.Kind == "text" && i.Y == label.Y && i.X > label.X).OrderBy(i => i.X).First().Text;
+    }
+
+    [Fact]
+    public void ExpItemRaisesTheHeroLevel()
+    {
+        using (Session s = StartGame())
+        {
+            s.Tap("升级");
+            TapAt(s, Exact(s, "使用", 2));
+            Assert.NotNull(s.Find("大可乐x1"));
+            s.Tap("+");
+            BuyFirstPack(s);
+            TapAt(s, Exact(s, "购买"));
+            s.Tap("返回");
+            Assert.NotNull(s.Find("EXP： 0/100"));
+            TapAt(s, Exact(s, "使用", 2));
+            Assert.Contains(s.Screen(), i => i.Text == "Lv.2");
+            Assert.NotNull(s.Find("EXP： 0/200"));
+            Assert.NotNull(s.Find("生命：110"));
+        }
+    }
+
+    [Fact]
+    public void HeroChoiceChangesTheCurrentHero()
+    {
+        using (Session s = StartGame())
+        {
+            s.Tap("+");
+            BuyFirstPack(s);
+            s.Tap("伙伴");
+            s.Tap("下一个");
+            s.Tap("下一个");
+            Assert.NotNull(s.Find("星之精灵"));
+            s.Tap("确定");
+            Assert.Null(s.Find("选择伙伴"));
+            Assert.NotNull(s.Find("星之精灵"));
+            Assert.NotNull(s.Find("生命 120"));
+            Assert.Contains(s.Screen(), i => i.Text == "5000");
+            Assert.Contains(s.Screen(), i => i.Text == "100");
+        }
+    }
+
+    [Fact]
+    public void PaidDrawAddsACardAndTakesTheTickets()
+    {
+        using (Session s = StartGame())
+        {
+            s.Tap("+");
+            BuyFirstPack(s);
+            TapAt(s, Exact(s, "抽卡"));
+            Assert.NotNull(s.Find("x10"));
+            TapAt(s, Exact(s, "抽卡", 1));
+            var names = new HashSet<string>();
+            foreach (float wait in new[] { 3f, 1.6f })
+            {
+                Session.Item card = s.Screen().First(i => i.Kind == "image" && i.W == 100 && i.H == 120);
+                s.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2}", card.CX, card.CY, card.CY - 300));
+                s.Do("wait " + wait.ToString(CultureInfo.InvariantCulture));
+                names.UnionWith(s.Screen().Where(i => i.Kind == "text" && !i.Text.Contains("选择")).Select(i => i.Text));
+            }
+            Assert.NotEmpty(names);
+            s.Do("wait 12");
+            List<string> album = s.Screen().Select(i => i.Text).ToList();
+            Assert.Contains("卡牌图鉴", album);
+            Assert.All(names, n => Assert.Contains(n, album));
+            s.Tap("返回");
+            s.Tap("关闭");
+            Assert.Equal("9", TicketCount(s));
+        }
+    }
+
+    [Fact]
+    public void AlbumShowsAnOwnedCardsFront()
+    {
+        using (Session s = StartGame())
+        {
+            TapAt(s, Exact(s, "抽卡"));
+            s.Tap("图鉴");
+            Assert.NotNull(s.Find("长按卡牌查看说明"));
+            Assert.NotNull(s.Find("护盾"));
+            Assert.Null(s.Find("沙漏"));
+        }
+    }
+
+    [Fact]
+    public void ChangeCardsEquipsClearsAndOpensASlot()
+    {
+        using (Session s = StartGame())
+        {
+            s.Tap("换卡");
+            Assert.Null(s.Find("开始冒险"));
+            s.Tap("护盾");
+            Assert.Equal(2, s.Screen().Count(i => i.Text == "护盾"));
+            TapAt(s, Exact(s, "护盾"));
+            Assert.Equal(3, s.Screen().Count(i => i.Text == "卡牌槽位"));
+            TapAt(s, Exact(s, "卡牌槽位", 1));
+            Assert.NotNull(s.Find("通关第一章达到解锁条件"));
+            s.Tap("确定");
+            Assert.NotNull(s.Find("卡牌槽（点击卸下）"));
+            Assert.Null(s.Find("收集25颗星星解锁该卡槽栏位"));
+            s.Tap("出战");
+            Assert.NotNull(s.Find("暂停"));
+        }
+    }
+}
+
+[Collection("game")]
+public class CardRuleTests
+{
+    readonly GameFixture game;
+
+    public CardRuleTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    [Fact]
+    public void LongPressShowsTheCardTipWithItsValues()
+    {
+        PlayerData p = gDefine.gPlayerData;
+        for (int i = 0; i < 3; i++)
+            p.AddCard(10);
+        gDefine.gChangeCard.Show(true);
+        game.Run("wait 1.2");
+        var screen = new StringWriter();
+        Host.Execute("screen", screen);
+        Match m = Regex.Match(screen.ToString(), "text \"疾风冲刺\" at (\\d+),(\\d+) size (\\d+)x");
+        int x = int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[3].Value) / 2, y = int.Parse(m.Groups[2].Value) - 40;
+        game.Run("hold " + x + " " + y + " 0.5");
+        Assert.Equal("点击使用，速度增加120，持续6秒，冷却26秒", gDefine.gUIManager.mCardTip.mNode.FindById(2, false).mText);
+        Assert.False(gDefine.gUIManager.mCardTip.IsVisible());
+        gDefine.gChangeCard.Show(false);
+        p.GetSlot(1).cardid = -1;
+    }
+
+    [Fact]
+    public void ExpCarriesOverAtALevelUpAndStopsAtTheTop()
+    {
+        CSaveSprite hero = new CSaveSprite { id = 1, lvl = 1, exp = 30 };
+        hero.AddExp(150);
+        Assert.Equal((2, 80), (hero.lvl, hero.exp));
+        hero.AddExp(420);
+        Assert.Equal((4, 0), (hero.lvl, hero.exp));
+        hero.AddExp(10000);
+        Assert.Equal((5, 500), (hero.lvl, hero.exp));
+    }
+
+    [Fact]
+    public void DrawsPickByTheirWeights()
+    {
+        UnityEngine.Random.seed = 6;
+        int[] basic = Enumerable.Range(0, 5000).Select(i => gDefine.gResCard.GetNewCard(1)).ToArray();
+        Assert.All(basic, c => Assert.InRange(c, 1, 7));
+        Assert.InRange(basic.Count(c => c >= 6) / 5000f, 0.17f, 0.23f);
+        Assert.InRange(basic.Count(c => c == 3) / 5000f, 0.14f, 0.18f);
+        Assert.All(Enumerable.Range(0, 500), i => Assert.InRange(gDefine.gResCard.GetNewCard(6), 8, 12));
+        Assert.Equal(-1, gDefine.gResCard.GetNewCard(99));
+        CCardGroup half = new CCardGroup();
+        half.Clear();
+        half.card[0] = 5;
+        half.rate[0] = 5000;
+        Assert.InRange(Enumerable.Range(0, 2000).Count(i => half.ChooseCard() == -1) / 2000f, 0.45f, 0.55f);
+    }
+
+    [Fact]
+    public void EachDrawChargesItsPrice()
+    {
+        PlayerData p = gDefine.gPlayerData;
+        uinode none = null;
+        void Draw(int id)
+        {
+            gDefine.gChooseCardUI.CallBack(id, ref none);
+            gDefine.gChooseCardStep1UI.Show(false);
+        }
+        p.mFreeChouQuTime = 0;
+        p.mPlayerMoney = 999;
+        Draw(16);
+        Assert.Equal((999, 0L), (p.mPlayerMoney, p.mFreeChouQuTime));
+        p.mPlayerMoney = 1000;
+        Draw(16);
+        Assert.Equal(0, p.mPlayerMoney);
+        Assert.NotEqual(0L, p.mFreeChouQuTime);
+        foreach ((int button, int ticket, int crystals) in new[] { (26, 301, 500), (36, 302, 1500) })
+        {
+            p.AddItem(ticket, 10 - (p.GetItemData(ticket)?.itemNum ?? 0));
+            p.mPlayerRedCrystal = crystals;
+            Draw(button);
+            Assert.Equal((0, crystals), (p.GetItemData(ticket).itemNum, p.mPlayerRedCrystal));
+            Draw(button);
+            Assert.Equal(0, p.mPlayerRedCrystal);
+            Assert.False(gDefine.gBuyCrystalUI.IsVisible());
+            Draw(button);
+            Assert.True(gDefine.gBuyCrystalUI.IsVisible());
+            gDefine.gBuyCrystalUI.Show(false);
+        }
+        p.mFreeChouQuTime = 0;
+    }
+
+    [Fact]
+    public void HeroChoiceKeepsItsTerms()
+    {
+        PlayerData p = gDefine.gPlayerData;
+        ui_31 choice = gDefine.g31UI;
+        uinode none = null;
+        void Confirm(int hero, int button)
+        {
+            choice.ReClear();
+            choice.mSpriteId = hero;
+            choice.CallBack(button, ref none);
+        }
+        gDefine.gCurSpriteId = 1;
+        p.GetSprite(1).lvl = 2;
+        Confirm(2, 4);
+        Assert.Equal(1, gDefine.gCurSpriteId);
+        p.GetSprite(1).lvl = 3;
+        Confirm(2, 40);
+        Assert.Equal(2, gDefine.gCurSpriteId);
+        p.mPlayerMoney = 1000;
+        p.mPlayerRedCrystal = 99;
+        Confirm(3, 4);
+        Assert.Equal(2, gDefine.gCurSpriteId);
+        Assert.True(gDefine.gBuyCrystalUI.IsVisible());
+        gDefine.gBuyCrystalUI.Show(false);
+        p.mPlayerRedCrystal = 100;
+        Confirm(3, 40);
+        Assert.Equal((3, 0, 0), (gDefine.gCurSpriteId, p.mPlayerMoney, p.mPlayerRedCrystal));
+        p.mPlayerMoney = 1000;
+        p.mPlayerRedCrystal = 100;
+        Confirm(3, 4);
+        Assert.Equal((3, 1000, 100), (gDefine.gCurSpriteId, p.mPlayerMoney, p.mPlayerRedCrystal));
+        gDefine.gCurSpriteId = 1;
+        p.GetSprite(1).lvl = 1;
+        p.GetSprite(3).used = false;
+    }
+}
