@@ -12,14 +12,14 @@ public class ui_chapter
 	}
 
 	/// <summary>
-	/// The stage is set to the chapter's first entry only when no current stage exists yet.
+	/// The stage is set to the chapter's first entry when no current stage of this chapter exists yet.
 	/// </summary>
 	public void ReInit(int chapterId)
 	{
 		gDefine.gCurChapter = gDefine.gStage.GetCurChapter(chapterId);
 		this.mChapterIndex = chapterId;
 		this.mChapterMaxCount = gDefine.gStage.GetChapterNum();
-		bool flag = gDefine.gCurStage == null;
+		bool flag = gDefine.gCurStage == null || gDefine.gCurStage.chapter != chapterId;
 		if (flag)
 		{
 			gDefine.gCurStage = gDefine.gCurChapter[0];
@@ -64,8 +64,7 @@ public class ui_chapter
 				bool flag3 = id == 4;
 				if (flag3)
 				{
-					// Paging is limited to indices 1 through mChapterMaxCount - 1. Below that
-					// bound, nothing changes.
+					// Paging is limited to chapters 1 through mChapterMaxCount, the highest chapter.
 					bool flag4 = this.mChapterIndex > 1;
 					if (flag4)
 					{
@@ -78,7 +77,7 @@ public class ui_chapter
 					bool flag5 = id == 5;
 					if (flag5)
 					{
-						bool flag6 = this.mChapterIndex < this.mChapterMaxCount - 1;
+						bool flag6 = this.mChapterIndex < this.mChapterMaxCount;
 						if (flag6)
 						{
 							this.mChapterIndex++;
@@ -150,20 +149,13 @@ public class ui_chapter
 		uinode.mVisible = false;
 		uinode = this.mNode.FindById(2, false);
 		uinode.mText = "选择章节";
-		// The page arrows are only ever hidden here, never shown again. Once hidden, an arrow
-		// stays hidden.
+		// Each page arrow is hidden on the first or last chapter and shown otherwise.
 		bool flag = this.mChapterIndex <= 1;
-		if (flag)
-		{
-			uinode = this.mNode.FindById(4, false);
-			uinode.mVisible = false;
-		}
-		bool flag2 = this.mChapterIndex >= this.mChapterMaxCount - 1;
-		if (flag2)
-		{
-			uinode = this.mNode.FindById(5, false);
-			uinode.mVisible = false;
-		}
+		uinode = this.mNode.FindById(4, false);
+		uinode.mVisible = !flag;
+		bool flag2 = this.mChapterIndex >= this.mChapterMaxCount;
+		uinode = this.mNode.FindById(5, false);
+		uinode.mVisible = !flag2;
 		// There are at most ten dot nodes (ids 21 to 30). Only the first mChapterMaxCount of them
 		// are shown.
 		for (int i = 0; i < 10; i++)
@@ -243,6 +235,7 @@ public class ui_chapter
 			if (flag2)
 			{
 				this.mChange = false;
+				this.ReInit(this.mChapterIndex);
 				this.Show(true);
 			}
 		}

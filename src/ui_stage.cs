@@ -262,9 +262,7 @@ public class ui_stage
         //stars
         for (int i = 0; i < 3; i++)
         {
-            // Stars are looked up on mNode, not on n, so the last card built sets the shared star
-            // icons.
-            m = mNode.FindById(11 + i, true);
+            m = n.FindById(11 + i, true);
             if (sd == null)
             {
                 m.mComImageId = gDefine.gStarDarkIcon;
@@ -348,9 +346,8 @@ public class ui_stage
                 n.mVisible = false;
             }
         }
-        // Chapter dots are ids 21 to 30; this lights dot 20 + mStageId, which is in range only for
-        // stage ids 1 to 10.
-        n = mNode.FindById(20 + mStageId);
+        // Chapter dots are ids 21 to 30; this lights the dot of the stage's place in its chapter.
+        n = mNode.FindById(21 + mStageIndex);
         n.mComImageId = gDefine.gYellowLightIcon;
 
         /////////////////////////////
