@@ -1,0 +1,206 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Playing a stage from the host: pickers, pre-fight, a won and a lost fight.</summary>
+public class PlayTests
+{
+    static Session ToPreFight(Session s)
+    {
+        s.Do("wait 1");
+        s.Tap("开始游戏");
+        s.Tap("开始冒险");
+        s.Tap("进入关卡");
+        s.Tap("进入关卡");
+        return s;
+    }
+
+    static Session.Item Await(Session s, string text, float seconds)
+    {
+        for (float t = 0; t < seconds && s.Find(text) == null; t += 0.5f)
+            s.Do("wait 0.5");
+        return s.Find(text);
+    }
+
+    // A swipe up from the pin on the bottom edge; an enemy that meets the line sends the pin back,
+    // so the swipe is tried again.
+    static void SwipeUp(Session s, float x, string expect)
+    {
+        for (int i = 0; i < 4; i++)
+        {
+            s.Do("drag " + x + " 700 " + x + " 500");
+            if (Await(s, expect, 9) != null)
+                return;
+        }
+        Assert.Fail("no \"" + expect + "\" after the cut");
+    }
+
+    [Fact]
+    public void PickersReachThePreFightScreenForOneStamina()
+    {
+        using (Session s = new Session())
+        {
+            s.Do("wait 1");
+            s.Tap("开始游戏");
+            s.Tap("开始冒险");
+            Assert.NotNull(s.Find("1/10"));
+            Assert.Null(s.Find("上一章"));
+            s.Tap("下一章");
+            Assert.NotNull(s.Find("0/10"));
+            Assert.Null(s.Find("下一章"));
+            s.Tap("进入关卡");
+            Assert.NotNull(s.Find("x110"));
+            s.Do("drag 500 240 200 240").Do("wait 1");
+            Assert.NotNull(s.Find("关卡： 2-10"));
+            s.Do("drag 200 240 500 240").Do("wait 1");
+            Assert.NotNull(s.Find("关卡： 1-10"));
+            s.Tap("返回");
+            s.Tap("上一章");
+            s.Tap("进入关卡");
+            Assert.NotNull(s.Find("x60"));
+            Assert.NotNull(s.Find("10/10"));
+            s.Tap("进入关卡");
+            Assert.NotNull(s.Find("出战准备"));
+            s.Tap("返回");
+            Assert.NotNull(s.Find("9/10"));
+        }
+    }
+
+    [Fact]
+    public void ACardIsEquippedInThePreFightSlot()
+    {
+        using (Session s = ToPreFight(new Session()))
+        {
+            s.Tap("护盾");
+            Session.Item slot = s.Screen().Single(i => i.Text == "护盾" && i.Y < 400);
+            s.Do("tap " + slot.CX + " " + slot.CY).Do("wait 1");
+            Assert.DoesNotContain(s.Screen(), i => i.Text == "护盾" && i.Y < 400);
+            Session.Item locked = s.Screen().Where(i => i.Text == "卡牌槽位").OrderBy(i => i.X).ElementAt(1);
+            s.Do("tap " + locked.CX + " " + locked.CY).Do("wait 1");
+            Assert.NotNull(s.Find("通关第一章达到解锁条件"));
+        }
+    }
+
+    [Fact]
+    public void ACutHidesCoverAndAGoodCutWinsWithStarsSaved()
+    {
+        using (Session s = ToPreFight(new Session()))
+        {
+            s.Tap("出战", 6);
+            // A tap on the bottom edge walks the pin to x 64: the cut there hides 4 of 32 columns.
+            s.Do("tap 128 890").Do("wait 1.5");
+            SwipeUp(s, 128, "完成进度：41.66%");
+            s.Do("tap 320 890").Do("wait 3");
+            SwipeUp(s, 320, "挑战成功");
+            Await(s, "确定", 10);
+            s.Tap("确定");
+            Assert.NotNull(s.Find("关卡： 2-10"));
+            Assert.NotNull(s.Find("进入关卡"));
+            s.Tap("返回");
+            Assert.NotNull(s.Find("3/100"));
+            Assert.NotNull(s.Find("2/10"));
+        }
+    }
+
+    [Fact]
+    public void AFightLostOnTimeIsRevivedForCrystals()
+    {
+        using (Session s = ToPreFight(new Session()))
+        {
+            s.Tap("出战", 121);
+            Assert.NotNull(s.Find("挑战失败"));
+            s.Tap("复活");
+            Assert.NotNull(s.Find("钻石商店"));
+            s.Tap("购买");
+            s.Tap("返回");
+            s.Tap("复活", 3);
+            Assert.Null(s.Find("挑战失败"));
+            Assert.NotNull(s.Find("暂停"));
+        }
+    }
+}
+
+[Collection("game")]
+public class PlayRuleTests
+{
+    readonly GameFixture game;
+
+    public PlayRuleTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    [Fact]
+    public void TheCutRemovesTheSmallerSide()
+    {
+        foreach (float x in new[] { 64f, 448f })
+        {
+            gDefine.gArea.ReInit(gDefine.mPartXNum, gDefine.mPartYNum);
+            gDefine.gArea.AddOriPoint(new Vector3(0, 0, 0));
+            gDefine.gArea.AddOriPoint(new Vector3(gDefine.mArea.width, 0, 0));
+            gDefine.gArea.AddOriPoint(new Vector3(gDefine.mArea.width, gDefine.mArea.height, 0));
+            gDefine.gArea.AddOriPoint(new Vector3(0, gDefine.mArea.height, 0));
+            gDefine.mPath.ReInit();
+            gDefine.mPath.Add(new Vector3(x, 0, 0));
+            gDefine.mPath.Add(new Vector3(x, gDefine.mArea.height, 0));
+            gDefine.gArea.CalcResult();
+            int[] mask = gDefine.gArea.GetMask();
+            int[] cut = Enumerable.Range(0, mask.Length).Where(i => mask[i] == -1).Select(i => i % gDefine.mPartXNum).ToArray();
+            Assert.Equal(4 * gDefine.mPartYNum, cut.Length);
+            Assert.All(cut, c => Assert.True(x < 256 ? c < 4 : c >= 28));
+        }
+    }
+
+    [Fact]
+    public void StarsFollowTheTimeLeft()
+    {
+        gDefine.gCurChapter = gDefine.gStage.GetCurChapter(2);
+        foreach ((int stage, float left, int stars) in new[] { (12, 72f, 3), (14, 33f, 2), (16, 29.5f, 1) })
+        {
+            gDefine.gCurStage = gDefine.gStage.Get(stage);
+            gDefine.gFightUpUI.Reset();
+            gDefine.gFightUpUI.AddTimeAdd(left - gDefine.gFightUpUI.GetCurTime());
+            gDefine.gWinUI.ReClear();
+            Assert.Equal(stars, gDefine.gPlayerData.GetStageSaveData(stage).starNum);
+            Assert.Equal(0, gDefine.gPlayerData.GetStageSaveData(stage + 1).starNum);
+        }
+    }
+
+    [Fact]
+    public void DropsStayWithinTheStageRanges()
+    {
+        foreach (int id in new[] { 1, 10 })
+        {
+            CStageData stage = gDefine.gStage.Get(id);
+            for (int n = 0; n < 200; n++)
+            {
+                gDefine.gDropSys.CalcDrop(id);
+                var drop = gDefine.gDropSys.mDrop;
+                int exp = drop.Where(d => d.itemid / 100 == 2 && d.itemid < 250).Sum(d => gDefine.gItem.Get(d.itemid).value2);
+                int coin = drop.Where(d => d.itemid > 250 && d.itemid < 300).Sum(d => d.itemNum);
+                Assert.InRange(exp, stage.exp0 / 10 * 10, stage.exp1 - 1);
+                Assert.InRange(coin, stage.coin0 / 10 * 10, stage.coin1 - 1);
+                Assert.InRange(drop.Count(d => d.itemid == 301), 0, Math.Min(1, stage.ticket0));
+                Assert.InRange(drop.Count(d => d.itemid == 302), 0, Math.Min(1, stage.ticket1));
+            }
+        }
+    }
+
+    [Fact]
+    public void StaminaRefillsOnePointPerHalfHour()
+    {
+        PlayerData p = gDefine.gPlayerData;
+        long halfHour = 30 * 60 * 10000000L;
+        foreach ((int before, long ago, int after) in new[] { (5, 65 * 60 * 10000000L, 7), (9, 65 * 60 * 10000000L, 10), (5, 20 * 60 * 10000000L, 5) })
+        {
+            p.mPlayerTiLi = before;
+            long start = DateTime.Now.Ticks - ago;
+            p.mFreeTiLiTime = start;
+            game.Run("wait 0.02");
+            Assert.Equal(after, p.mPlayerTiLi);
+            if (after == 7)
+                Assert.Equal(start + 2 * halfHour, p.mFreeTiLiTime);
+        }
+    }
+}
