@@ -147,8 +147,7 @@ public class MySprite
 	}
 	
 	/// <summary>
-	/// Only the last used slot with a card, from slots 1 to 3, counts. Earlier slots are
-	/// overwritten rather than added.
+	/// The defence of the cards in the used slots 1 to 3, added up.
 	/// </summary>
 	public float GetSpriteAtkDef()				// 获取球的防御力
 	{
@@ -158,7 +157,7 @@ public class MySprite
 			CSaveSolt solt = gDefine.gPlayerData.GetSlot(i+1);
 			if (solt.used == true && solt.cardid > 0)
 			{
-				v = gDefine.GetAtkDefFromPassiveCard(solt.cardid);
+				v += gDefine.GetAtkDefFromPassiveCard(solt.cardid);
 			}
 		}
 		

@@ -168,6 +168,18 @@ public class PlayRuleTests
     }
 
     [Fact]
+    public void CardDefenceOfEverySlotIsAdded()
+    {
+        CSaveSolt one = gDefine.gPlayerData.GetSlot(1), two = gDefine.gPlayerData.GetSlot(2);
+        (int card1, int card2, bool used2) = (one.cardid, two.cardid, two.used);
+        (one.cardid, two.cardid, two.used) = (2, 8, true);
+        float defence = gDefine.mGame.mSprite.GetSpriteAtkDef();
+        (one.cardid, two.cardid, two.used) = (card1, card2, used2);
+        Assert.True(defence > 0);
+        Assert.Equal(gDefine.GetAtkDefFromPassiveCard(2), defence);
+    }
+
+    [Fact]
     public void DropsStayWithinTheStageRanges()
     {
         foreach (int id in new[] { 1, 10 })
