@@ -36,6 +36,11 @@ public class PlayTests
         Assert.Fail("no \"" + expect + "\" after the cut");
     }
 
+    static float TimeBar(Session s)
+    {
+        return s.Screen().Single(i => i.Kind == "image" && i.Y == 80 && i.H == 14).W;
+    }
+
     [Fact]
     public void PickersReachThePreFightScreenForOneStamina()
     {
@@ -114,9 +119,12 @@ public class PlayTests
             Assert.NotNull(s.Find("钻石商店"));
             s.Tap("购买");
             s.Tap("返回");
-            s.Tap("复活", 3);
+            s.Tap("复活");
             Assert.Null(s.Find("挑战失败"));
-            Assert.NotNull(s.Find("暂停"));
+            // The time bar is back to 60 of 180 seconds, and it runs down again.
+            float bar = TimeBar(s);
+            s.Do("wait 2");
+            Assert.InRange(TimeBar(s), 100, bar - 1);
         }
     }
 }
