@@ -262,7 +262,9 @@ public class ui_stage
         //stars
         for (int i = 0; i < 3; i++)
         {
-            m = n.FindById(11 + i, true);
+            // Stars are looked up on mNode: the card being filled is the only one not yet dry, so
+            // its own star icons are found.
+            m = mNode.FindById(11 + i, true);
             if (sd == null)
             {
                 m.mComImageId = gDefine.gStarDarkIcon;

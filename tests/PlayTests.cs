@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -173,6 +174,28 @@ public class PlayRuleTests
             Assert.Equal(stars, gDefine.gPlayerData.GetStageSaveData(stage).starNum);
             Assert.Equal(0, gDefine.gPlayerData.GetStageSaveData(stage + 1).starNum);
         }
+    }
+
+    static IEnumerable<uinode> Children(uinode n)
+    {
+        for (uinode c = n.child; c != null; c = c.brother)
+            yield return c;
+    }
+
+    [Fact]
+    public void EachStageCardShowsItsOwnStars()
+    {
+        gDefine.gCurChapter = gDefine.gStage.GetCurChapter(2);
+        gDefine.gPlayerData.AddStageStar(18, 2);
+        gDefine.gPlayerData.GetStageSaveData(18).starNum = 2;
+        gDefine.gStageUI.ReInit(18);
+        gDefine.gStageUI.Show(true);
+        gDefine.gStageUI.Show(false);
+        List<uinode> cards = Children(gDefine.gStageUI.mNode).Where(n => n.mId == 1000).ToList();
+        int[] Stars(int i) => Children(cards[i]).Where(n => n.mId >= 11 && n.mId <= 13).Select(n => n.mComImageId).ToArray();
+        int light = gDefine.gStarLightIcon, dark = gDefine.gStarDarkIcon;
+        Assert.Equal(new[] { light, light, dark }, Stars(7));
+        Assert.Equal(new[] { dark, dark, dark }, Stars(9));
     }
 
     [Fact]
