@@ -262,8 +262,8 @@ public class ui_stage
         //stars
         for (int i = 0; i < 3; i++)
         {
-            // Stars are looked up on mNode, not on n, so the last card built sets the shared star
-            // icons.
+            // Stars are looked up on mNode: the card being filled is the only one not yet dry, so
+            // its own star icons are found.
             m = mNode.FindById(11 + i, true);
             if (sd == null)
             {
@@ -348,9 +348,8 @@ public class ui_stage
                 n.mVisible = false;
             }
         }
-        // Chapter dots are ids 21 to 30; this lights dot 20 + mStageId, which is in range only for
-        // stage ids 1 to 10.
-        n = mNode.FindById(20 + mStageId);
+        // Chapter dots are ids 21 to 30; this lights the dot of the stage's place in its chapter.
+        n = mNode.FindById(21 + mStageIndex);
         n.mComImageId = gDefine.gYellowLightIcon;
 
         /////////////////////////////
