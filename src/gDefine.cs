@@ -58,7 +58,19 @@ public static class gDefine
     public static int gCurChapterId = 1;
     public static int gCurSpriteId = 1;
     public static CStageData gCurStage;
-    public static CStageData[] gCurChapter;
+    static CStageData[] mCurChapter;
+    // The stages of the chapter in play; chapter gCurChapterId until the chapter picker sets one,
+    // so a fight started outside the pickers (change cards) still has one to return to.
+    public static CStageData[] gCurChapter
+    {
+        get
+        {
+            if (mCurChapter == null)
+                mCurChapter = gStage.GetCurChapter(gCurChapterId);
+            return mCurChapter;
+        }
+        set { mCurChapter = value; }
+    }
     public static float mBallV;
     public static float gGameDeltTime;
     public static bool gGamePause;

@@ -138,8 +138,12 @@ public class CardTests
             s.Tap("确定");
             Assert.NotNull(s.Find("卡牌槽（点击卸下）"));
             Assert.Null(s.Find("收集25颗星星解锁该卡槽栏位"));
-            s.Tap("出战");
+            s.Tap("出战", 5);
             Assert.NotNull(s.Find("暂停"));
+            // Stage 0 lies outside the chapters: won, it still ends on the win screen.
+            for (int i = 0; i < 4 && s.Find("挑战成功") == null; i++)
+                s.Do("drag 320 700 320 500").Do("wait 8");
+            Assert.NotNull(s.Find("挑战成功"));
         }
     }
 }
