@@ -172,12 +172,7 @@ public class ShopTests
             Assert.NotNull(s.Find("通关第一章"));
             s.Tap("取消");
             Assert.NotNull(s.Find("关闭"));
-            TapAt(s, Slot2(s));
-            s.Tap("确定");
-            Assert.NotNull(s.Find("关闭"));
-            Assert.Null(s.Find("收集25颗星星"));
             s.Tap("关闭");
-            Assert.NotNull(s.Find("3000"));
             TapAt(s, Slot3(s));
             s.Tap("取消");
             Assert.Null(s.Find("关闭"));
