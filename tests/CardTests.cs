@@ -13,11 +13,6 @@ public class CardTests
         return s.Screen().Where(i => i.Kind == "text" && i.Text == text).OrderBy(i => i.Y).ThenBy(i => i.X).ElementAt(nth);
     }
 
-    static void TapAt(Session s, Session.Item i, float wait = 1)
-    {
-        s.Do(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", i.CX, i.CY)).Do("wait " + wait.ToString(CultureInfo.InvariantCulture));
-    }
-
     static Session StartGame()
     {
         Session s = new Session();
@@ -29,7 +24,7 @@ public class CardTests
     // The crystal shop's first-purchase pack: 200 crystals, 1000 coins, ten tickets 301 and two items 201.
     static void BuyFirstPack(Session s)
     {
-        TapAt(s, Exact(s, "购买"));
+        s.TapAt(Exact(s, "购买"));
         s.Tap("返回");
     }
 
@@ -46,14 +41,14 @@ public class CardTests
         using (Session s = StartGame())
         {
             s.Tap("升级");
-            TapAt(s, Exact(s, "使用", 2));
+            s.TapAt(Exact(s, "使用", 2));
             Assert.NotNull(s.Find("大可乐x1"));
             s.Tap("+");
             BuyFirstPack(s);
-            TapAt(s, Exact(s, "购买"));
+            s.TapAt(Exact(s, "购买"));
             s.Tap("返回");
             Assert.NotNull(s.Find("EXP： 0/100"));
-            TapAt(s, Exact(s, "使用", 2));
+            s.TapAt(Exact(s, "使用", 2));
             Assert.Contains(s.Screen(), i => i.Text == "Lv.2");
             Assert.NotNull(s.Find("EXP： 0/200"));
             Assert.NotNull(s.Find("生命：110"));
@@ -87,9 +82,9 @@ public class CardTests
         {
             s.Tap("+");
             BuyFirstPack(s);
-            TapAt(s, Exact(s, "抽卡"));
+            s.TapAt(Exact(s, "抽卡"));
             Assert.NotNull(s.Find("x10"));
-            TapAt(s, Exact(s, "抽卡", 1));
+            s.TapAt(Exact(s, "抽卡", 1));
             var names = new HashSet<string>();
             foreach (float wait in new[] { 3f, 1.6f })
             {
@@ -114,7 +109,7 @@ public class CardTests
     {
         using (Session s = StartGame())
         {
-            TapAt(s, Exact(s, "抽卡"));
+            s.TapAt(Exact(s, "抽卡"));
             s.Tap("图鉴");
             Assert.NotNull(s.Find("长按卡牌查看说明"));
             Assert.NotNull(s.Find("护盾"));
@@ -131,9 +126,9 @@ public class CardTests
             Assert.Null(s.Find("开始冒险"));
             s.Tap("护盾");
             Assert.Equal(2, s.Screen().Count(i => i.Text == "护盾"));
-            TapAt(s, Exact(s, "护盾"));
+            s.TapAt(Exact(s, "护盾"));
             Assert.Equal(3, s.Screen().Count(i => i.Text == "卡牌槽位"));
-            TapAt(s, Exact(s, "卡牌槽位", 1));
+            s.TapAt(Exact(s, "卡牌槽位", 1));
             Assert.NotNull(s.Find("通关第一章达到解锁条件"));
             s.Tap("确定");
             Assert.NotNull(s.Find("卡牌槽（点击卸下）"));

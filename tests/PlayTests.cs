@@ -80,10 +80,10 @@ public class PlayTests
         {
             s.Tap("护盾");
             Session.Item slot = s.Screen().Single(i => i.Text == "护盾" && i.Y < 400);
-            s.Do("tap " + slot.CX + " " + slot.CY).Do("wait 1");
+            s.TapAt(slot);
             Assert.DoesNotContain(s.Screen(), i => i.Text == "护盾" && i.Y < 400);
             Session.Item locked = s.Screen().Where(i => i.Text == "卡牌槽位").OrderBy(i => i.X).ElementAt(1);
-            s.Do("tap " + locked.CX + " " + locked.CY).Do("wait 1");
+            s.TapAt(locked);
             Assert.NotNull(s.Find("通关第一章达到解锁条件"));
         }
     }

@@ -73,6 +73,12 @@ public sealed class Session : IDisposable
     {
         Item item = Find(s);
         Assert.True(item != null, "no \"" + s + "\" on the screen");
+        return TapAt(item, wait);
+    }
+
+    /// <summary>Taps the middle of item, then lets the frames after it run.</summary>
+    public Session TapAt(Item item, float wait = 1)
+    {
         return Do(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", item.CX, item.CY)).Do("wait " + wait.ToString(CultureInfo.InvariantCulture));
     }
 

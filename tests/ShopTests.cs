@@ -17,11 +17,6 @@ public class ShopTests
         return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", i.CX, i.CY);
     }
 
-    static void TapAt(Session s, Session.Item i)
-    {
-        s.Do(At(i)).Do("wait 0.7");
-    }
-
     /// <summary>The button drawn in the same row as, and right of, the last text holding text.</summary>
     static Session.Item ButtonBy(Session s, string text)
     {
@@ -61,7 +56,7 @@ public class ShopTests
                 s.Do(enter).Do("wait 0.1").Do(back).Do("wait 0.1");
             s.Tap("进入关卡").Tap("购买");
             // The pack's button lies over the energy shop's close button.
-            TapAt(s, ButtonBy(s, "￥ 10.00"));
+            s.TapAt(ButtonBy(s, "￥ 10.00"), 0.7f);
             s.Tap("返回");
             Assert.NotNull(s.Find("1000"));
             s.Tap("购买");
@@ -78,10 +73,10 @@ public class ShopTests
             s.Do("wait 1").Tap("开始游戏").Tap("+");
             Assert.Null(s.Find("￥ 30.00"));
             s.Do("drag 320 800 320 300").Do("wait 0.2");
-            TapAt(s, ButtonBy(s, "￥ 30.00"));
+            s.TapAt(ButtonBy(s, "￥ 30.00"), 0.7f);
             Assert.NotNull(s.Find("3000"));
             s.Do("drag 320 300 320 800").Do("wait 0.2");
-            TapAt(s, ButtonBy(s, "￥ 1.00"));
+            s.TapAt(ButtonBy(s, "￥ 1.00"), 0.7f);
             Assert.Null(s.Find("首充"));
             s.Tap("返回");
             Assert.NotNull(s.Find("3200"));
@@ -96,11 +91,11 @@ public class ShopTests
         using (Session s = new Session())
         {
             s.Do("wait 1").Tap("开始游戏").Tap("升级");
-            TapAt(s, Nth(s, "使用", 0));
+            s.TapAt(Nth(s, "使用", 0), 0.7f);
             s.Tap("+");
-            TapAt(s, ButtonBy(s, "￥ 1.00"));
+            s.TapAt(ButtonBy(s, "￥ 1.00"), 0.7f);
             s.Tap("返回");
-            TapAt(s, Nth(s, "购买", 2));
+            s.TapAt(Nth(s, "购买", 2), 0.7f);
             Assert.NotNull(s.Find("150"));
             s.Tap("返回");
             Assert.NotNull(s.Find("x12"));
@@ -113,10 +108,10 @@ public class ShopTests
         using (Session s = new Session())
         {
             s.Do("wait 1").Tap("开始游戏").Tap("+");
-            TapAt(s, ButtonBy(s, "￥ 1.00"));
-            TapAt(s, ButtonBy(s, "￥ 2.00"));
+            s.TapAt(ButtonBy(s, "￥ 1.00"), 0.7f);
+            s.TapAt(ButtonBy(s, "￥ 2.00"), 0.7f);
             s.Tap("返回");
-            TapAt(s, Slot3(s));
+            s.TapAt(Slot3(s), 0.7f);
             s.Tap("确定");
             Assert.NotNull(s.Find("100"));
             Assert.Null(Slot3(s));
@@ -145,14 +140,14 @@ public class ShopTests
         using (Session s = new Session())
         {
             s.Do("wait 1").Tap("开始游戏").Tap("升级");
-            TapAt(s, Nth(s, "使用", 0));
-            TapAt(s, Nth(s, "购买", 0));
+            s.TapAt(Nth(s, "使用", 0), 0.7f);
+            s.TapAt(Nth(s, "购买", 0), 0.7f);
             Assert.NotNull(s.Find("钻石商店"));
             Assert.Null(s.Find("购买经验道具"));
             s.Tap("返回");
             Assert.NotNull(s.Find("购买经验道具"));
             s.Tap("返回").Tap("返回");
-            TapAt(s, Slot3(s));
+            s.TapAt(Slot3(s), 0.7f);
             s.Tap("确定");
             Assert.NotNull(s.Find("钻石商店"));
             s.Tap("返回");
@@ -168,12 +163,12 @@ public class ShopTests
         using (Session s = new Session())
         {
             s.Do("wait 1").Tap("开始游戏").Tap("换卡");
-            TapAt(s, Slot2(s));
+            s.TapAt(Slot2(s), 0.7f);
             Assert.NotNull(s.Find("通关第一章"));
             s.Tap("取消");
             Assert.NotNull(s.Find("关闭"));
             s.Tap("关闭");
-            TapAt(s, Slot3(s));
+            s.TapAt(Slot3(s), 0.7f);
             s.Tap("取消");
             Assert.Null(s.Find("关闭"));
         }
