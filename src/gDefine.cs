@@ -502,7 +502,7 @@ public static class gDefine
     public static void SetTexColor(GameObject obj, Color32 color)
     {
         Mesh mesh = obj.GetComponent<MeshFilter>().mesh;
-        Color c = new Color(color.r / 255f, color.g / 255f, color.b / 255f, color.a / 255f);
+        Color c = color;
         Color[] colors = new Color[mesh.vertices.Length];
         for (int i = 0; i < colors.Length; i++)
             colors[i] = c;

@@ -60,7 +60,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object o) => o is Object other ? this == other : o is null && destroyed;
         public override int GetHashCode() => instanceId;
-        public override string ToString() => name + " (" + GetType().FullName + ")";
     }
 
     public enum Space { World = 0, Self = 1 }
