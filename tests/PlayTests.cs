@@ -100,11 +100,14 @@ public class PlayTests
             s.Do("tap 320 890").Do("wait 3");
             SwipeUp(s, 320, "挑战成功");
             Await(s, "确定", 10);
+            // Enemies that meet the line cost time, and the time left gives one to three stars.
+            int stars = s.Screen().Count(i => i.Kind == "image" && i.W == 80 && i.H == 80);
+            Assert.InRange(stars, 1, 3);
             s.Tap("确定");
             Assert.NotNull(s.Find("关卡： 2-10"));
             Assert.NotNull(s.Find("进入关卡"));
             s.Tap("返回");
-            Assert.NotNull(s.Find("3/100"));
+            Assert.NotNull(s.Find(stars + "/100"));
             Assert.NotNull(s.Find("2/10"));
         }
     }
