@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>Heroes and cards as a user reaches them: level-up, hero choice, draws, album, change cards.</summary>
@@ -161,11 +159,8 @@ public class CardRuleTests
             p.AddCard(10);
         gDefine.gChangeCard.Show(true);
         game.Run("wait 1.2");
-        var screen = new StringWriter();
-        Host.Execute("screen", screen);
-        Match m = Regex.Match(screen.ToString(), "text \"疾风冲刺\" at (\\d+),(\\d+) size (\\d+)x");
-        int x = int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[3].Value) / 2, y = int.Parse(m.Groups[2].Value) - 40;
-        game.Run("hold " + x + " " + y + " 0.5");
+        Session.Item name = game.Screen().First(i => i.Kind == "text" && i.Text == "疾风冲刺");
+        game.Run("hold " + name.CX + " " + (name.Y - 40) + " 0.5");
         Assert.Equal("点击使用，速度增加120，持续6秒，冷却26秒", gDefine.gUIManager.mCardTip.mNode.FindById(2, false).mText);
         Assert.False(gDefine.gUIManager.mCardTip.IsVisible());
         gDefine.gChangeCard.Show(false);

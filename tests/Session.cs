@@ -46,12 +46,18 @@ public sealed class Session : IDisposable
     public List<Item> Screen()
     {
         Do("screen");
-        string head = process.StandardOutput.ReadLine();
+        return Read(process.StandardOutput);
+    }
+
+    /// <summary>The items of one `screen` answer, read from the host's output.</summary>
+    public static List<Item> Read(System.IO.TextReader output)
+    {
+        string head = output.ReadLine();
         int n = int.Parse(head.Split(", ")[1].Split(' ')[0]);
         var items = new List<Item>();
         for (int i = 0; i < n; i++)
         {
-            string line = process.StandardOutput.ReadLine();
+            string line = output.ReadLine();
             int at = line.LastIndexOf(" at ");
             string[] pos = line.Substring(at + 4).Replace(" size ", ",").Replace('x', ',').Split(',');
             string kind = line.Split(' ')[0];
@@ -79,7 +85,13 @@ public sealed class Session : IDisposable
     /// <summary>Taps the middle of item, then lets the frames after it run.</summary>
     public Session TapAt(Item item, float wait = 1)
     {
-        return Do(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", item.CX, item.CY)).Do("wait " + wait.ToString(CultureInfo.InvariantCulture));
+        return Do(TapCommand(item)).Do("wait " + wait.ToString(CultureInfo.InvariantCulture));
+    }
+
+    /// <summary>The host command that taps the middle of item.</summary>
+    public static string TapCommand(Item item)
+    {
+        return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", item.CX, item.CY);
     }
 
     public void Dispose()

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
@@ -12,11 +9,6 @@ using Xunit;
 /// </summary>
 public class ShopTests
 {
-    internal static string At(Session.Item i)
-    {
-        return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", i.CX, i.CY);
-    }
-
     /// <summary>The button drawn in the same row as, and right of, the last text holding text.</summary>
     static Session.Item ButtonBy(Session s, string text)
     {
@@ -48,9 +40,9 @@ public class ShopTests
         using (Session s = new Session())
         {
             s.Do("wait 1").Tap("开始游戏").Tap("开始冒险").Tap("进入关卡");
-            string enter = At(s.Find("进入关卡"));
+            string enter = Session.TapCommand(s.Find("进入关卡"));
             s.Tap("进入关卡", 0.1f);
-            string back = At(s.Find("返回"));
+            string back = Session.TapCommand(s.Find("返回"));
             s.Tap("返回", 0.1f);
             for (int i = 1; i < 10; i++)
                 s.Do(enter).Do("wait 0.1").Do(back).Do("wait 0.1");
@@ -196,25 +188,14 @@ public class AchievementTests : IDisposable
         gDefine.gPlayerData = saved;
     }
 
-    List<Session.Item> Screen()
-    {
-        StringWriter w = new StringWriter();
-        Host.Execute("screen", w);
-        List<Session.Item> items = new List<Session.Item>();
-        foreach (Match m in Regex.Matches(w.ToString(), "^(\\w+) ?(?:\"(.*)\")?.* at (-?\\d+),(-?\\d+) size (\\d+)x(\\d+)$", RegexOptions.Multiline))
-            items.Add(new Session.Item { Kind = m.Groups[1].Value, Text = m.Groups[2].Value, X = int.Parse(m.Groups[3].Value),
-                Y = int.Parse(m.Groups[4].Value), W = int.Parse(m.Groups[5].Value), H = int.Parse(m.Groups[6].Value) });
-        return items;
-    }
-
     Session.Item Text(string text)
     {
-        return Screen().LastOrDefault(i => i.Kind == "text" && i.Text.Contains(text));
+        return game.Screen().LastOrDefault(i => i.Kind == "text" && i.Text.Contains(text));
     }
 
     void Tap(Session.Item i)
     {
-        game.Run(ShopTests.At(i), "wait 0.7");
+        game.Run(Session.TapCommand(i), "wait 0.7");
     }
 
     /// <summary>New player data with these stars, then the main menu.</summary>
@@ -235,14 +216,14 @@ public class AchievementTests : IDisposable
     Session.Item Claim(string name)
     {
         Session.Item row = Text(name);
-        return Screen().LastOrDefault(i => i.Kind == "button" && i.Y >= row.Y && i.Y < row.Y + 100);
+        return game.Screen().LastOrDefault(i => i.Kind == "button" && i.Y >= row.Y && i.Y < row.Y + 100);
     }
 
     // The main menu's mark sits on the corner of the achievements button.
     bool Marked()
     {
         Session.Item b = Text("成就");
-        return Screen().Any(i => i.Kind == "image" && i.X == b.X + 150 && i.Y == b.Y - 6);
+        return game.Screen().Any(i => i.Kind == "image" && i.X == b.X + 150 && i.Y == b.Y - 6);
     }
 
     [Fact]
@@ -284,7 +265,7 @@ public class AchievementTests : IDisposable
         Start((13, 2));
         Assert.False(Marked());
         Tap(Text("成就"));
-        Assert.Equal("0/3", Screen().First(i => i.Text.Contains("/3")).Text);
+        Assert.Equal("0/3", game.Screen().First(i => i.Text.Contains("/3")).Text);
         Assert.NotNull(Text("2/3"));
         Assert.Null(Claim("再接再厉"));
         Tap(Text("返回"));
