@@ -157,11 +157,13 @@ public static class Host
         List<GUI.Drawn> shown = GUI.drawn.Where((d, i) => d.visible && !(d.kind == "text" && i + 1 < GUI.drawn.Count &&
             GUI.drawn[i + 1].kind == "text" && GUI.drawn[i + 1].text == d.text &&
             Mathf.Abs(GUI.drawn[i + 1].rect.x - d.rect.x) <= 2 && Mathf.Abs(GUI.drawn[i + 1].rect.y - d.rect.y) <= 2)).ToList();
-        output.WriteLine("screen " + Screen.width + "x" + Screen.height + ", " + shown.Count + " drawn:");
+        List<(string tex, Rect r)> sprites = Sprites();
+        output.WriteLine("screen " + Screen.width + "x" + Screen.height + ", " + (sprites.Count + shown.Count) + " drawn:");
+        foreach ((string tex, Rect r) in sprites)
+            output.WriteLine("sprite " + tex + At(r));
         foreach (GUI.Drawn d in shown)
         {
-            Rect r = d.rect;
-            string at = string.Format(CultureInfo.InvariantCulture, " at {0:0},{1:0} size {2:0}x{3:0}", r.x, r.y, r.width, r.height);
+            string at = At(d.rect);
             if (d.kind == "texture")
                 output.WriteLine("image " + d.texture + at);
             else if (d.kind == "button")
@@ -169,5 +171,43 @@ public static class Host
             else
                 output.WriteLine(d.kind + " \"" + d.text.Replace("\n", "\\n") + "\"" + at);
         }
+    }
+
+    static string At(Rect r)
+    {
+        return string.Format(CultureInfo.InvariantCulture, " at {0:0},{1:0} size {2:0}x{3:0}", r.x, r.y, r.width, r.height);
+    }
+
+    /// <summary>
+    /// What the camera shows of the world, far first: each enabled renderer with a texture, its
+    /// mesh's rect on the screen (origin top left). Same-texture rects that touch in a row are one.
+    /// </summary>
+    static List<(string tex, Rect r)> Sprites()
+    {
+        var found = new List<(string tex, Rect r, float z)>();
+        foreach (Renderer renderer in Renderer.live)
+        {
+            Mesh mesh = renderer.GetComponent<MeshFilter>()?.sharedMesh;
+            Texture tex = renderer.sharedMaterial?.mainTexture;
+            Vector3[] v = mesh ? mesh.vertices.Select(p => Camera.main.WorldToScreenPoint(renderer.transform.TransformPoint(p))).ToArray() : null;
+            if (!renderer.enabled || !tex || v == null || v.Length == 0)
+                continue;
+            float x = v.Min(p => p.x), y = Screen.height - v.Max(p => p.y);
+            Rect r = new Rect(x, y, v.Max(p => p.x) - x, Screen.height - v.Min(p => p.y) - y);
+            if (x + r.width > 0 && y + r.height > 0 && x < Screen.width && y < Screen.height)
+                found.Add((tex.name == "" ? "unnamed" : tex.name, r, renderer.transform.position.z));
+        }
+        var sprites = new List<(string tex, Rect r)>();
+        foreach (var s in found.OrderByDescending(s => s.z).ThenBy(s => s.r.y).ThenBy(s => s.r.x))
+        {
+            int last = sprites.Count - 1;
+            Rect l = last >= 0 ? sprites[last].r : default;
+            if (last >= 0 && sprites[last].tex == s.tex && Mathf.Abs(l.y - s.r.y) < 0.5f && Mathf.Abs(l.height - s.r.height) < 0.5f &&
+                Mathf.Abs(l.x + l.width - s.r.x) < 0.5f)
+                sprites[last] = (s.tex, new Rect(l.x, l.y, s.r.x + s.r.width - l.x, l.height));
+            else
+                sprites.Add((s.tex, s.r));
+        }
+        return sprites;
     }
 }

@@ -37,6 +37,12 @@ public class PlayTests
         Assert.Fail("no \"" + expect + "\" after the cut");
     }
 
+    // The area of the cover over the picture, as the world is drawn.
+    static float Cover(Session s)
+    {
+        return s.Screen().Where(i => i.Kind == "sprite" && i.Text == "tex/cover").Sum(i => i.W * i.H);
+    }
+
     static float TimeBar(Session s)
     {
         return s.Screen().Single(i => i.Kind == "image" && i.Y == 80 && i.H == 14).W;
@@ -96,12 +102,15 @@ public class PlayTests
             s.Tap("出战", 6);
             // A tap on the bottom edge walks the pin to x 64: the cut there hides 4 of 32 columns.
             s.Do("tap 128 890").Do("wait 1.5");
+            float cover = Cover(s);
+            Assert.Equal(512 * 720, cover);
             SwipeUp(s, 128, "完成进度：41.66%");
+            Assert.Equal(cover * 28 / 32, Cover(s));
             s.Do("tap 320 890").Do("wait 3");
             SwipeUp(s, 320, "挑战成功");
             Await(s, "确定", 10);
             // Enemies that meet the line cost time, and the time left gives one to three stars.
-            int stars = s.Screen().Count(i => i.Kind == "image" && i.W == 80 && i.H == 80);
+            int stars = s.Screen().Count(i => i.Text == "tex/star_lit");
             Assert.InRange(stars, 1, 3);
             s.Tap("确定");
             Assert.NotNull(s.Find("关卡： 2-10"));

@@ -245,7 +245,7 @@ namespace UnityEngine
                 rotation = q * rotation;
         }
 
-        internal Vector3 TransformPoint(Vector3 p)
+        public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 inParent = localPos + localRot * Vector3.Scale(localScl, p);
             return parentTransform == null ? inParent : parentTransform.TransformPoint(inParent);
@@ -271,7 +271,20 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
+        static readonly List<Renderer> all = new List<Renderer>();
         Material instance;
+
+        /// <summary>The renderers on live game objects, in the order they were made: what the engine draws from.</summary>
+        public static IReadOnlyList<Renderer> live
+        {
+            get
+            {
+                all.RemoveAll(r => r.destroyed);
+                return all;
+            }
+        }
+
+        internal override void OnAttach() => all.Add(this);
 
         public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; }
@@ -310,7 +323,7 @@ namespace UnityEngine
     {
         Mesh instance;
 
-        internal Mesh sharedMesh { get; set; }
+        public Mesh sharedMesh { get; internal set; }
 
         /// <summary>
         /// This filter's own mesh: made when there is none, and copied when the filter holds a mesh
