@@ -66,6 +66,21 @@ public static class Host
                 Press(Num(a[1]), Num(a[2]));
                 Release();
                 break;
+            case "press":
+                Press(Num(a[1]), Num(a[2]));
+                break;
+            case "move":
+                pointer = new Vector2(Num(a[1]), Num(a[2]));
+                Frame();
+                break;
+            case "release":
+                Release();
+                break;
+            case "size":
+                Screen.width = (int)Num(a[1]);
+                Screen.height = (int)Num(a[2]);
+                Frame();
+                break;
             case "hold":
                 Press(Num(a[1]), Num(a[2]));
                 Frames(Num(a[3]));

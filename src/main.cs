@@ -121,7 +121,6 @@ public class  main  : MonoBehaviour {
 
 
         // Width change means a rotation or resize; every screen is told to lay itself out again.
-        // mSreenWidth is not updated here, so this branch runs on every later frame too.
         if(mSreenWidth != Screen.width)
         {
             gDefine.gFightUpUI.ChangeResolution();
@@ -145,6 +144,7 @@ public class  main  : MonoBehaviour {
             gDefine.mMainUI.ChangeResolution();
             gDefine.gChangeCard.ChangeResolution();
             gDefine.gAchiveUI.ChangeResolution();
+            mSreenWidth = Screen.width;
 
           
           

@@ -116,6 +116,20 @@ public class CardTests
     }
 
     [Fact]
+    public void LongPressShowsTheCardTipUntilReleased()
+    {
+        using (Session s = StartGame())
+        {
+            s.Tap("换卡");
+            Session.Item card = Exact(s, "护盾");
+            s.Do(string.Format(CultureInfo.InvariantCulture, "press {0} {1}", card.CX, card.Y - 40)).Do("wait 1");
+            Assert.NotNull(s.Find("被敌人撞到时少损失1秒"));
+            s.Do("release").Do("wait 0.5");
+            Assert.Null(s.Find("被敌人撞到时少损失"));
+        }
+    }
+
+    [Fact]
     public void ChangeCardsEquipsClearsAndOpensASlot()
     {
         using (Session s = StartGame())
@@ -149,22 +163,6 @@ public class CardRuleTests
     public CardRuleTests(GameFixture game)
     {
         this.game = game;
-    }
-
-    [Fact]
-    public void LongPressShowsTheCardTipWithItsValues()
-    {
-        PlayerData p = gDefine.gPlayerData;
-        for (int i = 0; i < 3; i++)
-            p.AddCard(10);
-        gDefine.gChangeCard.Show(true);
-        game.Run("wait 1.2");
-        Session.Item name = game.Screen().First(i => i.Kind == "text" && i.Text == "疾风冲刺");
-        game.Run("hold " + name.CX + " " + (name.Y - 40) + " 0.5");
-        Assert.Equal("点击使用，速度增加120，持续6秒，冷却26秒", gDefine.gUIManager.mCardTip.mNode.FindById(2, false).mText);
-        Assert.False(gDefine.gUIManager.mCardTip.IsVisible());
-        gDefine.gChangeCard.Show(false);
-        p.GetSlot(1).cardid = -1;
     }
 
     [Fact]

@@ -111,13 +111,15 @@ public class ShopTests
     }
 
     [Fact]
-    public void ScreensAreLaidOutForAnotherSize()
+    public void ScreensAreLaidOutAgainForANewSize()
     {
-        using (Session s = new Session(480, 800))
+        using (Session s = new Session())
         {
-            s.Do("wait 1").Tap("开始游戏");
+            s.Do("wait 1").Do("size 480 800").Tap("开始游戏");
             List<Session.Item> main = s.Screen();
             Assert.All(main, i => Assert.True(i.X >= 0 && i.Y >= 0 && i.X + i.W <= 481 && i.Y + i.H <= 801, i.Text));
+            // The speech bubble (top left, under the money) shows a line on the first frames of the main menu.
+            Assert.Contains(main, i => i.Kind == "text" && i.X < 240 && i.Y > 60 && i.Y < 300);
             // The design screen (640 x 960) at 0.75, centred in height.
             Session.Item go = main.Last(i => i.Text == "开始冒险");
             Assert.Equal((128f, 573f, 225f, 68f), (go.X, go.Y, go.W, go.H));
