@@ -95,10 +95,6 @@ public static class Host
                 }
                 Release();
                 break;
-            case "type":
-                GUI.TypeText(line.Trim().Substring(4).TrimStart());
-                Frame();
-                break;
             case "wait":
                 Frames(Num(a[1]));
                 break;

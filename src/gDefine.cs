@@ -282,14 +282,11 @@ public static class gDefine
     public static float GetSpeedDefFromConditionCard(int cardid) { return CardValue1(cardid, 2, 5); }
 
     /// <summary>
-    /// A tapped card: records the use and gives its effect; the HUD runs the cooldown.
+    /// A tapped card gives its effect; the HUD runs the cooldown.
     /// </summary>
     public static void UseCard(int cardid)
     {
         CResCard card = gResCard.GetCard(cardid);
-        CSaveCard save = gPlayerData.GetCard(cardid);
-        if (save != null)
-            save.lastusetime = System.DateTime.Now.Ticks;
         float v = card.value_1 + card.add_1 * CardStarNum(cardid);
         if (card.skill == 1)
             gFightUpUI.AddTimeAdd(v);

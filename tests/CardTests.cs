@@ -180,7 +180,6 @@ public class CardRuleTests
     [Fact]
     public void DrawsPickByTheirWeights()
     {
-        UnityEngine.Random.seed = 6;
         int[] basic = Enumerable.Range(0, 5000).Select(i => gDefine.gResCard.GetNewCard(1)).ToArray();
         Assert.All(basic, c => Assert.InRange(c, 1, 7));
         Assert.InRange(basic.Count(c => c >= 6) / 5000f, 0.17f, 0.23f);

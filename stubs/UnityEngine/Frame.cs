@@ -19,8 +19,6 @@ namespace UnityEngine
     /// <summary>The screen in pixels; the host sets the size.</summary>
     public static class Screen
     {
-        static ScreenOrientation requested = ScreenOrientation.Portrait;
-
         public static int width { get; set; }
         public static int height { get; set; }
         public static int sleepTimeout { get; set; } = -2;   // -2: the system setting, -1: never sleep
@@ -28,20 +26,8 @@ namespace UnityEngine
         public static bool autorotateToPortraitUpsideDown { get; set; } = true;
         public static bool autorotateToLandscapeLeft { get; set; } = true;
         public static bool autorotateToLandscapeRight { get; set; } = true;
-
-        /// <summary>
-        /// The orientation asked for; under AutoRotation, reading it gives the orientation the screen
-        /// is in, portrait when it is at least as tall as it is wide.
-        /// </summary>
-        public static ScreenOrientation orientation
-        {
-            get
-            {
-                if (requested != ScreenOrientation.AutoRotation) return requested;
-                return height >= width ? ScreenOrientation.Portrait : ScreenOrientation.LandscapeLeft;
-            }
-            set => requested = value;
-        }
+        /// <summary>The orientation asked for.</summary>
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
     }
 
     /// <summary>Where the data lives; the host sets both paths.</summary>
@@ -115,11 +101,9 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>The log is kept out of the host's output: the stand-in keeps no log.</summary>
     public static class Debug
     {
-        /// <summary>Where log lines go; null (the default) keeps them out of the host's output.</summary>
-        public static TextWriter output { get; set; }
-
-        public static void Log(object message) => output?.WriteLine(message?.ToString() ?? "Null");
+        public static void Log(object message) { }
     }
 }

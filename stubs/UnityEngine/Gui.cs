@@ -1,10 +1,8 @@
 // A stand-in for the Unity engine: the immediate-mode GUI. Controls are placed through the group
-// and scroll-view offsets and GUI.matrix, buttons and text fields answer the pointer from Input,
-// text fields take typed text from the host, and everything drawn in a frame is recorded in
-// GUI.drawn so that the host can print it.
+// and scroll-view offsets and GUI.matrix, buttons answer the pointer from Input, and everything
+// drawn in a frame is recorded in GUI.drawn so that the host can print it.
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -65,8 +63,6 @@ namespace UnityEngine
         static Area area = new Area { clip = new Rect(-1e9f, -1e9f, 2e9f, 2e9f) };
         static GUISkin currentSkin, defaultSkin;
         static bool clickTaken;
-        static int fieldCount, lastFieldCount, focusedField = -1;
-        static readonly StringBuilder typed = new StringBuilder();
 
         public static Color color { get; set; } = Color.white;
         public static Color contentColor { get; set; } = Color.white;
@@ -93,13 +89,7 @@ namespace UnityEngine
             contentColor = Color.white;
             changed = false;
             clickTaken = false;
-            lastFieldCount = fieldCount;
-            fieldCount = 0;
-            if (focusedField >= lastFieldCount) focusedField = -1;   // the focused field is gone
         }
-
-        /// <summary>Queues typed text for the focused text field ('\b' deletes one character).</summary>
-        public static void TypeText(string s) => typed.Append(s);
 
         public static void BeginGroup(Rect position)
         {
@@ -164,36 +154,17 @@ namespace UnityEngine
             Record("texture", null, ToScreen(position), image);
         }
 
-        public static string TextField(Rect position, string text) => Field(position, text, null, null, false);
-        public static string TextArea(Rect position, string text, GUIStyle style) => Field(position, text, null, style, true);
+        public static string TextField(Rect position, string text) => Field(position, text, null, null);
+        public static string TextArea(Rect position, string text, GUIStyle style) => Field(position, text, null, style);
         public static string PasswordField(Rect position, string password, char maskChar, GUIStyle style) =>
-            Field(position, password, maskChar, style, false);
+            Field(position, password, maskChar, style);
 
-        /// <summary>
-        /// A text field takes the keyboard focus when clicked; the focused one (or, when none has
-        /// it, the first one drawn) takes the typed text.
-        /// </summary>
-        static string Field(Rect position, string text, char? mask, GUIStyle style, bool multiline)
+        /// <summary>A text field is drawn with its text; nothing types into it here.</summary>
+        static string Field(Rect position, string text, char? mask, GUIStyle style)
         {
             text ??= "";
-            int id = fieldCount++;
-            Rect r = ToScreen(position);
-            if (TakeClick(r)) focusedField = id;
-            if (typed.Length > 0 && (focusedField == id || focusedField < 0))
-            {
-                focusedField = id;
-                var value = new StringBuilder(text);
-                foreach (char c in typed.ToString())
-                {
-                    if (c == '\b') { if (value.Length > 0) value.Length--; }
-                    else if (c == '\n' || c == '\r') { if (multiline) value.Append('\n'); }
-                    else value.Append(c);
-                }
-                typed.Clear();
-                if (value.ToString() != text) { text = value.ToString(); changed = true; }
-            }
             string shown = mask.HasValue ? new string(mask.Value, text.Length) : text;
-            Record("field", shown, r, style?.normal?.background);
+            Record("field", shown, ToScreen(position), style?.normal?.background);
             return text;
         }
 

@@ -13,12 +13,6 @@ namespace UnityEngine
         internal float sqrMagnitude => x * x + y * y;
         internal static Vector2 zero => new Vector2(0, 0);
 
-        public void Normalize()
-        {
-            float m = magnitude;
-            if (m > 1e-5f) { x /= m; y /= m; } else { x = 0; y = 0; }
-        }
-
         public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
         {
             Vector2 d = target - current;
@@ -29,11 +23,8 @@ namespace UnityEngine
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-        // Equal when closer than 1e-5, as the engine compares vectors.
+        // Equal when closer than 1e-5, as the engine compares vectors; C# asks for != beside ==.
         public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public override bool Equals(object o) => o is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
@@ -51,7 +42,6 @@ namespace UnityEngine
 
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
         internal float sqrMagnitude => x * x + y * y + z * z;
-        internal static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 back => new Vector3(0, 0, -1);
 
         public void Normalize()
@@ -87,10 +77,8 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         // Equal when closer than 1e-5, as the engine compares vectors.
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
@@ -250,12 +238,9 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Min(float a, float b) => a < b ? a : b;
-        public static int Min(int a, int b) => a < b ? a : b;
-        public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
     }
 
@@ -263,24 +248,15 @@ namespace UnityEngine
     public static class Random
     {
         static uint s0, s1, s2, s3;
-        static int currentSeed;
 
-        static Random() { seed = Environment.TickCount; }
-
-        /// <summary>Seeds the generator; the same seed gives the same numbers.</summary>
-        public static int seed
+        // Four state words from the start time by a linear recurrence; never all zero.
+        static Random()
         {
-            get => currentSeed;
-            set
-            {
-                currentSeed = value;
-                // Four state words from the seed by a linear recurrence; never all zero.
-                s0 = (uint)value;
-                s1 = s0 * 1812433253u + 1;
-                s2 = s1 * 1812433253u + 1;
-                s3 = s2 * 1812433253u + 1;
-                if ((s0 | s1 | s2 | s3) == 0) s0 = 1;
-            }
+            s0 = (uint)Environment.TickCount;
+            s1 = s0 * 1812433253u + 1;
+            s2 = s1 * 1812433253u + 1;
+            s3 = s2 * 1812433253u + 1;
+            if ((s0 | s1 | s2 | s3) == 0) s0 = 1;
         }
 
         static uint Next()

@@ -36,15 +36,12 @@ namespace UnityEngine
         {
             if (original is null || original.destroyed)
                 throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source is null)
-                throw new NotSupportedException("Only game objects and components can be instantiated here.");
+            if (!(original is GameObject source))
+                throw new NotSupportedException("Only game objects can be instantiated here.");
             GameObject copy = GameObject.Copy(source);
             copy.name = source.name + "(Clone)";
             copy.transform.position = position;
             copy.transform.rotation = rotation;
-            if (original is Component c)
-                return copy.components[source.components.IndexOf(c)];
             return copy;
         }
 
@@ -141,12 +138,6 @@ namespace UnityEngine
         public GameObject gameObject => owner;
         public Transform transform => owner?.transform;
         public T GetComponent<T>() where T : Component => owner?.GetComponent<T>();
-
-        public override string name
-        {
-            get => owner != null ? owner.name : base.name;
-            set { if (owner != null) owner.name = value; else base.name = value; }
-        }
 
         internal virtual void OnAttach() { }
 
@@ -433,21 +424,18 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader { get; set; }
         public Texture mainTexture { get; set; }
         public Color color { get; set; } = Color.white;
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = shader?.name ?? "";
         }
 
-        /// <summary>A copy of source: same shader, texture and colour.</summary>
+        /// <summary>A copy of source: same texture and colour.</summary>
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
             mainTexture = source.mainTexture;
             color = source.color;
         }
@@ -460,15 +448,9 @@ namespace UnityEngine
         public virtual int height => h;
     }
 
-    /// <summary>
-    /// A texture with pixels. SetPixel writes the pixel copy held by the script; Apply hands that
-    /// copy to the renderer, which draws only applied pixels.
-    /// </summary>
+    /// <summary>A texture the scripts fill; the stand-in draws no pixels, so it keeps none.</summary>
     public class Texture2D : Texture
     {
-        Color[] pixels;
-        Color[] applied;
-
         public Texture2D(int width, int height)
         {
             if (width <= 0 || height <= 0) throw new ArgumentException("Texture size must be positive.");
@@ -477,40 +459,21 @@ namespace UnityEngine
 
         internal Texture2D(string name, int width, int height) : this(width, height) { this.name = name; }
 
-        /// <summary>Sets one pixel; coordinates outside the texture wrap around, as with repeat wrapping.</summary>
-        public void SetPixel(int x, int y, Color color)
-        {
-            pixels ??= new Color[w * h];
-            x = ((x % w) + w) % w;
-            y = ((y % h) + h) % h;
-            pixels[y * w + x] = color;
-        }
+        public void SetPixel(int x, int y, Color color) { }
 
-        public void Apply()
-        {
-            if (pixels != null) applied = (Color[])pixels.Clone();
-        }
-
-        /// <summary>The pixel the renderer would draw (clear when nothing was applied).</summary>
-        internal Color AppliedPixel(int x, int y) => applied == null ? new Color(0, 0, 0, 0) : applied[y * w + x];
+        public void Apply() { }
     }
 
-    /// <summary>A text file from Resources; after UnloadAsset its text is read again when asked for.</summary>
+    /// <summary>A text file from Resources.</summary>
     public class TextAsset : Object
     {
-        readonly string file;
-        string content;
+        public string text { get; }
 
         internal TextAsset(string name, string file)
         {
             this.name = name;
-            this.file = file;
-            content = Resources.ReadText(file);
+            text = Resources.ReadText(file);
         }
-
-        public string text => content ??= Resources.ReadText(file);
-
-        internal void Unload() => content = null;
 
         public override string ToString() => text;
     }

@@ -32,13 +32,12 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>Frees the asset; it is read again if used, and Load hands out a new object.</summary>
+        /// <summary>Frees the asset; Load hands out a new object.</summary>
         public static void UnloadAsset(Object assetToUnload)
         {
             if (assetToUnload is null) return;
             foreach (var pair in loaded)
                 if (ReferenceEquals(pair.Value, assetToUnload)) { loaded.Remove(pair.Key); break; }
-            (assetToUnload as TextAsset)?.Unload();
         }
 
         static Object Cached(string file, Func<Object> make)
@@ -64,28 +63,11 @@ namespace UnityEngine
             return w > 0 && h > 0 ? new Texture2D(path, w, h) : null;
         }
 
-        /// <summary>
-        /// The file under the resources folder, matched without regard to case as the engine
-        /// matches resource paths; null when there is none.
-        /// </summary>
+        /// <summary>The file under the resources folder, or null when there is none.</summary>
         static string Find(string relative)
         {
-            string dir = Path.Combine(Application.dataPath, "resources");
-            string exact = Path.Combine(dir, relative);
-            if (File.Exists(exact)) return exact;
-            if (!Directory.Exists(dir)) return null;
-            string[] parts = relative.Split('/', '\\');
-            for (int i = 0; i < parts.Length; i++)
-            {
-                bool last = i == parts.Length - 1;
-                string next = null;
-                IEnumerable<string> entries = last ? Directory.EnumerateFiles(dir) : Directory.EnumerateDirectories(dir);
-                foreach (string e in entries)
-                    if (string.Equals(Path.GetFileName(e), parts[i], StringComparison.OrdinalIgnoreCase)) { next = e; break; }
-                if (next == null) return null;
-                dir = next;
-            }
-            return dir;
+            string file = Path.Combine(Application.dataPath, "resources", relative);
+            return File.Exists(file) ? file : null;
         }
     }
 }

@@ -44,8 +44,6 @@ namespace Mono.Xml
         public void Parse(TextReader input, IContentHandler handler)
         {
             XmlReaderSettings settings = new XmlReaderSettings();
-            settings.IgnoreComments = true;
-            settings.DtdProcessing = DtdProcessing.Prohibit;
             handler.OnStartParsing(this);
             XmlReader reader = XmlReader.Create(input, settings);
             try
