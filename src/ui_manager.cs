@@ -826,7 +826,7 @@ public class ui_31
     		else if(mSpriteId == 3)
     		{
     			// 检测精灵是否可用 及金币水晶是否足够
-    			if(gDefine.gPlayerData.mPlayerMoney < 1000 || gDefine.gPlayerData.mPlayerRedCrystal < 100)
+    			if(!gDefine.gPlayerData.GetSprite(mSpriteId).used && (gDefine.gPlayerData.mPlayerMoney < 1000 || gDefine.gPlayerData.mPlayerRedCrystal < 100))
     			{
                     Show(false);
     				gDefine.gBuyCrystalUI.Clear();
@@ -939,7 +939,7 @@ public class ui_31
     		else if(mSpriteId == 3)
     		{
     			// 检测精灵是否可用 及金币水晶是否足够
-    			if(gDefine.gPlayerData.mPlayerMoney < 1000 || gDefine.gPlayerData.mPlayerRedCrystal < 100)
+    			if(!gDefine.gPlayerData.GetSprite(mSpriteId).used && (gDefine.gPlayerData.mPlayerMoney < 1000 || gDefine.gPlayerData.mPlayerRedCrystal < 100))
     			{
                     Show(false);
     				gDefine.gBuyCrystalUI.Clear();
