@@ -17,6 +17,8 @@ public class ui_buyCrystal
 
     public bool mIsFromMain;
 
+    public bool mIsFrom31;
+
     public ArrayList mItemUsed = new ArrayList();
     ArrayList mItemUnUsed = new ArrayList();
 
@@ -33,6 +35,7 @@ public class ui_buyCrystal
         mIsFormBigTip = false;
         mIsFormLose = false;
         mIsFromMain = false;
+        mIsFrom31 = false;
     }
     public bool IsVisible()
     {
@@ -67,6 +70,10 @@ public class ui_buyCrystal
             else if (mIsFromMain)
             {
                 gDefine.mMainUI.Show(true);
+            }
+            else if (mIsFrom31)
+            {
+                gDefine.g31UI.Show(true);
             }
         }
         

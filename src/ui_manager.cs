@@ -830,7 +830,7 @@ public class ui_31
     			{
                     Show(false);
     				gDefine.gBuyCrystalUI.Clear();
-                    gDefine.gBuyCrystalUI.mIsFormBigTip = true;
+                    gDefine.gBuyCrystalUI.mIsFrom31 = true;
                     gDefine.gBuyCrystalUI.Show();
     			}
     			else
@@ -943,7 +943,7 @@ public class ui_31
     			{
                     Show(false);
     				gDefine.gBuyCrystalUI.Clear();
-                    gDefine.gBuyCrystalUI.mIsFormBigTip = true;
+                    gDefine.gBuyCrystalUI.mIsFrom31 = true;
                     gDefine.gBuyCrystalUI.Show();
     			}
     			else
