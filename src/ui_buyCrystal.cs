@@ -51,6 +51,8 @@ public class ui_buyCrystal
         if (id == 2)
         {
             Show(false);
+            // The draw screen stays open under the shop; it re-reads money, crystals and prices.
+            gDefine.gChooseCardUI.mChange = true;
             if (mIsFormBuyTiLi)
             {
                 gDefine.mBuyFoodUI.Show(true);
