@@ -108,12 +108,13 @@ public class ui_ChangeCard
     }
 
     /// <summary>
-    /// Taps on the card grid are ignored while the card tip is open, so a long press that shows the
-    /// tip does not also equip the card.
+    /// Taps on the card grid are ignored while the card tip is open, and so is the release of a long
+    /// press (the tip closes on it before this click), so a long press that shows the tip does not
+    /// also equip the card.
     /// </summary>
     public void SelectCallBack(int id, ref uinode node)
     {
-        if (gDefine.gUIManager.mCardTip.IsVisible())
+        if (gDefine.gUIManager.mCardTip.IsVisible() || mMouseT > 0.3f)
             return;
 
         int id2 = node.mParamValue;

@@ -129,8 +129,9 @@ public class ui_prepare
     /// </summary>
     public void SelectCallBack(int id, ref uinode node)
     {
-        // While the long-press card tip is open, taps on the grid are ignored.
-        if (gDefine.gUIManager.mCardTip.IsVisible())
+        // While the long-press card tip is open, taps on the grid are ignored, and so is the
+        // release of a long press, which closes the tip before this click.
+        if (gDefine.gUIManager.mCardTip.IsVisible() || mMouseT > 0.3f)
         {
             return;
         }
