@@ -35,7 +35,7 @@ public class ui_ChangeCard
         {
             Show(false);
             gDefine.gChooseCardUI.Clear();
-            gDefine.gChooseCardUI.mFromPrepare = true;
+            gDefine.gChooseCardUI.mIsFromMain = true;
             gDefine.gChooseCardUI.Show(true);
             // This is the only branch that returns early. It skips setting mChange because this
             // screen is being hidden.
@@ -45,7 +45,7 @@ public class ui_ChangeCard
         {
             Show(false);
             gDefine.g31UI.ReClear();
-            gDefine.g31UI.mIsFromPrepare = true;
+            gDefine.g31UI.mIsFromMain = true;
             gDefine.g31UI.Show(true);
         }
         else if (id == 8)
