@@ -84,6 +84,14 @@ public class ui_start
         n.mCallBack = new CallBack(this.CallBack);
         n.mIsButton = true;
 
+        n = mNode.FindById(4);
+        n.mCallBack = new CallBack(this.CallBack);
+        n.mIsButton = true;
+
+        n = mNode.FindById(7);
+        n.mCallBack = new CallBack(this.CallBack);
+        n.mIsButton = true;
+
         //loadingbar
         n = mNode.FindById(2);
         n.mIsRotting = true;
