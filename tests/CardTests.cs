@@ -53,23 +53,44 @@ public class CardTests
         }
     }
 
+    // Hero 2 waits for hero 1's level 3; hero 3 costs 1000 money and 100 crystals once, and the
+    // crystal shop it opens when they are short returns to the choice.
     [Fact]
-    public void HeroChoiceChangesTheCurrentHero()
+    public void HeroChoiceChangesTheCurrentHeroOnItsTerms()
     {
         using (Session s = StartGame())
         {
-            s.Tap("+");
-            BuyFirstPack(s);
             s.Tap("伙伴");
             s.Tap("下一个");
+            s.Tap("确定");
+            Assert.NotNull(s.Find("选择伙伴"));
             s.Tap("下一个");
             Assert.NotNull(s.Find("星之精灵"));
+            s.Tap("确定");
+            s.Tap("返回");
+            // The lower confirm button (选 择) has no text while the hero is not owned.
+            s.TapAt(s.Screen().Last(i => i.Kind == "button" && i.Y == 880));
+            BuyFirstPack(s);
+            Assert.NotNull(s.Find("选择伙伴"));
+            Assert.Contains(s.Screen(), i => i.Text == "200");
             s.Tap("确定");
             Assert.Null(s.Find("选择伙伴"));
             Assert.NotNull(s.Find("星之精灵"));
             Assert.NotNull(s.Find("生命 120"));
             Assert.Contains(s.Screen(), i => i.Text == "5000");
             Assert.Contains(s.Screen(), i => i.Text == "100");
+            // Owned, hero 3 is chosen again with 80 crystals (a 中可乐 costs 20).
+            s.Tap("升级");
+            s.TapAt(Exact(s, "使用", 1));
+            s.TapAt(Exact(s, "购买"));
+            s.Tap("返回");
+            foreach (string confirm in new[] { "选 择", "确定" })
+            {
+                s.Tap("更换伙伴");
+                Assert.Contains(s.Screen(), i => i.Text == "80");
+                s.Tap(confirm);
+                Assert.NotNull(s.Find("英雄升级"));
+            }
         }
     }
 
@@ -228,42 +249,5 @@ public class CardRuleTests
             gDefine.gBuyCrystalUI.Show(false);
         }
         p.mFreeChouQuTime = 0;
-    }
-
-    [Fact]
-    public void HeroChoiceKeepsItsTerms()
-    {
-        PlayerData p = gDefine.gPlayerData;
-        ui_31 choice = gDefine.g31UI;
-        uinode none = null;
-        void Confirm(int hero, int button)
-        {
-            choice.ReClear();
-            choice.mSpriteId = hero;
-            choice.CallBack(button, ref none);
-        }
-        gDefine.gCurSpriteId = 1;
-        p.GetSprite(1).lvl = 2;
-        Confirm(2, 4);
-        Assert.Equal(1, gDefine.gCurSpriteId);
-        p.GetSprite(1).lvl = 3;
-        Confirm(2, 40);
-        Assert.Equal(2, gDefine.gCurSpriteId);
-        p.mPlayerMoney = 1000;
-        p.mPlayerRedCrystal = 99;
-        Confirm(3, 4);
-        Assert.Equal(2, gDefine.gCurSpriteId);
-        Assert.True(gDefine.gBuyCrystalUI.IsVisible());
-        gDefine.gBuyCrystalUI.Show(false);
-        p.mPlayerRedCrystal = 100;
-        Confirm(3, 40);
-        Assert.Equal((3, 0, 0), (gDefine.gCurSpriteId, p.mPlayerMoney, p.mPlayerRedCrystal));
-        p.mPlayerMoney = 1000;
-        p.mPlayerRedCrystal = 100;
-        Confirm(3, 4);
-        Assert.Equal((3, 1000, 100), (gDefine.gCurSpriteId, p.mPlayerMoney, p.mPlayerRedCrystal));
-        gDefine.gCurSpriteId = 1;
-        p.GetSprite(1).lvl = 1;
-        p.GetSprite(3).used = false;
     }
 }
