@@ -99,10 +99,11 @@ public class CardTests
     {
         using (Session s = StartGame())
         {
+            s.TapAt(Exact(s, "抽卡"));
             s.Tap("+");
             BuyFirstPack(s);
-            s.TapAt(Exact(s, "抽卡"));
-            Assert.NotNull(s.Find("x10"));
+            Assert.Contains(s.Screen(), i => i.Text == "x10");
+            Assert.Contains(s.Screen(), i => i.Text == "6000");
             s.TapAt(Exact(s, "抽卡", 1));
             var names = new HashSet<string>();
             foreach (float wait in new[] { 3f, 1.6f })
