@@ -161,6 +161,27 @@ public class CardTests
             Assert.NotNull(s.Find("挑战成功"));
         }
     }
+
+    // The release that closes a long press's tip does not also equip the card; a tap still does.
+    [Fact]
+    public void LongPressOnACardDoesNotEquipIt()
+    {
+        using (Session s = StartGame())
+        {
+            void HoldShield()
+            {
+                Session.Item card = Exact(s, "护盾");
+                s.Do(string.Format(CultureInfo.InvariantCulture, "hold {0} {1} 0.5", card.CX, card.CY)).Do("wait 1");
+                Assert.Single(s.Screen(), i => i.Text == "护盾");
+            }
+            s.Tap("换卡");
+            HoldShield();
+            s.Tap("关闭").Tap("开始冒险").Tap("进入关卡").Tap("进入关卡");
+            HoldShield();
+            s.Tap("护盾");
+            Assert.Equal(2, s.Screen().Count(i => i.Text == "护盾"));
+        }
+    }
 }
 
 [Collection("game")]
