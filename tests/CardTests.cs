@@ -182,6 +182,19 @@ public class CardTests
             Assert.Equal(2, s.Screen().Count(i => i.Text == "护盾"));
         }
     }
+
+    [Fact]
+    public void ChangeCardsDrawAndHeroChoiceReturnToTheMainMenu()
+    {
+        using (Session s = StartGame())
+        {
+            foreach ((string open, string close) in new[] { ("抽卡", "关闭"), ("换伙伴", "返回") })
+            {
+                s.Tap("换卡").Tap(open).Tap(close);
+                Assert.NotNull(s.Find("开始冒险"));
+            }
+        }
+    }
 }
 
 [Collection("game")]
