@@ -195,6 +195,20 @@ public class CardTests
             }
         }
     }
+
+    [Fact]
+    public void TitleLeadsToTheDrawScreenAndTheLevelUp()
+    {
+        using (Session s = new Session())
+        {
+            s.Do("wait 1").Tap("卡牌图鉴");
+            Assert.NotNull(s.Find("抽取卡牌"));
+            s.Tap("关闭").Tap("英雄升级");
+            Assert.NotNull(s.Find("EXP"));
+            s.Tap("返回");
+            Assert.NotNull(s.Find("开始游戏"));
+        }
+    }
 }
 
 [Collection("game")]
