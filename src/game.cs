@@ -775,9 +775,9 @@ public class game
                     this.mGameSlowPerc = 0f;
                 }
             }
-            // Game-side time step, reduced by the slow effect. Example: perc 0.3 → 70% of the
-            // frame time.
-            gDefine.gGameDeltTime = (1f - this.mGameSlowPerc) * Time.deltaTime;
+            // Game-side time step, reduced by the slow effect and zero while paused. Example: perc
+            // 0.3 → 70% of the frame time.
+            gDefine.gGameDeltTime = gDefine.gGamePause ? 0f : (1f - this.mGameSlowPerc) * Time.deltaTime;
             // Until the countdown reaches Null, only the countdown runs. Path update, the delay
             // timer and the slow timer still advance above this.
             if (this.mGameBeginStep != game.eGameBeginStep.Null)
