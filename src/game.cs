@@ -518,7 +518,7 @@ public class game
             this.mMaxMaskNum = gDefine.gArea.GetCurMaskNum();
             // Progress in hundredths of a percent: uncovered tiles divided by the number that must
             // be uncovered to win. Example: 1000 tiles, win_rate 0.2, 200 covered → 800 × 10000 /
-            // (1000 × 0.8) = 10000 → "100.0%". With 600 covered it is 5000 → "50.0%".
+            // (1000 × 0.8) = 10000 → "100.00%". With 600 covered it is 5000 → "50.00%".
             int num = (int)((gDefine.mPartXNum * gDefine.mPartYNum - this.mMaxMaskNum) * 10000 / ((float)(gDefine.mPartXNum * gDefine.mPartYNum) * (1f - gDefine.gCurStage.win_rate)));
             // Progress is capped at 100%, because the win check can lag behind this count.
             if (num > 10000)
@@ -533,7 +533,7 @@ public class game
             // so y is flipped. The tip is then raised 80 scaled UI units above the pin.
             vector.y = (float)Screen.height - vector.y;
             vector.y -= 80f * gDefine.CalcUIScale();
-            gDefine.gUIManager.AddTipEX("完成进度：" + num2.ToString() + "." + num3.ToString() + "%", vector.x, vector.y, 0.5f, 0.8f, 0.5f, 0.5f);
+            gDefine.gUIManager.AddTipEX("完成进度：" + num2.ToString() + "." + num3.ToString("00") + "%", vector.x, vector.y, 0.5f, 0.8f, 0.5f, 0.5f);
         }
     }
     /// <summary>
