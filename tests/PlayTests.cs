@@ -89,14 +89,27 @@ public class PlayTests
     }
 
     [Fact]
-    public void ACutHidesCoverAndAGoodCutWinsWithStarsSaved()
+    public void PauseStopsTheClockAndCutsWinWithStarsSaved()
     {
         using (Session s = ToPreFight(new Session()))
         {
-            s.Tap("出战", 6);
+            // The clock stands still through the countdown and while paused.
+            s.Tap("出战");
+            float bar = TimeBar(s);
+            s.Do("wait 3");
+            Assert.Equal(bar, TimeBar(s));
+            s.Do("wait 2").Tap("暂停");
+            bar = TimeBar(s);
+            s.Do("wait 2");
+            Assert.Equal(bar, TimeBar(s));
+            s.Tap("暂停");
+            Assert.True(TimeBar(s) < bar);
             // A tap on the bottom edge walks the pin to x 64: the cut there hides 4 of 32 columns.
             s.Do("tap 128 890").Do("wait 1.5");
             SwipeUp(s, 128, "完成进度：41.66%");
+            // One column more on the right makes 5 of 32: the hundredths keep their leading zero.
+            s.Do("tap 560 890").Do("wait 3");
+            SwipeUp(s, 560, "完成进度：52.08%");
             s.Do("tap 320 890").Do("wait 3");
             SwipeUp(s, 320, "挑战成功");
             Await(s, "确定", 10);
