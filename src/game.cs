@@ -318,6 +318,7 @@ public class game
         gDefine.mBallV = cResSpriteLvLData.speed;
         this.mWinShowtime = -1f;
         gDefine.gGameDropUI.Clear();
+        gDefine.gLoseUI.ClearReliveNum();
         gDefine.gBombSE.ReInit(73);
         // The area must be re-initialised before its four corner points are added below.
         gDefine.gArea.ReInit(gDefine.mPartXNum, gDefine.mPartYNum);

@@ -37,7 +37,6 @@ public class ui_lose
     public int GetReliveNeedRedCrystal()
     {
         // The price rises by 5 with each revive: 10, 15, 20, 25, and 30 from the fifth revive on.
-        // The count is read here but is never raised in this file.
         if (mReliveNum == 0)
         {
             return 10;
@@ -92,6 +91,7 @@ public class ui_lose
             if (gDefine.gPlayerData.GetPlayerRedCrystal() >= GetReliveNeedRedCrystal())
             {
                 gDefine.gPlayerData.AddPlayerRedCrystal(-GetReliveNeedRedCrystal());
+                mReliveNum++;
                 // A revival adds half the stage time back to the timer, for example 60 seconds
                 // when stage_time is 120.
                 gDefine.gFightUpUI.AddTimeAdd(gDefine.gCurStage.stage_time * 0.5f);
