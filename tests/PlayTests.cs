@@ -126,22 +126,34 @@ public class PlayTests
     }
 
     [Fact]
-    public void AFightLostOnTimeIsRevivedForCrystals()
+    public void AFightLostOnTimeIsRevivedForCrystalsAtARisingPrice()
     {
-        using (Session s = ToPreFight(new Session()))
+        using (Session s = new Session())
         {
-            s.Tap("出战", 121);
+            // 20 crystals: the first pack's 200 less 180 for cola.
+            s.Do("wait 1").Tap("开始游戏").Tap("+");
+            s.TapAt(s.Screen().First(i => i.Text == "购买"));
+            s.Tap("返回").Tap("升级");
+            s.TapAt(s.Screen().Where(i => i.Text == "使用").ElementAt(1));
+            foreach (int row in new[] { 1, 0, 0, 0, 0 })
+                s.TapAt(s.Screen().Where(i => i.Text == "购买").ElementAt(row));
+            s.Tap("返回").Tap("返回").Tap("开始冒险").Tap("进入关卡").Tap("进入关卡");
+            s.Tap("出战", 126);
             Assert.NotNull(s.Find("挑战失败"));
-            s.Tap("复活");
-            Assert.NotNull(s.Find("钻石商店"));
-            s.Tap("购买");
-            s.Tap("返回");
             s.Tap("复活");
             Assert.Null(s.Find("挑战失败"));
             // The time bar is back to 60 of 180 seconds, and it runs down again.
             float bar = TimeBar(s);
             s.Do("wait 2");
             Assert.InRange(TimeBar(s), 100, bar - 1);
+            // The first revival cost 10; the second costs 15, more than the 10 left.
+            Assert.NotNull(Await(s, "挑战失败", 62));
+            s.Tap("复活");
+            Assert.NotNull(s.Find("钻石商店"));
+            s.Tap("购买");
+            s.Tap("返回");
+            s.Tap("复活");
+            Assert.Null(s.Find("挑战失败"));
         }
     }
 }
