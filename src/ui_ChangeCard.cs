@@ -54,6 +54,8 @@ public class ui_ChangeCard
             gDefine.gFightUpUI.Show(true);
             // The stage starts from whatever is in the slots at this moment, using the id from
             // SetStageId.
+            gDefine.gChapterUI.ReInit(gDefine.gCurChapterId);
+            gDefine.gStageUI.ReInit(gDefine.gCurStage.id);
             gDefine.mGame.Begin(mStageId);
         }
         else if (id == 21)

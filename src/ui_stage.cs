@@ -323,6 +323,7 @@ public class ui_stage
         }
 
         //info
+        gDefine.gCurStage = gDefine.gStage.Get(mStageId);
         uinode n = mNode.FindById(31);
         // The label is 1-based within the chapter: first stage id 101 with mStageId 103 shows
         // 3-10.
