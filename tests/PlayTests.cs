@@ -126,7 +126,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void AFightLostOnTimeIsRevivedForCrystalsAtARisingPrice()
+    public void AFightFromChangeCardsLostOnTimeIsRevivedAtARisingPriceAndEndsOnThePickers()
     {
         using (Session s = new Session())
         {
@@ -137,7 +137,7 @@ public class PlayTests
             s.TapAt(s.Screen().Where(i => i.Text == "使用").ElementAt(1));
             foreach (int row in new[] { 1, 0, 0, 0, 0 })
                 s.TapAt(s.Screen().Where(i => i.Text == "购买").ElementAt(row));
-            s.Tap("返回").Tap("返回").Tap("开始冒险").Tap("进入关卡").Tap("进入关卡");
+            s.Tap("返回").Tap("返回").Tap("换卡");
             s.Tap("出战", 126);
             Assert.NotNull(s.Find("挑战失败"));
             s.Tap("复活");
@@ -150,10 +150,12 @@ public class PlayTests
             Assert.NotNull(Await(s, "挑战失败", 62));
             s.Tap("复活");
             Assert.NotNull(s.Find("钻石商店"));
-            s.Tap("购买");
+            s.Tap("返回").Tap("返回").Tap("继续冒险");
+            // The fight from change cards (stage 0) ends on the pickers at stage 1-1.
+            Assert.NotNull(s.Find("关卡： 1-10"));
+            Assert.NotNull(s.Find("x60"));
             s.Tap("返回");
-            s.Tap("复活");
-            Assert.Null(s.Find("挑战失败"));
+            Assert.NotNull(s.Find("选择章节"));
         }
     }
 }
