@@ -173,17 +173,18 @@ public static class gDefine
     }
 
     /// <summary>
-    /// Places a design rect on the screen at the UI scale times scale. A centred axis keeps the
-    /// design screen centred on the real one; otherwise that axis is anchored at the top left.
+    /// Places a design rect on the screen at the UI scale times scale. A centred axis centres the
+    /// rect itself on the screen, its x or y read as an offset from there; otherwise that axis is
+    /// anchored at the top left.
     /// </summary>
     public static Rect CalcUIPos(Rect r, bool centerX = true, bool centerY = true, float scale = 1f)
     {
         float s = CalcUIScale() * scale;
         Rect ret = new Rect(r.x * s, r.y * s, r.width * s, r.height * s);
         if (centerX)
-            ret.x += (Screen.width - mUIWidth * s) / 2;
+            ret.x += (Screen.width - ret.width) / 2;
         if (centerY)
-            ret.y += (Screen.height - mUIHeight * s) / 2;
+            ret.y += (Screen.height - ret.height) / 2;
         return ret;
     }
 
