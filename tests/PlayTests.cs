@@ -89,6 +89,18 @@ public class PlayTests
     }
 
     [Fact]
+    public void ATipIsDrawnInTheMiddleOfTheScreen()
+    {
+        using (Session s = new Session())
+        {
+            s.Do("wait 1").Tap("开始游戏").Tap("设置");
+            Session.Item tip = s.Find("该功能即将开放");
+            Assert.Equal(320, tip.CX);
+            Assert.InRange(tip.CY, 400, 480);
+        }
+    }
+
+    [Fact]
     public void PauseStopsTheClockAndCutsWinWithStarsSaved()
     {
         using (Session s = ToPreFight(new Session()))
