@@ -318,6 +318,7 @@ public class game
         gDefine.mBallV = cResSpriteLvLData.speed;
         this.mWinShowtime = -1f;
         gDefine.gGameDropUI.Clear();
+        gDefine.gLoseUI.ClearReliveNum();
         gDefine.gBombSE.ReInit(73);
         // The area must be re-initialised before its four corner points are added below.
         gDefine.gArea.ReInit(gDefine.mPartXNum, gDefine.mPartYNum);
@@ -518,7 +519,7 @@ public class game
             this.mMaxMaskNum = gDefine.gArea.GetCurMaskNum();
             // Progress in hundredths of a percent: uncovered tiles divided by the number that must
             // be uncovered to win. Example: 1000 tiles, win_rate 0.2, 200 covered → 800 × 10000 /
-            // (1000 × 0.8) = 10000 → "100.0%". With 600 covered it is 5000 → "50.0%".
+            // (1000 × 0.8) = 10000 → "100.00%". With 600 covered it is 5000 → "50.00%".
             int num = (int)((gDefine.mPartXNum * gDefine.mPartYNum - this.mMaxMaskNum) * 10000 / ((float)(gDefine.mPartXNum * gDefine.mPartYNum) * (1f - gDefine.gCurStage.win_rate)));
             // Progress is capped at 100%, because the win check can lag behind this count.
             if (num > 10000)
@@ -533,7 +534,7 @@ public class game
             // so y is flipped. The tip is then raised 80 scaled UI units above the pin.
             vector.y = (float)Screen.height - vector.y;
             vector.y -= 80f * gDefine.CalcUIScale();
-            gDefine.gUIManager.AddTipEX("完成进度：" + num2.ToString() + "." + num3.ToString() + "%", vector.x, vector.y, 0.5f, 0.8f, 0.5f, 0.5f);
+            gDefine.gUIManager.AddTipEX("完成进度：" + num2.ToString() + "." + num3.ToString("00") + "%", vector.x, vector.y, 0.5f, 0.8f, 0.5f, 0.5f);
         }
     }
     /// <summary>
@@ -775,9 +776,9 @@ public class game
                     this.mGameSlowPerc = 0f;
                 }
             }
-            // Game-side time step, reduced by the slow effect. Example: perc 0.3 → 70% of the
-            // frame time.
-            gDefine.gGameDeltTime = (1f - this.mGameSlowPerc) * Time.deltaTime;
+            // Game-side time step, reduced by the slow effect and zero while paused. Example: perc
+            // 0.3 → 70% of the frame time.
+            gDefine.gGameDeltTime = gDefine.gGamePause ? 0f : (1f - this.mGameSlowPerc) * Time.deltaTime;
             // Until the countdown reaches Null, only the countdown runs. Path update, the delay
             // timer and the slow timer still advance above this.
             if (this.mGameBeginStep != game.eGameBeginStep.Null)

@@ -95,17 +95,42 @@ public class PlayTests
     }
 
     [Fact]
-    public void ACutHidesCoverAndAGoodCutWinsWithStarsSaved()
+    public void ATipIsDrawnInTheMiddleOfTheScreen()
+    {
+        using (Session s = new Session())
+        {
+            s.Do("wait 1").Tap("开始游戏").Tap("设置");
+            Session.Item tip = s.Find("该功能即将开放");
+            Assert.Equal(320, tip.CX);
+            Assert.InRange(tip.CY, 400, 480);
+        }
+    }
+
+    [Fact]
+    public void PauseStopsTheClockAndCutsWinWithStarsSaved()
     {
         using (Session s = ToPreFight(new Session()))
         {
-            s.Tap("出战", 6);
+            // The clock stands still through the countdown and while paused.
+            s.Tap("出战");
+            float bar = TimeBar(s);
+            s.Do("wait 3");
+            Assert.Equal(bar, TimeBar(s));
+            s.Do("wait 2").Tap("暂停");
+            bar = TimeBar(s);
+            s.Do("wait 2");
+            Assert.Equal(bar, TimeBar(s));
+            s.Tap("暂停");
+            Assert.True(TimeBar(s) < bar);
             // A tap on the bottom edge walks the pin to x 64: the cut there hides 4 of 32 columns.
             s.Do("tap 128 890").Do("wait 1.5");
             float cover = Cover(s);
             Assert.Equal(512 * 720, cover);
             SwipeUp(s, 128, "完成进度：41.66%");
             Assert.Equal(cover * 28 / 32, Cover(s));
+            // One column more on the right makes 5 of 32: the hundredths keep their leading zero.
+            s.Do("tap 560 890").Do("wait 3");
+            SwipeUp(s, 560, "完成进度：52.08%");
             s.Do("tap 320 890").Do("wait 3");
             SwipeUp(s, 320, "挑战成功");
             Await(s, "确定", 10);
@@ -122,22 +147,36 @@ public class PlayTests
     }
 
     [Fact]
-    public void AFightLostOnTimeIsRevivedForCrystals()
+    public void AFightFromChangeCardsLostOnTimeIsRevivedAtARisingPriceAndEndsOnThePickers()
     {
-        using (Session s = ToPreFight(new Session()))
+        using (Session s = new Session())
         {
-            s.Tap("出战", 121);
+            // 20 crystals: the first pack's 200 less 180 for cola.
+            s.Do("wait 1").Tap("开始游戏").Tap("+");
+            s.TapAt(s.Screen().First(i => i.Text == "购买"));
+            s.Tap("返回").Tap("升级");
+            s.TapAt(s.Screen().Where(i => i.Text == "使用").ElementAt(1));
+            foreach (int row in new[] { 1, 0, 0, 0, 0 })
+                s.TapAt(s.Screen().Where(i => i.Text == "购买").ElementAt(row));
+            s.Tap("返回").Tap("返回").Tap("换卡");
+            s.Tap("出战", 126);
             Assert.NotNull(s.Find("挑战失败"));
-            s.Tap("复活");
-            Assert.NotNull(s.Find("钻石商店"));
-            s.Tap("购买");
-            s.Tap("返回");
             s.Tap("复活");
             Assert.Null(s.Find("挑战失败"));
             // The time bar is back to 60 of 180 seconds, and it runs down again.
             float bar = TimeBar(s);
             s.Do("wait 2");
             Assert.InRange(TimeBar(s), 100, bar - 1);
+            // The first revival cost 10; the second costs 15, more than the 10 left.
+            Assert.NotNull(Await(s, "挑战失败", 62));
+            s.Tap("复活");
+            Assert.NotNull(s.Find("钻石商店"));
+            s.Tap("返回").Tap("返回").Tap("继续冒险");
+            // The fight from change cards (stage 0) ends on the pickers at stage 1-1.
+            Assert.NotNull(s.Find("关卡： 1-10"));
+            Assert.NotNull(s.Find("x60"));
+            s.Tap("返回");
+            Assert.NotNull(s.Find("选择章节"));
         }
     }
 }
