@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -17,14 +16,6 @@ public class GameFixture
     {
         foreach (string c in commands)
             Host.Execute(c, TextWriter.Null);
-    }
-
-    /// <summary>What the last frame drew, as the host prints it.</summary>
-    public List<Session.Item> Screen()
-    {
-        StringWriter w = new StringWriter();
-        Host.Execute("screen", w);
-        return Session.Read(new StringReader(w.ToString()));
     }
 }
 

@@ -74,6 +74,33 @@ public sealed class Session : IDisposable
         return Screen().LastOrDefault(i => i.Kind == "text" && i.Text.Contains(s));
     }
 
+    /// <summary>Lets half seconds pass, up to seconds, until a text holding s is drawn; that text, or null.</summary>
+    public Item Await(string s, float seconds)
+    {
+        for (float t = 0; t < seconds && Find(s) == null; t += 0.5f)
+            Do("wait 0.5");
+        return Find(s);
+    }
+
+    /// <summary>
+    /// From the main menu, wins stage 1 and goes back to the main menu; gives the stars the win
+    /// screen lit (one to three by the time left). A swipe up from x 288 on the bottom edge hides
+    /// 10 of the 32 columns, past the stage's 30%; an enemy that meets the line sends the pin back
+    /// and costs time, so the swipe is tried again.
+    /// </summary>
+    public static int WinStage1(Session s)
+    {
+        // After a win the stage picker shows the next stage; a drag to the right goes back one.
+        s.Tap("开始冒险").Tap("进入关卡").Do("drag 200 240 500 240").Do("wait 1");
+        s.Tap("进入关卡").Tap("出战", 6).Do("tap 288 890").Do("wait 2");
+        for (int i = 0; i < 4 && s.Find("挑战成功") == null; i++)
+            s.Do("drag 288 700 288 500").Await("挑战成功", 9);
+        s.Await("确定", 10);
+        int stars = s.Screen().Count(i => i.Text == "tex/star_lit");
+        s.Tap("确定").Tap("返回").Tap("返回");
+        return stars;
+    }
+
     /// <summary>Taps the middle of the text holding s, then lets the frames after it run.</summary>
     public Session Tap(string s, float wait = 1)
     {

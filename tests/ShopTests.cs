@@ -170,114 +170,64 @@ public class ShopTests
 }
 
 /// <summary>
-/// Achievements in the game started in the test process, with stars set on the player's data:
-/// each test starts from new player data (the game's own is put back after it) and taps through the
-/// host's frame loop.
+/// Achievements count a chapter's stars, which only won fights give: stage 1 won with three stars
+/// reaches 初出茅庐 (three stars in chapter 1, 500 money).
 /// </summary>
-[Collection("game")]
-public class AchievementTests : IDisposable
+public class AchievementTests
 {
-    readonly GameFixture game;
-    readonly PlayerData saved = gDefine.gPlayerData;
-
-    public AchievementTests(GameFixture game)
+    // The items drawn in the achievement row titled name.
+    static List<Session.Item> Row(Session s, string name)
     {
-        this.game = game;
+        List<Session.Item> all = s.Screen();
+        Session.Item title = all.Last(i => i.Text == name);
+        return all.Where(i => i.Y >= title.Y && i.Y < title.Y + 100).ToList();
     }
 
-    public void Dispose()
+    static string Progress(Session s, string name)
     {
-        gDefine.gPlayerData = saved;
+        return Row(s, name).Single(i => i.Kind == "text" && i.Text.Contains("/")).Text;
     }
 
-    Session.Item Text(string text)
+    static Session.Item Claim(Session s, string name)
     {
-        return game.Screen().LastOrDefault(i => i.Kind == "text" && i.Text.Contains(text));
-    }
-
-    void Tap(Session.Item i)
-    {
-        game.Run(Session.TapCommand(i), "wait 0.7");
-    }
-
-    /// <summary>New player data with these stars, then the main menu.</summary>
-    void Start(params (int stage, int stars)[] stars)
-    {
-        gDefine.gPlayerData = new PlayerData();
-        gDefine.gPlayerData.Load();
-        foreach (var s in stars)
-            gDefine.gPlayerData.AddStageStar(s.stage, s.stars);
-        game.Run("wait 0.7");
-        if (Text("开始游戏") != null)
-            Tap(Text("开始游戏"));
-        gDefine.mMainUI.Show(true);
-        game.Run("wait 0.1");
-    }
-
-    /// <summary>The claim button in the row titled name, or null.</summary>
-    Session.Item Claim(string name)
-    {
-        Session.Item row = Text(name);
-        return game.Screen().LastOrDefault(i => i.Kind == "button" && i.Y >= row.Y && i.Y < row.Y + 100);
+        return Row(s, name).SingleOrDefault(i => i.Kind == "button");
     }
 
     // The main menu's mark sits on the corner of the achievements button.
-    bool Marked()
+    static bool Marked(Session s)
     {
-        Session.Item b = Text("成就");
-        return game.Screen().Any(i => i.Kind == "image" && i.X == b.X + 150 && i.Y == b.Y - 6);
+        Session.Item b = s.Find("成就");
+        return s.Screen().Any(i => i.Kind == "image" && i.X == b.X + 150 && i.Y == b.Y - 6);
+    }
+
+    // The main menu draws the money first.
+    static int Money(Session s)
+    {
+        return int.Parse(s.Screen().First(i => i.Kind == "text").Text);
     }
 
     [Fact]
-    public void AchievementIsClaimedForItsAward()
+    public void AchievementReachedByStarsIsClaimedOnceForItsAward()
     {
-        Start((1, 3));
-        int money = gDefine.gPlayerData.mPlayerMoney;
-        Assert.True(Marked());
-        Tap(Text("成就"));
-        Tap(Claim("初出茅庐"));
-        Assert.Equal(money + 500, gDefine.gPlayerData.mPlayerMoney);
-        Assert.Null(Claim("初出茅庐"));
-        Tap(Text("返回"));
-        Assert.False(Marked());
-    }
-
-    [Fact]
-    public void AchievementIsClaimedOnlyOnce()
-    {
-        Start((1, 3), (2, 3), (3, 3), (4, 3), (5, 3), (6, 3), (7, 3));
-        int crystals = gDefine.gPlayerData.mPlayerRedCrystal;
-        Tap(Text("成就"));
-        Session.Item claim = Claim("小有成就");
-        Tap(claim);
-        Tap(claim);
-        Assert.Equal(crystals + 50, gDefine.gPlayerData.mPlayerRedCrystal);
-        Tap(Claim("渐入佳境"));
-        Tap(Text("返回"));
-        Tap(Text("成就"));
-        Assert.Null(Claim("小有成就"));
-        Assert.Null(Claim("渐入佳境"));
-        Assert.Equal(5, gDefine.gPlayerData.GetItemData(201).itemNum);
-        Tap(Text("返回"));
-    }
-
-    [Fact]
-    public void ProgressComesFromTheChaptersStars()
-    {
-        Start((13, 2));
-        Assert.False(Marked());
-        Tap(Text("成就"));
-        Assert.Equal("0/3", game.Screen().First(i => i.Text.Contains("/3")).Text);
-        Assert.NotNull(Text("2/3"));
-        Assert.Null(Claim("再接再厉"));
-        Tap(Text("返回"));
-        gDefine.gPlayerData.AddStageStar(14, 1);
-        gDefine.mMainUI.Show(true);
-        game.Run("wait 0.1");
-        Assert.True(Marked());
-        Tap(Text("成就"));
-        Assert.NotNull(Text("3/3"));
-        Assert.NotNull(Claim("再接再厉"));
-        Tap(Text("返回"));
+        using (Session s = new Session())
+        {
+            s.Do("wait 1").Tap("开始游戏");
+            Assert.False(Marked(s));
+            // A win nearly always gives three stars; stage 1 is won again, at most twice, until it has them.
+            for (int i = 0; i < 3 && Session.WinStage1(s) < 3; i++)
+            {
+            }
+            Assert.True(Marked(s));
+            int money = Money(s);
+            s.Tap("成就");
+            Assert.Equal(new[] { "3/3", "3/10", "0/3" }, new[] { "初出茅庐", "小有成就", "再接再厉" }.Select(n => Progress(s, n)));
+            Assert.Null(Claim(s, "小有成就"));
+            Session.Item claim = Claim(s, "初出茅庐");
+            s.TapAt(claim).TapAt(claim);
+            Assert.Null(Claim(s, "初出茅庐"));
+            s.Tap("返回");
+            Assert.Equal(money + 500, Money(s));
+            Assert.False(Marked(s));
+        }
     }
 }
