@@ -105,7 +105,7 @@ public class ShopTests
             s.Tap("返回");
             s.TapAt(Slot3(s), 0.7f);
             s.Tap("确定");
-            Assert.NotNull(s.Find("100"));
+            Assert.Contains(s.Screen(), i => i.Kind == "text" && i.Text == "100");
             Assert.Null(Slot3(s));
         }
     }
