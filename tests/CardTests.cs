@@ -33,8 +33,9 @@ public class CardTests
         return items.Where(i => i.Kind == "text" && i.Y == label.Y && i.X > label.X).OrderBy(i => i.X).First().Text;
     }
 
+    // An item used with none left opens its shop: a 大可乐 costs 35 crystals and gives 100 exp.
     [Fact]
-    public void ExpItemRaisesTheHeroLevel()
+    public void ExpItemIsBoughtForCrystalsAndRaisesTheHeroLevel()
     {
         using (Session s = StartGame())
         {
@@ -44,6 +45,7 @@ public class CardTests
             s.Tap("+");
             BuyFirstPack(s);
             s.TapAt(Exact(s, "购买"));
+            Assert.Contains(s.Screen(), i => i.Text == "165");
             s.Tap("返回");
             Assert.NotNull(s.Find("EXP： 0/100"));
             s.TapAt(Exact(s, "使用", 2));

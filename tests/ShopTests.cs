@@ -78,23 +78,6 @@ public class ShopTests
     }
 
     [Fact]
-    public void ItemsAreBoughtForCrystals()
-    {
-        using (Session s = new Session())
-        {
-            s.Do("wait 1").Tap("开始游戏").Tap("升级");
-            s.TapAt(Nth(s, "使用", 0), 0.7f);
-            s.Tap("+");
-            s.TapAt(ButtonBy(s, "￥ 1.00"), 0.7f);
-            s.Tap("返回");
-            s.TapAt(Nth(s, "购买", 2), 0.7f);
-            Assert.NotNull(s.Find("150"));
-            s.Tap("返回");
-            Assert.NotNull(s.Find("x12"));
-        }
-    }
-
-    [Fact]
     public void SlotIsOpenedThroughThePrompt()
     {
         using (Session s = new Session())
