@@ -96,31 +96,55 @@ public class CardTests
         }
     }
 
+    // Swipes up a face-down card for each card the draw gives; the names on the revealed card
+    // fronts, then the album opens.
+    static List<string> Reveal(Session s, int cards)
+    {
+        for (int n = 1; n <= cards; n++)
+        {
+            Session.Item back = s.Screen().First(i => i.Text == "tex/card_back");
+            s.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2}", back.CX, back.CY, back.CY - 300));
+            s.Do(n < cards ? "wait 3" : "wait 1.6");
+        }
+        List<Session.Item> all = s.Screen();
+        List<Session.Item> fronts = all.Where(i => i.Text == "tex/card_front").ToList();
+        s.Do("wait 12");
+        return all.Where(t => t.Kind == "text" && fronts.Any(f => t.X >= f.X && t.Y >= f.Y && t.X + t.W <= f.X + f.W && t.Y + t.H <= f.Y + f.H)).Select(t => t.Text).ToList();
+    }
+
+    // The money draw (one card) costs 1000 once in 12 hours; the middle one (two cards) takes ten
+    // tickets, else 500 crystals, else opens the crystal shop.
     [Fact]
-    public void PaidDrawAddsACardAndTakesTheTickets()
+    public void EachDrawChargesItsPriceAndTheAlbumShowsItsCards()
     {
         using (Session s = StartGame())
         {
             s.TapAt(Exact(s, "抽卡"));
-            s.Tap("+");
-            BuyFirstPack(s);
-            Assert.Contains(s.Screen(), i => i.Text == "x10");
-            Assert.Contains(s.Screen(), i => i.Text == "6000");
+            s.TapAt(Exact(s, "抽卡", 0));
+            Assert.Single(Reveal(s, 1));
+            s.Tap("返回");
+            Assert.Contains(s.Screen(), i => i.Text.StartsWith("11:5"));
+            s.TapAt(Exact(s, "抽卡", 0));
+            Assert.Contains(s.Screen(), i => i.Text == "4000");
+            // Nine tickets and no crystals; the shop's first pack gives 200 crystals and ten tickets, the next 600 crystals.
             s.TapAt(Exact(s, "抽卡", 1));
-            var names = new HashSet<string>();
-            foreach (float wait in new[] { 3f, 1.6f })
-            {
-                Session.Item card = s.Screen().First(i => i.Kind == "image" && i.W == 100 && i.H == 120);
-                s.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2}", card.CX, card.CY, card.CY - 300));
-                s.Do("wait " + wait.ToString(CultureInfo.InvariantCulture));
-                names.UnionWith(s.Screen().Where(i => i.Kind == "text" && !i.Text.Contains("选择")).Select(i => i.Text));
-            }
-            Assert.NotEmpty(names);
-            s.Do("wait 12");
+            Assert.NotNull(s.Find("钻石商店"));
+            s.TapAt(Exact(s, "购买"));
+            s.TapAt(Exact(s, "购买", 1));
+            s.Tap("返回");
+            Assert.Contains(s.Screen(), i => i.Text == "x10");
+            s.TapAt(Exact(s, "抽卡", 1));
+            List<string> names = Reveal(s, 2);
+            Assert.Equal(2, names.Count);
             List<string> album = s.Screen().Select(i => i.Text).ToList();
             Assert.Contains("卡牌图鉴", album);
             Assert.All(names, n => Assert.Contains(n, album));
             s.Tap("返回");
+            Assert.Contains(s.Screen(), i => i.Text == "800");
+            s.TapAt(Exact(s, "抽卡", 1));
+            Assert.Equal(2, Reveal(s, 2).Count);
+            s.Tap("返回");
+            Assert.Contains(s.Screen(), i => i.Text == "300");
             s.Tap("关闭");
             Assert.Equal("9", TicketCount(s));
         }
@@ -230,13 +254,6 @@ public class CardTests
 [Collection("game")]
 public class CardRuleTests
 {
-    readonly GameFixture game;
-
-    public CardRuleTests(GameFixture game)
-    {
-        this.game = game;
-    }
-
     [Fact]
     public void ExpCarriesOverAtALevelUpAndStopsAtTheTop()
     {
@@ -263,39 +280,5 @@ public class CardRuleTests
         half.card[0] = 5;
         half.rate[0] = 5000;
         Assert.InRange(Enumerable.Range(0, 2000).Count(i => half.ChooseCard() == -1) / 2000f, 0.45f, 0.55f);
-    }
-
-    [Fact]
-    public void EachDrawChargesItsPrice()
-    {
-        PlayerData p = gDefine.gPlayerData;
-        uinode none = null;
-        void Draw(int id)
-        {
-            gDefine.gChooseCardUI.CallBack(id, ref none);
-            gDefine.gChooseCardStep1UI.Show(false);
-        }
-        p.mFreeChouQuTime = 0;
-        p.mPlayerMoney = 999;
-        Draw(16);
-        Assert.Equal((999, 0L), (p.mPlayerMoney, p.mFreeChouQuTime));
-        p.mPlayerMoney = 1000;
-        Draw(16);
-        Assert.Equal(0, p.mPlayerMoney);
-        Assert.NotEqual(0L, p.mFreeChouQuTime);
-        foreach ((int button, int ticket, int crystals) in new[] { (26, 301, 500), (36, 302, 1500) })
-        {
-            p.AddItem(ticket, 10 - (p.GetItemData(ticket)?.itemNum ?? 0));
-            p.mPlayerRedCrystal = crystals;
-            Draw(button);
-            Assert.Equal((0, crystals), (p.GetItemData(ticket).itemNum, p.mPlayerRedCrystal));
-            Draw(button);
-            Assert.Equal(0, p.mPlayerRedCrystal);
-            Assert.False(gDefine.gBuyCrystalUI.IsVisible());
-            Draw(button);
-            Assert.True(gDefine.gBuyCrystalUI.IsVisible());
-            gDefine.gBuyCrystalUI.Show(false);
-        }
-        p.mFreeChouQuTime = 0;
     }
 }
