@@ -269,16 +269,18 @@ public class CardRuleTests
     [Fact]
     public void DrawsPickByTheirWeights()
     {
-        int[] basic = Enumerable.Range(0, 5000).Select(i => gDefine.gResCard.GetNewCard(1)).ToArray();
+        // Draw 1: group 1 (80%, cards 1 to 5 alike) or group 2 (20%, cards 6 and 7); the ranges
+        // are about five standard deviations wide.
+        int[] basic = Enumerable.Range(0, 10000).Select(i => gDefine.gResCard.GetNewCard(1)).ToArray();
         Assert.All(basic, c => Assert.InRange(c, 1, 7));
-        Assert.InRange(basic.Count(c => c >= 6) / 5000f, 0.17f, 0.23f);
-        Assert.InRange(basic.Count(c => c == 3) / 5000f, 0.14f, 0.18f);
+        Assert.InRange(basic.Count(c => c >= 6), 1800, 2200);
+        Assert.InRange(basic.Count(c => c == 3), 1420, 1780);
         Assert.All(Enumerable.Range(0, 500), i => Assert.InRange(gDefine.gResCard.GetNewCard(6), 8, 12));
         Assert.Equal(-1, gDefine.gResCard.GetNewCard(99));
         CCardGroup half = new CCardGroup();
         half.Clear();
         half.card[0] = 5;
         half.rate[0] = 5000;
-        Assert.InRange(Enumerable.Range(0, 2000).Count(i => half.ChooseCard() == -1) / 2000f, 0.45f, 0.55f);
+        Assert.InRange(Enumerable.Range(0, 4000).Count(i => half.ChooseCard() == -1), 1840, 2160);
     }
 }
