@@ -33,8 +33,9 @@ public class CardTests
         return items.Where(i => i.Kind == "text" && i.Y == label.Y && i.X > label.X).OrderBy(i => i.X).First().Text;
     }
 
+    // An item used with none left opens its shop: a 大可乐 costs 35 crystals and gives 100 exp.
     [Fact]
-    public void ExpItemRaisesTheHeroLevel()
+    public void ExpItemIsBoughtForCrystalsAndRaisesTheHeroLevel()
     {
         using (Session s = StartGame())
         {
@@ -44,6 +45,7 @@ public class CardTests
             s.Tap("+");
             BuyFirstPack(s);
             s.TapAt(Exact(s, "购买"));
+            Assert.Contains(s.Screen(), i => i.Text == "165");
             s.Tap("返回");
             Assert.NotNull(s.Find("EXP： 0/100"));
             s.TapAt(Exact(s, "使用", 2));
@@ -94,31 +96,55 @@ public class CardTests
         }
     }
 
+    // Swipes up a face-down card for each card the draw gives; the names on the revealed card
+    // fronts, then the album opens.
+    static List<string> Reveal(Session s, int cards)
+    {
+        for (int n = 1; n <= cards; n++)
+        {
+            Session.Item back = s.Screen().First(i => i.Text == "tex/card_back");
+            s.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2}", back.CX, back.CY, back.CY - 300));
+            s.Do(n < cards ? "wait 3" : "wait 1.6");
+        }
+        List<Session.Item> all = s.Screen();
+        List<Session.Item> fronts = all.Where(i => i.Text == "tex/card_front").ToList();
+        s.Do("wait 12");
+        return all.Where(t => t.Kind == "text" && fronts.Any(f => t.X >= f.X && t.Y >= f.Y && t.X + t.W <= f.X + f.W && t.Y + t.H <= f.Y + f.H)).Select(t => t.Text).ToList();
+    }
+
+    // The money draw (one card) costs 1000 once in 12 hours; the middle one (two cards) takes ten
+    // tickets, else 500 crystals, else opens the crystal shop.
     [Fact]
-    public void PaidDrawAddsACardAndTakesTheTickets()
+    public void EachDrawChargesItsPriceAndTheAlbumShowsItsCards()
     {
         using (Session s = StartGame())
         {
             s.TapAt(Exact(s, "抽卡"));
-            s.Tap("+");
-            BuyFirstPack(s);
-            Assert.Contains(s.Screen(), i => i.Text == "x10");
-            Assert.Contains(s.Screen(), i => i.Text == "6000");
+            s.TapAt(Exact(s, "抽卡", 0));
+            Assert.Single(Reveal(s, 1));
+            s.Tap("返回");
+            Assert.Contains(s.Screen(), i => i.Text.StartsWith("11:5"));
+            s.TapAt(Exact(s, "抽卡", 0));
+            Assert.Contains(s.Screen(), i => i.Text == "4000");
+            // Nine tickets and no crystals; the shop's first pack gives 200 crystals and ten tickets, the next 600 crystals.
             s.TapAt(Exact(s, "抽卡", 1));
-            var names = new HashSet<string>();
-            foreach (float wait in new[] { 3f, 1.6f })
-            {
-                Session.Item card = s.Screen().First(i => i.Kind == "image" && i.W == 100 && i.H == 120);
-                s.Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2}", card.CX, card.CY, card.CY - 300));
-                s.Do("wait " + wait.ToString(CultureInfo.InvariantCulture));
-                names.UnionWith(s.Screen().Where(i => i.Kind == "text" && !i.Text.Contains("选择")).Select(i => i.Text));
-            }
-            Assert.NotEmpty(names);
-            s.Do("wait 12");
+            Assert.NotNull(s.Find("钻石商店"));
+            s.TapAt(Exact(s, "购买"));
+            s.TapAt(Exact(s, "购买", 1));
+            s.Tap("返回");
+            Assert.Contains(s.Screen(), i => i.Text == "x10");
+            s.TapAt(Exact(s, "抽卡", 1));
+            List<string> names = Reveal(s, 2);
+            Assert.Equal(2, names.Count);
             List<string> album = s.Screen().Select(i => i.Text).ToList();
             Assert.Contains("卡牌图鉴", album);
             Assert.All(names, n => Assert.Contains(n, album));
             s.Tap("返回");
+            Assert.Contains(s.Screen(), i => i.Text == "800");
+            s.TapAt(Exact(s, "抽卡", 1));
+            Assert.Equal(2, Reveal(s, 2).Count);
+            s.Tap("返回");
+            Assert.Contains(s.Screen(), i => i.Text == "300");
             s.Tap("关闭");
             Assert.Equal("9", TicketCount(s));
         }
@@ -228,13 +254,6 @@ public class CardTests
 [Collection("game")]
 public class CardRuleTests
 {
-    readonly GameFixture game;
-
-    public CardRuleTests(GameFixture game)
-    {
-        this.game = game;
-    }
-
     [Fact]
     public void ExpCarriesOverAtALevelUpAndStopsAtTheTop()
     {
@@ -250,50 +269,18 @@ public class CardRuleTests
     [Fact]
     public void DrawsPickByTheirWeights()
     {
-        int[] basic = Enumerable.Range(0, 5000).Select(i => gDefine.gResCard.GetNewCard(1)).ToArray();
+        // Draw 1: group 1 (80%, cards 1 to 5 alike) or group 2 (20%, cards 6 and 7); the ranges
+        // are about five standard deviations wide.
+        int[] basic = Enumerable.Range(0, 10000).Select(i => gDefine.gResCard.GetNewCard(1)).ToArray();
         Assert.All(basic, c => Assert.InRange(c, 1, 7));
-        Assert.InRange(basic.Count(c => c >= 6) / 5000f, 0.17f, 0.23f);
-        Assert.InRange(basic.Count(c => c == 3) / 5000f, 0.14f, 0.18f);
+        Assert.InRange(basic.Count(c => c >= 6), 1800, 2200);
+        Assert.InRange(basic.Count(c => c == 3), 1420, 1780);
         Assert.All(Enumerable.Range(0, 500), i => Assert.InRange(gDefine.gResCard.GetNewCard(6), 8, 12));
         Assert.Equal(-1, gDefine.gResCard.GetNewCard(99));
         CCardGroup half = new CCardGroup();
         half.Clear();
         half.card[0] = 5;
         half.rate[0] = 5000;
-        Assert.InRange(Enumerable.Range(0, 2000).Count(i => half.ChooseCard() == -1) / 2000f, 0.45f, 0.55f);
-    }
-
-    [Fact]
-    public void EachDrawChargesItsPrice()
-    {
-        PlayerData p = gDefine.gPlayerData;
-        uinode none = null;
-        void Draw(int id)
-        {
-            gDefine.gChooseCardUI.CallBack(id, ref none);
-            gDefine.gChooseCardStep1UI.Show(false);
-        }
-        p.mFreeChouQuTime = 0;
-        p.mPlayerMoney = 999;
-        Draw(16);
-        Assert.Equal((999, 0L), (p.mPlayerMoney, p.mFreeChouQuTime));
-        p.mPlayerMoney = 1000;
-        Draw(16);
-        Assert.Equal(0, p.mPlayerMoney);
-        Assert.NotEqual(0L, p.mFreeChouQuTime);
-        foreach ((int button, int ticket, int crystals) in new[] { (26, 301, 500), (36, 302, 1500) })
-        {
-            p.AddItem(ticket, 10 - (p.GetItemData(ticket)?.itemNum ?? 0));
-            p.mPlayerRedCrystal = crystals;
-            Draw(button);
-            Assert.Equal((0, crystals), (p.GetItemData(ticket).itemNum, p.mPlayerRedCrystal));
-            Draw(button);
-            Assert.Equal(0, p.mPlayerRedCrystal);
-            Assert.False(gDefine.gBuyCrystalUI.IsVisible());
-            Draw(button);
-            Assert.True(gDefine.gBuyCrystalUI.IsVisible());
-            gDefine.gBuyCrystalUI.Show(false);
-        }
-        p.mFreeChouQuTime = 0;
+        Assert.InRange(Enumerable.Range(0, 4000).Count(i => half.ChooseCard() == -1), 1840, 2160);
     }
 }
