@@ -17,13 +17,6 @@ public class PlayTests
         return s;
     }
 
-    static Session.Item Await(Session s, string text, float seconds)
-    {
-        for (float t = 0; t < seconds && s.Find(text) == null; t += 0.5f)
-            s.Do("wait 0.5");
-        return s.Find(text);
-    }
-
     // A swipe up from the pin on the bottom edge; an enemy that meets the line sends the pin back,
     // so the swipe is tried again.
     static void SwipeUp(Session s, float x, string expect)
@@ -31,7 +24,7 @@ public class PlayTests
         for (int i = 0; i < 4; i++)
         {
             s.Do("drag " + x + " 700 " + x + " 500");
-            if (Await(s, expect, 9) != null)
+            if (s.Await(expect, 9) != null)
                 return;
         }
         Assert.Fail("no \"" + expect + "\" after the cut");
@@ -133,12 +126,16 @@ public class PlayTests
             SwipeUp(s, 560, "完成进度：52.08%");
             s.Do("tap 320 890").Do("wait 3");
             SwipeUp(s, 320, "挑战成功");
-            Await(s, "确定", 10);
+            s.Await("确定", 10);
             // Enemies that meet the line cost time, and the time left gives one to three stars.
             int stars = s.Screen().Count(i => i.Text == "tex/star_lit");
             Assert.InRange(stars, 1, 3);
             s.Tap("确定");
             Assert.NotNull(s.Find("关卡： 2-10"));
+            // Stage 1's card, left of stage 2's, shows the stars won; stage 2's shows three dark ones.
+            List<Session.Item> picker = s.Screen();
+            Assert.Equal(stars, picker.Count(i => i.Text == "tex/star_lit" && i.X < 200));
+            Assert.Equal(3, picker.Count(i => i.Text == "tex/star_dark" && i.X > 200 && i.X < 400));
             Assert.NotNull(s.Find("进入关卡"));
             s.Tap("返回");
             Assert.NotNull(s.Find(stars + "/100"));
@@ -168,10 +165,19 @@ public class PlayTests
             s.Do("wait 2");
             Assert.InRange(TimeBar(s), 100, bar - 1);
             // The first revival cost 10; the second costs 15, more than the 10 left.
-            Assert.NotNull(Await(s, "挑战失败", 62));
+            Assert.NotNull(s.Await("挑战失败", 62));
             s.Tap("复活");
             Assert.NotNull(s.Find("钻石商店"));
-            s.Tap("返回").Tap("返回").Tap("继续冒险");
+            s.Tap("返回").Tap("返回");
+            // The fight-end panel opens the level-up and the draw screen, each back to it, then goes on.
+            foreach ((string open, string seen, string back) in new[] { ("英雄升级", "EXP", "返回"), ("抽取卡牌", "普通抽卡", "关闭") })
+            {
+                s.Tap(open);
+                Assert.NotNull(s.Find(seen));
+                s.Tap(back);
+                Assert.NotNull(s.Find("战斗结束"));
+            }
+            s.Tap("继续冒险");
             // The fight from change cards (stage 0) ends on the pickers at stage 1-1.
             Assert.NotNull(s.Find("关卡： 1-10"));
             Assert.NotNull(s.Find("x60"));
@@ -225,28 +231,6 @@ public class PlayRuleTests
             Assert.Equal(stars, gDefine.gPlayerData.GetStageSaveData(stage).starNum);
             Assert.Equal(0, gDefine.gPlayerData.GetStageSaveData(stage + 1).starNum);
         }
-    }
-
-    static IEnumerable<uinode> Children(uinode n)
-    {
-        for (uinode c = n.child; c != null; c = c.brother)
-            yield return c;
-    }
-
-    [Fact]
-    public void EachStageCardShowsItsOwnStars()
-    {
-        gDefine.gCurChapter = gDefine.gStage.GetCurChapter(2);
-        gDefine.gPlayerData.AddStageStar(18, 2);
-        gDefine.gPlayerData.GetStageSaveData(18).starNum = 2;
-        gDefine.gStageUI.ReInit(18);
-        gDefine.gStageUI.Show(true);
-        gDefine.gStageUI.Show(false);
-        List<uinode> cards = Children(gDefine.gStageUI.mNode).Where(n => n.mId == 1000).ToList();
-        int[] Stars(int i) => Children(cards[i]).Where(n => n.mId >= 11 && n.mId <= 13).Select(n => n.mComImageId).ToArray();
-        int light = gDefine.gStarLightIcon, dark = gDefine.gStarDarkIcon;
-        Assert.Equal(new[] { light, light, dark }, Stars(7));
-        Assert.Equal(new[] { dark, dark, dark }, Stars(9));
     }
 
     [Fact]
