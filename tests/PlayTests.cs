@@ -88,6 +88,22 @@ public class PlayTests
     }
 
     [Fact]
+    public void ALongPressThenAMoveSteersThePin()
+    {
+        using (Session s = ToPreFight(new Session()))
+        {
+            s.Tap("出战", 6);
+            float Pin() => s.Screen().Single(i => i.Text == "tex/pin").CX;
+            float start = Pin();
+            // Held past a second, the finger becomes the virtual pad: right of its centre steers right.
+            s.Do("press 320 600").Do("wait 1.3").Do("move 420 600").Do("wait 1");
+            Assert.True(Pin() > start + 100);
+            s.Do("move 220 600").Do("wait 1").Do("release");
+            Assert.True(Pin() < start);
+        }
+    }
+
+    [Fact]
     public void ATipIsDrawnInTheMiddleOfTheScreen()
     {
         using (Session s = new Session())
