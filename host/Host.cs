@@ -200,8 +200,10 @@ public static class Host
         {
             Mesh mesh = renderer.GetComponent<MeshFilter>()?.sharedMesh;
             Texture tex = renderer.sharedMaterial?.mainTexture;
-            Vector3[] v = mesh ? mesh.vertices.Select(p => Camera.main.WorldToScreenPoint(renderer.transform.TransformPoint(p))).ToArray() : null;
-            if (!renderer.enabled || !tex || v == null || v.Length == 0)
+            if (!renderer.enabled || !tex || !mesh)
+                continue;
+            Vector3[] v = mesh.vertices.Select(p => Camera.main.WorldToScreenPoint(renderer.transform.TransformPoint(p))).ToArray();
+            if (v.Length == 0)
                 continue;
             float x = v.Min(p => p.x), y = Screen.height - v.Max(p => p.y);
             Rect r = new Rect(x, y, v.Max(p => p.x) - x, Screen.height - v.Min(p => p.y) - y);

@@ -17,19 +17,6 @@ public class PlayTests
         return s;
     }
 
-    // A swipe up from the pin on the bottom edge; an enemy that meets the line sends the pin back,
-    // so the swipe is tried again.
-    static void SwipeUp(Session s, float x, string expect)
-    {
-        for (int i = 0; i < 4; i++)
-        {
-            s.Do("drag " + x + " 700 " + x + " 500");
-            if (s.Await(expect, 9) != null)
-                return;
-        }
-        Assert.Fail("no \"" + expect + "\" after the cut");
-    }
-
     // The area of the cover over the picture, as the world is drawn.
     static float Cover(Session s)
     {
@@ -135,13 +122,13 @@ public class PlayTests
             s.Do("tap 128 890").Do("wait 1.5");
             float cover = Cover(s);
             Assert.Equal(512 * 720, cover);
-            SwipeUp(s, 128, "完成进度：41.66%");
+            s.SwipeUp(128, "完成进度：41.66%");
             Assert.Equal(cover * 28 / 32, Cover(s));
             // One column more on the right makes 5 of 32: the hundredths keep their leading zero.
             s.Do("tap 560 890").Do("wait 3");
-            SwipeUp(s, 560, "完成进度：52.08%");
+            s.SwipeUp(560, "完成进度：52.08%");
             s.Do("tap 320 890").Do("wait 3");
-            SwipeUp(s, 320, "挑战成功");
+            s.SwipeUp(320, "挑战成功");
             s.Await("确定", 10);
             // Enemies that meet the line cost time, and the time left gives one to three stars.
             int stars = s.Screen().Count(i => i.Text == "tex/star_lit");

@@ -83,18 +83,31 @@ public sealed class Session : IDisposable
     }
 
     /// <summary>
+    /// A swipe up from the pin on the bottom edge at x until a text holding expect is drawn; an
+    /// enemy that meets the line sends the pin back, so the swipe is tried again.
+    /// </summary>
+    public void SwipeUp(float x, string expect)
+    {
+        for (int i = 0; i < 4; i++)
+        {
+            Do("drag " + x + " 700 " + x + " 500");
+            if (Await(expect, 9) != null)
+                return;
+        }
+        Assert.Fail("no \"" + expect + "\" after the cut");
+    }
+
+    /// <summary>
     /// From the main menu, wins stage 1 and goes back to the main menu; gives the stars the win
     /// screen lit (one to three by the time left). A swipe up from x 288 on the bottom edge hides
-    /// 10 of the 32 columns, past the stage's 30%; an enemy that meets the line sends the pin back
-    /// and costs time, so the swipe is tried again.
+    /// 10 of the 32 columns, past the stage's 30%.
     /// </summary>
     public static int WinStage1(Session s)
     {
         // After a win the stage picker shows the next stage; a drag to the right goes back one.
         s.Tap("开始冒险").Tap("进入关卡").Do("drag 200 240 500 240").Do("wait 1");
         s.Tap("进入关卡").Tap("出战", 6).Do("tap 288 890").Do("wait 2");
-        for (int i = 0; i < 4 && s.Find("挑战成功") == null; i++)
-            s.Do("drag 288 700 288 500").Await("挑战成功", 9);
+        s.SwipeUp(288, "挑战成功");
         s.Await("确定", 10);
         int stars = s.Screen().Count(i => i.Text == "tex/star_lit");
         s.Tap("确定").Tap("返回").Tap("返回");
