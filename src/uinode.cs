@@ -147,7 +147,7 @@ public class uinode
                     ix -= mCurRect.x;
                     iy -= mCurRect.y;
 
-                    ix -= mScrollPos.x;
+                    ix += mScrollPos.x;
                     iy += mScrollPos.y;
                 }
                 if (child.OnClick(ix, iy, false))

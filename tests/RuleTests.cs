@@ -37,4 +37,15 @@ public class RuleTests
         gDefine.gPlayerData.AddCard(90);
         Assert.Equal(16f, gDefine.GetCardCoolDown(90));
     }
+
+    [Fact]
+    public void AClickInAScrolledViewReachesTheChildUnderIt()
+    {
+        bool hit = false;
+        uinode view = new uinode { mIsScroll = true, mCurRect = new UnityEngine.Rect(100, 0, 200, 100), mScrollPos = new UnityEngine.Vector2(150, 0) };
+        view.child = new uinode { mIsButton = true, mCurRect = new UnityEngine.Rect(200, 0, 100, 100), mCallBack = (int id, ref uinode n) => hit = true };
+        // 60 into the view, scrolled by 150, is 210 into the content.
+        Assert.True(view.OnClick(160, 50));
+        Assert.True(hit);
+    }
 }
