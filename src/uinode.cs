@@ -752,7 +752,7 @@ public class uinode
             }
             #endregion
         }
-        if (mIsShowBegin || mIsFlash)
+        if (mIsShowBegin || mIsFlash || mNeedChangeTexColor)
         {
             GUI.color = stColor;
             GUI.contentColor = stConColoro;

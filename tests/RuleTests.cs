@@ -48,4 +48,12 @@ public class RuleTests
         Assert.True(view.OnClick(160, 50));
         Assert.True(hit);
     }
+
+    [Fact]
+    public void ANodeDrawnAtItsOwnAlphaGivesTheColourBack()
+    {
+        UnityEngine.GUI.color = new UnityEngine.Color(1, 1, 1, 1);
+        new uinode { mNeedChangeTexColor = true, mColorA = 0.5f }.OnGUI();
+        Assert.Equal(1f, UnityEngine.GUI.color.a);
+    }
 }
