@@ -459,9 +459,9 @@ public class uinode
 					{
 						GUI.color = new Color(1, 1.0f, 1.0f, 1 - mShowT / mShowLastT);
                         GUI.contentColor = new Color(1, 1.0f, 1.0f, 1 - mShowT / mShowLastT);
-                        // A fade-out can end here before the timer reaches its length. In that
-                        // case the brother is not drawn this frame, and GUI.color is left at the
-                        // faded alpha.
+                        // A fade-out can end here before the timer reaches its length. As at
+                        // the end of the timer, the colour is restored and the brother drawn
+                        // before returning.
                         if (1.0f - mShowT/mShowLastT < 0.01f)
 						{
 							mVisible = false;
@@ -470,6 +470,10 @@ public class uinode
 								mShowEndCallBack();
 								mShowEndCallBack = null;
 							}
+							GUI.color = stColor;
+							GUI.contentColor = stConColoro;
+							if (brother != null && !onlyChild)
+								brother.OnGUI(buttonLVL, false);
 							return;
 						}
 					}
