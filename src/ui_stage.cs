@@ -378,6 +378,7 @@ public class ui_stage
             mItemUsed.Add(item);
 
             mScrollCtl.AddChild(item);
+            mItemNum++;
         }
 
         //staue
@@ -618,15 +619,15 @@ public class ui_stage
             p.y = Screen.height - p.y;
             if (mScrollCtl!=null&& mScrollCtl.mCurRect.Contains(p) == true)
             {
-                // The drag is clamped at 0 below, and above by the scroll view height.
+                // The drag is clamped at 0 below, and above by the content width.
                 mScrollCtl.mScrollPos.x += Input.touches[0].deltaPosition.x;
                 if (mScrollCtl.mScrollPos.x < 0)
                 {
                     mScrollCtl.mScrollPos.x = 0;
                 }
-                else if (mScrollCtl.mScrollPos.x > mScrollCtl.mScrollViewRect.height)
+                else if (mScrollCtl.mScrollPos.x > mScrollCtl.mScrollViewRect.width)
                 {
-                    mScrollCtl.mScrollPos.x = mScrollCtl.mScrollViewRect.height;
+                    mScrollCtl.mScrollPos.x = mScrollCtl.mScrollViewRect.width;
                 }
             }
         }
