@@ -521,6 +521,7 @@ public class ui_fightup
                     {
                         node.mFrameImageId = -1;
                         node.mFrameTex = null;
+                        node.mFrameAnim = null;
                         node.mVisible = false;
 
                         node = mNode.FindById(13 + i * 3, false);
