@@ -350,7 +350,7 @@ public class ui_win
         {
             if (mBack.mVisible == true)
             {
-                this.Show();
+                this.ResetPos();
             }
         }
     }
