@@ -1108,7 +1108,7 @@ public class ui_31
     	string str = skill.text;
     	int value_1 = (int)(skill.value_1 + skill.add_1 * lvdata.skilllvl);
     	str = str.Replace("<<value_1>>", value_1.ToString() + "%");
-    	int value_2 = (int)(skill.value_1 + skill.add_1 * lvdata.skilllvl);
+    	int value_2 = (int)(skill.value_2 + skill.add_2 * lvdata.skilllvl);
     	str = str.Replace("<<value_2>>", value_2.ToString());
     	n.mText = str;
     	
