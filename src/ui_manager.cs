@@ -85,6 +85,9 @@ public class CUIActionData
 				n.mCurRect.y = oriSize.y;
 				n.ReClcPos(gDefine.CalcUIScale(), true, false);
 			}
+			// A plain zoom ends on its target, the scaled rect, run once at the full fraction.
+			if(mCurAct == eAct.eAct_Zoom)
+				UpdateZoom();
 			// Unlike Move, MoveTo keeps the shifted position (newPos) as its final state.
 			if(mCurAct == eAct.eAct_MoveTo)
 			{
