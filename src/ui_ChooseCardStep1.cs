@@ -438,9 +438,10 @@ public class ui_ChooseCardStep1
 
                     ReInitCard(playse.child);
 
-                    // With more cards queued, the revealed card flies to a top slot. The last card
-                    // ends without flying.
-                    if (this.mCardDict.Count > 1)
+                    // With more cards queued and a top slot still free, the revealed card flies to
+                    // it. The last card, or one that finds slots 11 to 13 all taken, ends without
+                    // flying.
+                    if (this.mCardDict.Count > 1 && !mNode.FindById(13).mVisible)
                     {
                         mWaitTime = 1.2f;
                         mCurStep = eStep.FlyTotop;
@@ -463,9 +464,9 @@ public class ui_ChooseCardStep1
                     mMidNodePos = playse.mCurRect;
                     uinode gridnode = null;
 
-                    // First hidden slot in order 11, 12, 13. With more than three cards queued
-                    // none would be free and gridnode would stay null. This lookup must give the
-                    // same slot as the one in flyToTopEnd.
+                    // First hidden slot in order 11, 12, 13; SE0 comes here only while slot 13,
+                    // the last to fill, is free. This lookup must give the same slot as the one in
+                    // flyToTopEnd.
                     uinode tmpNode = mNode.FindById(11);
                     if (!tmpNode.mVisible)
                     {
