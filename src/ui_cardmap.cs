@@ -39,20 +39,33 @@ public class ui_cardmap
 		}
 	}
 
+	/// <summary>
+	/// Also ends a running sequence: its card is shown again at its grid place.
+	/// </summary>
 	public void ClearNewCard()
 	{
 		this.mNewCard.Clear();
 		this.mBigCard.mVisible = false;
+		this.mCurStep = ui_cardmap.eStep.Null;
+		if (this.mCurCardNode != null)
+		{
+			this.mCurCardNode.mCurRect = this.mCurCardNodeOriRect;
+			this.mCurCardNode.mVisible = true;
+			this.mCurCardNode = null;
+		}
 	}
 
 	/// <summary>
 	/// Card ids are queued, and duplicates are allowed. Each entry plays the whole sequence again,
-	/// and each SE1 pass calls AddCard once.
+	/// and each SE1 pass calls AddCard once. A card queued while a sequence runs waits for it to end.
 	/// </summary>
 	public void SetNewCard(int cardid)
 	{
 		this.mNewCard.Add(cardid);
-		this.mCurStep = ui_cardmap.eStep.Begin;
+		if (this.mCurStep == ui_cardmap.eStep.Null)
+		{
+			this.mCurStep = ui_cardmap.eStep.Begin;
+		}
 	}
 
 	public bool IsVisible()
