@@ -330,9 +330,11 @@ public class ui_ChooseCard
 
             node = mNode.FindById(17);
             node.mComImageId = gDefine.gMoneyIconMid;
+            node.mVisible = true;
 
             node = mNode.FindById(18);
             node.mText = "x1000";
+            node.mVisible = true;
         }
         else
         {
@@ -506,9 +508,11 @@ public class ui_ChooseCard
 
             node = mNode.FindById(17);
             node.mComImageId = gDefine.gMoneyIconMid;
+            node.mVisible = true;
 
             node = mNode.FindById(18);
             node.mText = "x1000";
+            node.mVisible = true;
         }
         else
         {
