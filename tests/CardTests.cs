@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>Heroes and cards as a user reaches them: level-up, hero choice, draws, album, change cards.</summary>
@@ -254,6 +255,73 @@ public class CardTests
 [Collection("game")]
 public class CardRuleTests
 {
+    readonly GameFixture game;
+
+    public CardRuleTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    // Open during the basic draw's 12-hour cooldown, the draw screen shows its price again once it ends.
+    [Fact]
+    public void BasicDrawPriceShowsAgainWhenItsCooldownEnds()
+    {
+        ui_ChooseCard draw = gDefine.gChooseCardUI;
+        gDefine.gPlayerData.mFreeChouQuTime = System.DateTime.Now.Ticks;
+        draw.Show();
+        game.Run("wait 0.1");
+        Assert.False(draw.mNode.FindById(18).mVisible);
+        gDefine.gPlayerData.mFreeChouQuTime = System.DateTime.Now.Ticks - 13 * 3600 * 10000000L;
+        game.Run("wait 0.1");
+        bool shown = draw.mNode.FindById(17).mVisible && draw.mNode.FindById(18).mVisible;
+        draw.Show(false);
+        Assert.True(shown);
+    }
+
+    // With slots 11 to 13 taken, a fourth and fifth card are still revealed and the album opens.
+    [Fact]
+    public void FiveQueuedCardsAreAllRevealed()
+    {
+        ui_ChooseCardStep1 step = gDefine.gChooseCardStep1UI;
+        step.Show();
+        step.Clear();
+        for (int id = 1; id <= 5; id++)
+            step.SetNewCard(id);
+        step.Begin();
+        game.Run("wait 1");
+        for (int n = 0; n < 5; n++)
+        {
+            Rect back = Enumerable.Range(21, 20).Select(i => step.mNode.FindById(i)).First(b => b.mVisible).mCurRect;
+            game.Run(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {0} {2}", back.x + back.width / 2, back.y + back.height / 2, back.y - 250), "wait 3");
+        }
+        bool open = step.IsVisible();
+        gDefine.gCardmapUI.Show(false);
+        Assert.False(open);
+    }
+
+    // A card queued while the album plays one waits for it; a clear ends it; either way the card
+    // is back at its grid place.
+    [Fact]
+    public void AlbumNewCardSequenceEndsWithTheCardInPlace()
+    {
+        ui_cardmap map = gDefine.gCardmapUI;
+        map.Show();
+        uinode first = (uinode)map.mItemUsed[0];
+        Rect place = first.mCurRect;
+        map.SetNewCard(1);
+        game.Run("wait 1.5");
+        map.SetNewCard(1);
+        game.Run("wait 12");
+        (bool shown, Rect at) = (first.mVisible, first.mCurRect);
+        map.SetNewCard(1);
+        game.Run("wait 1.5");
+        map.ClearNewCard();
+        game.Run("wait 0.5");
+        map.Show(false);
+        Assert.Equal((true, place), (shown, at));
+        Assert.Equal((true, place), (first.mVisible, first.mCurRect));
+    }
+
     [Fact]
     public void ExpCarriesOverAtALevelUpAndStopsAtTheTop()
     {
