@@ -240,7 +240,7 @@ public class ui_growup
 			node = mNode.FindById(13, false);
 			node.mVisible = true;
 			node = mNode.FindById(14, false);
-			node.mText = " Lv." + (save.lvl + 1).ToString();
+			node.mText = " Lv." + nextlvl.skilllvl.ToString();
 			node.mVisible = true;
 
 			node = mNode.FindById(16, false);
