@@ -242,7 +242,7 @@ public class CPath
 					{
 						continue;	
 					}
-					if((bx - p1.x) * (bx - p2.x) < 0 && (p1.y - by) * (p1.y - p2.y) < 0)
+					if((bx - p1.x) * (bx - p2.x) < 0 && (p1.y - by) * (p1.y - ey) < 0)
 					{
 						return true;	
 					}
@@ -254,7 +254,7 @@ public class CPath
 					{
 						continue;	
 					}
-					if((by - p1.y) * (by - p2.y) < 0 && (p1.x - bx) * (p1.x - p2.x) < 0)
+					if((by - p1.y) * (by - p2.y) < 0 && (p1.x - bx) * (p1.x - ex) < 0)
 					{
 						return true;		
 					}

@@ -37,4 +37,16 @@ public class RuleTests
         gDefine.gPlayerData.AddCard(90);
         Assert.Equal(16f, gDefine.GetCardCoolDown(90));
     }
+
+    [Fact]
+    public void AStraightStepThatCutsAcrossThePathCrossesIt()
+    {
+        CPath path = new CPath();
+        path.Add(new UnityEngine.Vector3(0, 50, 0));
+        path.Add(new UnityEngine.Vector3(100, 50, 0));
+        path.Add(new UnityEngine.Vector3(100, 150, 0));
+        Assert.True(path.IsCross(50, 0, 50, 100));
+        Assert.True(path.IsCross(50, 100, 150, 100));
+        Assert.False(path.IsCross(50, 60, 50, 100));
+    }
 }
