@@ -440,9 +440,9 @@ public class MyArea
 				distance += Vector3.Distance (newpath [i], newpath [i + 1]);
 			}
 			float olddistance = 0;
-			// The perimeter sum leaves out the closing edge from the last point back to the first.
-			for (int i = 0; i < mOldPath.Count - 1; i++) {
-				olddistance += Vector3.Distance (mOldPath[i], mOldPath[i + 1]);
+			// The perimeter sum takes in the closing edge from the last point back to the first.
+			for (int i = 0; i < mOldPath.Count; i++) {
+				olddistance += Vector3.Distance (mOldPath[i], mOldPath[(i + 1) % mOldPath.Count]);
 			}
 			// If the forward route is longer than half that perimeter, it rebuilds the route going
 			// backwards. The index may go negative and is wrapped by adding Count; the cap of -100
@@ -626,14 +626,17 @@ public class MyArea
 				}
 				if (x > 0) {
 					int index1 = (x - 1) + y * gDefine.mPartXNum;
-					// Only the left neighbour is copied, so a label always flows along the row
-					// before the merge with the row above.
+					// The left neighbour is copied first, so a label flows along the row before
+					// the merge with the row above; a cell with no left label takes the one above.
 					if (mMask [index1] > 0) {
 						mMask [index0] = mMask [index1];
 					}
 				}
 				if (y > 0) {
 					int index1 = x + (y - 1) * gDefine.mPartXNum;
+					if (mMask [index1] > 0 && mMask [index0] <= 0) {
+						mMask [index0] = mMask [index1];
+					}
 					if (mMask [index1] > 0 && mMask [index0] > 0 && mMask [index0] != mMask [index1]) {
 						ChangeAllValue (mMask [index0], mMask [index1]);//这个是真正需要合并的面积
 					}

@@ -222,6 +222,22 @@ public class PlayRuleTests
     }
 
     [Fact]
+    public void AOneCellStripJoinedToTheFieldIsKept()
+    {
+        gDefine.mGame.ReInitMask();
+        gDefine.gArea.ReInitMask();
+        gDefine.gBlock.ReInit();
+        gDefine.gBombSE.ReInit(73);
+        int[] mask = gDefine.gArea.GetMask();
+        // All of the lower 15 rows is cut but column 0, which still joins the field above.
+        for (int i = 0; i < 15 * gDefine.mPartXNum; i++)
+            if (i % gDefine.mPartXNum > 0)
+                mask[i] = -1;
+        gDefine.gArea.ReCalcAll();
+        Assert.Equal(mask.Length - 15 * (gDefine.mPartXNum - 1), gDefine.gArea.GetCurMaskNum());
+    }
+
+    [Fact]
     public void StarsFollowTheTimeLeft()
     {
         gDefine.gCurChapter = gDefine.gStage.GetCurChapter(2);
