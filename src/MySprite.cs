@@ -208,7 +208,7 @@ public class MySprite
 			return;
 		}
 		
-		float addx = mSpeed.GetCurSpeed() * Time.deltaTime*3;
+		float addx = (mSpeed.GetCurSpeed() + mStateAddV) * Time.deltaTime*3;
 		Vector3 curpos = mSpriteObj.transform.position;
 	
 		// One frame's distance can pass several path points. The leftover distance carries on to
@@ -452,12 +452,12 @@ public class MySprite
 				}
 			}
 			
-			float addx = mSpeed.GetCurSpeed() * Time.deltaTime;
+			float addx = (mSpeed.GetCurSpeed() + mStateAddV) * Time.deltaTime;
 			
 			// 点击沿边走之后提高沿边走速度
 			if (mMoveToEdgeDest == true || mIsOnEage == true)
 			{
-				addx = mSpeed.GetCurSpeed() * Time.deltaTime * 2.5f;
+				addx = (mSpeed.GetCurSpeed() + mStateAddV) * Time.deltaTime * 2.5f;
 			}
 			
 			Vector3 topos = new Vector3();

@@ -238,6 +238,35 @@ public class PlayRuleTests
     }
 
     [Fact]
+    public void TheSlowStateSlowsTheBall()
+    {
+        gDefine.mGame.ReInitMask();
+        gDefine.gArea.ReInitMask();
+        float speed = gDefine.mBallV;
+        gDefine.mBallV = 100;
+        float Walk(bool slow)
+        {
+            GameObject obj = new GameObject();
+            MySprite ball = new MySprite();
+            ball.ReInit(obj);
+            ball.ResetBeginPos(new Vector3(0, 0, 0));
+            ball.mSpeed.Clear();
+            if (slow)
+                ball.AddBadState(gDefine.eState.eState_Bad_Slow, 5);
+            Command cmd = new Command();
+            cmd.AddCommand(Command.eCommand.eCommand_MoveRight);
+            Time.deltaTime = 0.1f;
+            for (int i = 0; i < 3; i++)
+                ball.Update(cmd);
+            return obj.transform.position.x;
+        }
+        float fast = Walk(false), slowed = Walk(true);
+        gDefine.mBallV = speed;
+        Assert.True(fast > 0);
+        Assert.Equal(fast / 2, slowed, 1);
+    }
+
+    [Fact]
     public void StarsFollowTheTimeLeft()
     {
         gDefine.gCurChapter = gDefine.gStage.GetCurChapter(2);
