@@ -41,8 +41,7 @@ public class CSpeed
 	}
 
 	/// <summary>
-	/// At most one expired entry is removed from each list per call, so several that expire
-	/// together are dropped over later frames.
+	/// Every entry counts down each call, and all that expire are removed together.
 	/// </summary>
 	public void Update (float t)
 	{
@@ -59,7 +58,6 @@ public class CSpeed
 				mSkill.RemoveAt (i);
 				i--;
 				flag = true;
-				break;
 			}
 		}
 		for (int i = 0; i < mCard.Count; i++) {
@@ -68,7 +66,6 @@ public class CSpeed
 				mCard.RemoveAt (i);
 				i--;
 				flag = true;
-				break;
 			}
 		}
 		if (flag) {
