@@ -232,8 +232,8 @@ public class CBlock
 
         // The world position is turned into a block cell, and the checks below drop positions
         // outside the grid.
-        int x = (int)(x0/(gDefine.mPartSize*2));
-        int y = (int)(y0 / (gDefine.mPartSize*2));
+        int x = (int)Math.Floor(x0/(gDefine.mPartSize*2));
+        int y = (int)Math.Floor(y0 / (gDefine.mPartSize*2));
 
         if (x < 0 || x >= (gDefine.mPartXNum / 2))
         {
