@@ -110,7 +110,7 @@ public class game
     public void AddHideState(float t)
     {
         this.mIsHide = true;
-        this.mIsHideTime = 10f;
+        this.mIsHideTime = t;
     }
 
     /// <summary>
