@@ -26,21 +26,21 @@ public class CBullet
         int x = -1;
         Vector3 d = dir * v * t;
         Vector3 pc = posCur + d;
-        // Within 20 units of an area edge the direction flips, but this frame's move is still
-        // applied.
-        if (pc.x < 20f)
+        // Within 20 units of an area edge a direction toward that edge flips, but this frame's
+        // move is still applied.
+        if (pc.x < 20f && dir.x < 0)
         {
             dir.x = -dir.x;
         }
-        if (pc.x > gDefine.mArea.width - 20f)
+        if (pc.x > gDefine.mArea.width - 20f && dir.x > 0)
         {
             dir.x = -dir.x;
         }
-        if (pc.y < 20f)
+        if (pc.y < 20f && dir.y < 0)
         {
             dir.y = -dir.y;
         }
-        if (pc.y > gDefine.mArea.height - 20f)
+        if (pc.y > gDefine.mArea.height - 20f && dir.y > 0)
         {
             dir.y = -dir.y;
         }
