@@ -58,7 +58,7 @@ public class CAnimManager
 	public void UpdateAnim (CAnim a, GameObject obj, float t = -1)
 	{
 		if (t > 0) {
-			a.Update (Time.deltaTime);
+			a.Update (t);
 		} else {
 			a.Update (Time.deltaTime);
 		}
