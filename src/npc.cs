@@ -1070,8 +1070,9 @@ public class NpcPathData
         else
         {
             // A non-looping path walks forward and then back, so the cycle length is 2*Count-2.
-            // Example: 4 nodes give a cycle of 6, indices 0..3 forward and 4..5 back.
-            index %= path.Count + path.Count - 2;
+            // Example: 4 nodes give a cycle of 6, indices 0..3 forward and 4..5 back. A single
+            // node is a cycle of 1 that stays on it.
+            index %= Mathf.Max(path.Count + path.Count - 2, 1);
             if(index < path.Count)
             {
                 return path[index];

@@ -37,4 +37,12 @@ public class RuleTests
         gDefine.gPlayerData.AddCard(90);
         Assert.Equal(16f, gDefine.GetCardCoolDown(90));
     }
+
+    [Fact]
+    public void AOneNodePathKeepsTheNpcOnItsNode()
+    {
+        NpcPathData path = new NpcPathData();
+        path.path.Add(new UnityEngine.Vector3(32, 64, 0));
+        Assert.Equal(64, path.GetPos(path.GetNextPosIndex(0)).y);
+    }
 }
