@@ -270,9 +270,9 @@ public class CNpc
                 dir.y = -Mathf.Abs(dir.y);
             }
             
-            // Probes 24 units ahead on the x axis alone. If dir.x is zero, the division gives NaN
-            // and the probe position is not a real point.
-            Vector3 px1 = pos + new Vector3(24 * dir.x / Mathf.Abs(dir.x), 0);
+            // Probes 24 units ahead on the x axis alone. If dir.x is zero, the NPC does not move
+            // on that axis and the probe stays at its own position.
+            Vector3 px1 = pos + new Vector3(dir.x == 0 ? 0 : 24 * dir.x / Mathf.Abs(dir.x), 0);
             // Each blocked probe turns the NPC around, raises count and skips this frame's move.
             // Once count reaches 10, the next frame picks a random heading so the NPC does not get
             // stuck bouncing.
@@ -286,7 +286,7 @@ public class CNpc
                 return;
             }
             
-            Vector3 py1 = pos + new Vector3(0, dir.y * 24 / Mathf.Abs(dir.y));
+            Vector3 py1 = pos + new Vector3(0, dir.y == 0 ? 0 : dir.y * 24 / Mathf.Abs(dir.y));
             if(!gDefine.mGame.CheckLivePos(py1, ref px, ref py) || gDefine.gBlock.IsPointInBlock(py1))
             {
                 refNpcPath = null; 

@@ -284,4 +284,24 @@ public class PlayRuleTests
                 Assert.Equal(start + 2 * halfHour, p.mFreeTiLiTime);
         }
     }
+
+    // Stage 7's third enemy walks a looped path right along y 420, then up x 392: moving on one
+    // axis, it keeps its route past blocks at the bottom and the left edge of the field.
+    [Fact]
+    public void AnEnemyOnAStraightPathKeepsItsRoute()
+    {
+        gDefine.mGame.Begin(7);
+        game.Run("wait 6");
+        gDefine.gBlock.Edit_AddBlock(1, new Vector3(330, 10, 0));
+        gDefine.gBlock.Edit_AddBlock(1, new Vector3(10, 500, 0));
+        CNpc npc = gDefine.gNpc.Get(3);
+        game.Run("wait 2");
+        bool alongX = npc.refNpcPath != null;
+        game.Run("wait 3");
+        bool alongY = npc.refNpcPath != null && npc.pos.y > 500;
+        gDefine.mGame.mIsInGame = false;
+        gDefine.mGame.CloseAll();
+        Assert.True(alongX);
+        Assert.True(alongY);
+    }
 }
