@@ -144,9 +144,6 @@ public class CNpc
             return;
         }
         
-        // This uses the raw frame time, and AIRandomBullet subtracts the scaled t again. The
-        // cooldown therefore runs faster than the slow-motion time.
-        mBulletCoolDownT -= UnityEngine.Time.deltaTime;
         anim.Update(t * 2);
         if(animse != null)
         {
@@ -963,11 +960,11 @@ public class StageBeginPos
         // Snaps to the nearest grid corner. Example: with a part size of 32, a point at (40,50)
         // has remainders (8,18). Since 8 is below 16 and 18 is above 16, it snaps to (32,64). A
         // remainder exactly at the half stays on the lower cell.
-        if(mx < gDefine.mPartSize/2 && my > gDefine.mPartSize/2)
+        if(mx <= gDefine.mPartSize/2 && my > gDefine.mPartSize/2)
         {
             ny++;
         }
-        else if(mx > gDefine.mPartSize/2 && my < gDefine.mPartSize/2)
+        else if(mx > gDefine.mPartSize/2 && my <= gDefine.mPartSize/2)
         {
             nx++;
         }
