@@ -305,7 +305,7 @@ public class PlayerData
 		{
 			mFreeTiLiTime = System.DateTime.Now.Ticks;	
 		}
-		mPlayerTiLi -= 1;
+		mPlayerTiLi -= tili;
 	}
 	public int GetPlayerMaxTiLi()
 	{

@@ -269,6 +269,14 @@ public class PlayRuleTests
     }
 
     [Fact]
+    public void StaminaSpentIsTheCostAsked()
+    {
+        PlayerData p = new PlayerData();
+        p.SpendTiLi(3);
+        Assert.Equal(7, p.GetPlayerTiLi());
+    }
+
+    [Fact]
     public void StaminaRefillsOnePointPerHalfHour()
     {
         PlayerData p = gDefine.gPlayerData;
