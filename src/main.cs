@@ -171,7 +171,6 @@ public class  main  : MonoBehaviour {
         gDefine.gSE.Update();
         gDefine.gNoticeUp.Update();
         gDefine.mBigTip.Update();
-        gDefine.gPrepareUI.Update();
         gDefine.mBuyFoodUI.Update();
         gDefine.gBuyCrystalUI.Update();
         gDefine.mBuyKeLeUI.Update();
