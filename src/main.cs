@@ -369,12 +369,13 @@ public class  main  : MonoBehaviour {
                 mNpcPathstr = GUI.TextField(new Rect(200, 0, 100, 30), mNpcPathstr);
                 if (GUI.Button(new Rect(200, 30, 100, 20), "savepath"))
                 {
-                    // An empty box clears the NPC's path (-1); any other non-numeric text makes
-                    // int.Parse throw.
+                    // An empty box clears the NPC's path (-1); any other non-numeric text leaves
+                    // it as it was.
+                    int pathId;
                     if (string.IsNullOrEmpty(mNpcPathstr))
                         npc.mNpcPathId = -1;
-                    else
-                        npc.mNpcPathId = int.Parse(mNpcPathstr);
+                    else if (int.TryParse(mNpcPathstr, out pathId))
+                        npc.mNpcPathId = pathId;
                 }
             }
         }
@@ -434,9 +435,9 @@ public class  main  : MonoBehaviour {
         mEditStageIdStr = GUI.TextField(new Rect(100, 160, 200, 30), mEditStageIdStr);
         if (GUI.Button(new Rect(100, 190, 100, 30), "LoadImage"))
         {
-            // The stage id box must hold a number; empty or non-numeric text throws.
-            int stageId = int.Parse(mEditStageIdStr);
-            CStageData stageData = gDefine.gStage.Get(stageId);
+            // The stage id box must hold a number; empty or non-numeric text loads nothing.
+            int stageId;
+            CStageData stageData = int.TryParse(mEditStageIdStr, out stageId) ? gDefine.gStage.Get(stageId) : null;
             if (stageData != null)
             {
                 // Loads the stage background so edits can be placed over it; mEditImageUV gets the
