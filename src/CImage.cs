@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Sprite table loaded once from the "ImageData" XML resource, indexed by each entry's id
@@ -53,11 +54,11 @@ public class CImage
 			else
 				mData [id].height = -1;
 			if (node.HasAttribute ("cx"))
-				mData [id].cx = float.Parse (node.GetAttribute ("cx"));
+				mData [id].cx = float.Parse (node.GetAttribute ("cx"), CultureInfo.InvariantCulture);
 			else
 				mData [id].cx = 0;
 			if (node.HasAttribute ("cy"))
-				mData [id].cy = float.Parse (node.GetAttribute ("cy"));
+				mData [id].cy = float.Parse (node.GetAttribute ("cy"), CultureInfo.InvariantCulture);
 			else
 				mData [id].cy = 0;
 
@@ -70,7 +71,7 @@ public class CImage
 				mData [id].uv.y = XmlConvert.ToInt32 (node.GetAttribute ("uvy"));
 			}
 			if (node.HasAttribute ("frameT")) {
-				mData [id].frameT = float.Parse (node.GetAttribute ("frameT"));
+				mData [id].frameT = float.Parse (node.GetAttribute ("frameT"), CultureInfo.InvariantCulture);
 			}
 
 			XmlNodeList list = node.ChildNodes;
@@ -79,10 +80,10 @@ public class CImage
 				int index = 0;
 				foreach (XmlElement child in list) {
 					CFrame frame = new CFrame ();
-					frame.uv.x = float.Parse (child.GetAttribute ("uvx"));
-					frame.uv.width = float.Parse (child.GetAttribute ("uvw"));
-					frame.uv.height = float.Parse (child.GetAttribute ("uvh"));
-					frame.uv.y = float.Parse (child.GetAttribute ("uvy"));
+					frame.uv.x = float.Parse (child.GetAttribute ("uvx"), CultureInfo.InvariantCulture);
+					frame.uv.width = float.Parse (child.GetAttribute ("uvw"), CultureInfo.InvariantCulture);
+					frame.uv.height = float.Parse (child.GetAttribute ("uvh"), CultureInfo.InvariantCulture);
+					frame.uv.y = float.Parse (child.GetAttribute ("uvy"), CultureInfo.InvariantCulture);
 					// The first frame's region replaces the element's own uvx/uvy region.
 					if (index == 0) {
 						mData [id].uv = frame.uv;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Mono.Xml;
 using System;
+using System.Globalization;
 using System.Security;
 
 public class CResNpcData
@@ -60,17 +61,16 @@ public class CResNpcData
 		{
 			{
 				CResNpcData data = new CResNpcData();
-				// float.Parse follows the current culture, so a comma decimal separator can change
-				// how zoom, speed and atk values are read.
+				// Decimals are written with a dot, so they are read in the invariant culture.
 				data.id = int.Parse(root.Attribute("ID"));
 				data.pic1 = int.Parse(root.Attribute("pic_1"));
 				data.pic2 = int.Parse(root.Attribute("pic_2"));
 				data.pic3 = int.Parse(root.Attribute("pic_3"));
 				data.size = int.Parse(root.Attribute("size"));
 				data.name = root.Attribute("name");
-				data.zoom = float.Parse(root.Attribute("zoom"));
-				data.speed = float.Parse(root.Attribute("speed"));
-				data.speedh = float.Parse(root.Attribute("h_speed"));
+				data.zoom = float.Parse(root.Attribute("zoom"), CultureInfo.InvariantCulture);
+				data.speed = float.Parse(root.Attribute("speed"), CultureInfo.InvariantCulture);
+				data.speedh = float.Parse(root.Attribute("h_speed"), CultureInfo.InvariantCulture);
 				data.skill = int.Parse(root.Attribute("skill"));
 				data.act1 = int.Parse(root.Attribute("act_1"));
 				data.act2 = int.Parse(root.Attribute("act_2"));
@@ -78,12 +78,12 @@ public class CResNpcData
 				data.jump1 = int.Parse(root.Attribute("jump_1"));
 				data.jump2 = int.Parse(root.Attribute("jump_2"));
 				data.jump3 = int.Parse(root.Attribute("jump_3"));
-				data.atk = float.Parse(root.Attribute("atk"));
+				data.atk = float.Parse(root.Attribute("atk"), CultureInfo.InvariantCulture);
 				data.randskill = int.Parse(root.Attribute("randskill"));
 				data.findskill = int.Parse(root.Attribute("findskill"));
 				data.selfskill = int.Parse(root.Attribute("selfskill"));
 				data.fellow = int.Parse(root.Attribute("fellow"));
-				data.view = float.Parse(root.Attribute("view"));
+				data.view = float.Parse(root.Attribute("view"), CultureInfo.InvariantCulture);
 				data.text = root.Attribute("text");
 				
 				// Ids outside 0 to 999 are dropped silently, and a duplicate id overwrites the

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Mono.Xml;
 using Xunit;
 
@@ -44,5 +45,22 @@ public class RuleTests
         NpcPathData path = new NpcPathData();
         path.path.Add(new UnityEngine.Vector3(32, 64, 0));
         Assert.Equal(64, path.GetPos(path.GetNextPosIndex(0)).y);
+    }
+
+    [Fact]
+    public void ImageDecimalsReadTheSameInACommaCulture()
+    {
+        CultureInfo was = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        CImage images = new CImage();
+        try
+        {
+            images.LoadData();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = was;
+        }
+        Assert.Equal(0.1f, images.GetImageData(96).frameT);
     }
 }
