@@ -147,14 +147,14 @@ public class CImage
 							mData [id].uv = mData [id].frame [0].uv;
 						
 						// With a declared sheet size the pivot is divided by the region size;
-						// without one it is divided by the -1 default width and height, which only
-						// flips its sign.
+						// without one by the pixel region, or by the loaded texture's own size
+						// when no region is given.
 						if (mData [id].width > 0 && mData [id].height > 0) {
 							mData [id].cx = mData [id].cx / mData [id].uv.width;
 							mData [id].cy = mData [id].cy / mData [id].uv.height;
 						} else {
-							mData [id].cx = mData [id].cx / mData [id].width;
-							mData [id].cy = mData [id].cy / mData [id].height;
+							mData [id].cx = mData [id].cx / (mData [id].uv.x < 0 ? mData [id].tex.width : mData [id].uv.width);
+							mData [id].cy = mData [id].cy / (mData [id].uv.x < 0 ? mData [id].tex.height : mData [id].uv.height);
 						}
 						
 						// Full-texture fallback for entries with no region.
