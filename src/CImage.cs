@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Sprite table loaded once from the "ImageData" XML resource, indexed by each entry's id
@@ -53,11 +54,11 @@ public class CImage
 			else
 				mData [id].height = -1;
 			if (node.HasAttribute ("cx"))
-				mData [id].cx = float.Parse (node.GetAttribute ("cx"));
+				mData [id].cx = float.Parse (node.GetAttribute ("cx"), CultureInfo.InvariantCulture);
 			else
 				mData [id].cx = 0;
 			if (node.HasAttribute ("cy"))
-				mData [id].cy = float.Parse (node.GetAttribute ("cy"));
+				mData [id].cy = float.Parse (node.GetAttribute ("cy"), CultureInfo.InvariantCulture);
 			else
 				mData [id].cy = 0;
 
@@ -70,7 +71,7 @@ public class CImage
 				mData [id].uv.y = XmlConvert.ToInt32 (node.GetAttribute ("uvy"));
 			}
 			if (node.HasAttribute ("frameT")) {
-				mData [id].frameT = float.Parse (node.GetAttribute ("frameT"));
+				mData [id].frameT = float.Parse (node.GetAttribute ("frameT"), CultureInfo.InvariantCulture);
 			}
 
 			XmlNodeList list = node.ChildNodes;
@@ -79,10 +80,10 @@ public class CImage
 				int index = 0;
 				foreach (XmlElement child in list) {
 					CFrame frame = new CFrame ();
-					frame.uv.x = float.Parse (child.GetAttribute ("uvx"));
-					frame.uv.width = float.Parse (child.GetAttribute ("uvw"));
-					frame.uv.height = float.Parse (child.GetAttribute ("uvh"));
-					frame.uv.y = float.Parse (child.GetAttribute ("uvy"));
+					frame.uv.x = float.Parse (child.GetAttribute ("uvx"), CultureInfo.InvariantCulture);
+					frame.uv.width = float.Parse (child.GetAttribute ("uvw"), CultureInfo.InvariantCulture);
+					frame.uv.height = float.Parse (child.GetAttribute ("uvh"), CultureInfo.InvariantCulture);
+					frame.uv.y = float.Parse (child.GetAttribute ("uvy"), CultureInfo.InvariantCulture);
 					// The first frame's region replaces the element's own uvx/uvy region.
 					if (index == 0) {
 						mData [id].uv = frame.uv;
@@ -146,14 +147,14 @@ public class CImage
 							mData [id].uv = mData [id].frame [0].uv;
 						
 						// With a declared sheet size the pivot is divided by the region size;
-						// without one it is divided by the -1 default width and height, which only
-						// flips its sign.
+						// without one by the pixel region, or by the loaded texture's own size
+						// when no region is given.
 						if (mData [id].width > 0 && mData [id].height > 0) {
 							mData [id].cx = mData [id].cx / mData [id].uv.width;
 							mData [id].cy = mData [id].cy / mData [id].uv.height;
 						} else {
-							mData [id].cx = mData [id].cx / mData [id].width;
-							mData [id].cy = mData [id].cy / mData [id].height;
+							mData [id].cx = mData [id].cx / (mData [id].uv.x < 0 ? mData [id].tex.width : mData [id].uv.width);
+							mData [id].cy = mData [id].cy / (mData [id].uv.x < 0 ? mData [id].tex.height : mData [id].uv.height);
 						}
 						
 						// Full-texture fallback for entries with no region.

@@ -144,9 +144,6 @@ public class CNpc
             return;
         }
         
-        // This uses the raw frame time, and AIRandomBullet subtracts the scaled t again. The
-        // cooldown therefore runs faster than the slow-motion time.
-        mBulletCoolDownT -= UnityEngine.Time.deltaTime;
         anim.Update(t * 2);
         if(animse != null)
         {
@@ -270,9 +267,9 @@ public class CNpc
                 dir.y = -Mathf.Abs(dir.y);
             }
             
-            // Probes 24 units ahead on the x axis alone. If dir.x is zero, the division gives NaN
-            // and the probe position is not a real point.
-            Vector3 px1 = pos + new Vector3(24 * dir.x / Mathf.Abs(dir.x), 0);
+            // Probes 24 units ahead on the x axis alone. If dir.x is zero, the NPC does not move
+            // on that axis and the probe stays at its own position.
+            Vector3 px1 = pos + new Vector3(dir.x == 0 ? 0 : 24 * dir.x / Mathf.Abs(dir.x), 0);
             // Each blocked probe turns the NPC around, raises count and skips this frame's move.
             // Once count reaches 10, the next frame picks a random heading so the NPC does not get
             // stuck bouncing.
@@ -286,7 +283,7 @@ public class CNpc
                 return;
             }
             
-            Vector3 py1 = pos + new Vector3(0, dir.y * 24 / Mathf.Abs(dir.y));
+            Vector3 py1 = pos + new Vector3(0, dir.y == 0 ? 0 : dir.y * 24 / Mathf.Abs(dir.y));
             if(!gDefine.mGame.CheckLivePos(py1, ref px, ref py) || gDefine.gBlock.IsPointInBlock(py1))
             {
                 refNpcPath = null; 
@@ -963,11 +960,11 @@ public class StageBeginPos
         // Snaps to the nearest grid corner. Example: with a part size of 32, a point at (40,50)
         // has remainders (8,18). Since 8 is below 16 and 18 is above 16, it snaps to (32,64). A
         // remainder exactly at the half stays on the lower cell.
-        if(mx < gDefine.mPartSize/2 && my > gDefine.mPartSize/2)
+        if(mx <= gDefine.mPartSize/2 && my > gDefine.mPartSize/2)
         {
             ny++;
         }
-        else if(mx > gDefine.mPartSize/2 && my < gDefine.mPartSize/2)
+        else if(mx > gDefine.mPartSize/2 && my <= gDefine.mPartSize/2)
         {
             nx++;
         }
@@ -1070,8 +1067,9 @@ public class NpcPathData
         else
         {
             // A non-looping path walks forward and then back, so the cycle length is 2*Count-2.
-            // Example: 4 nodes give a cycle of 6, indices 0..3 forward and 4..5 back.
-            index %= path.Count + path.Count - 2;
+            // Example: 4 nodes give a cycle of 6, indices 0..3 forward and 4..5 back. A single
+            // node is a cycle of 1 that stays on it.
+            index %= Mathf.Max(path.Count + path.Count - 2, 1);
             if(index < path.Count)
             {
                 return path[index];
