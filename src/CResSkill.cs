@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.Xml;
 
 public class CResSkillData
@@ -58,7 +59,7 @@ public class CResSkill
             XmlElement xe = (XmlElement)item;
             CResSkillData data = new CResSkillData();
             // Any missing or malformed attribute makes int.Parse or float.Parse throw and stops
-            // the load. float.Parse follows the current culture's decimal separator.
+            // the load. Decimals are written with a dot, so they are read in the invariant culture.
             data.id = int.Parse(xe.GetAttribute("ID"));
             data.name = xe.GetAttribute("name");
             data.text = xe.GetAttribute("text");
@@ -70,12 +71,12 @@ public class CResSkill
             data.pathimage = int.Parse(xe.GetAttribute("pathimage"));
             data.targetimage = int.Parse(xe.GetAttribute("targetimage"));
             data.skill = int.Parse(xe.GetAttribute("skill"));
-            data.value_1 = float.Parse(xe.GetAttribute("value_1"));
-            data.value_2 = float.Parse(xe.GetAttribute("value_2"));
-            data.CD = float.Parse(xe.GetAttribute("CD"));
-            data.add_1 = float.Parse(xe.GetAttribute("add_1"));
-            data.add_2 = float.Parse(xe.GetAttribute("add_2"));
-            data.add_CD = float.Parse(xe.GetAttribute("add_CD"));
+            data.value_1 = float.Parse(xe.GetAttribute("value_1"), CultureInfo.InvariantCulture);
+            data.value_2 = float.Parse(xe.GetAttribute("value_2"), CultureInfo.InvariantCulture);
+            data.CD = float.Parse(xe.GetAttribute("CD"), CultureInfo.InvariantCulture);
+            data.add_1 = float.Parse(xe.GetAttribute("add_1"), CultureInfo.InvariantCulture);
+            data.add_2 = float.Parse(xe.GetAttribute("add_2"), CultureInfo.InvariantCulture);
+            data.add_CD = float.Parse(xe.GetAttribute("add_CD"), CultureInfo.InvariantCulture);
             // Ids outside 0..999 are dropped; a duplicate id replaces the earlier row.
             if(data.id >= 0 && data.id < mSkillDict.Length)
                 mSkillDict[data.id] = data;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Security;
 using System.Security.Policy;
@@ -114,7 +115,7 @@ public class Stage
 
                 // The file gives a percentage that is stored inverted: 30 becomes 0.7. Inputs of 0
                 // or less, or 100 or more, fall back to 0.2.
-                self.win_rate = 1.0f - float.Parse(el.Attribute("win_rate")) / 100.0f;
+                self.win_rate = 1.0f - float.Parse(el.Attribute("win_rate"), CultureInfo.InvariantCulture) / 100.0f;
                 if( self.win_rate <= 0f || self.win_rate >= 1f )
                 {
                     self.win_rate = 0.2f;

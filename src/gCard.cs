@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Xml;
 using System.Security;
@@ -269,12 +270,12 @@ public class CCard
 			dat.pinzhi = int.Parse(xe.GetAttribute("class"));
 			dat.skill = int.Parse(xe.GetAttribute("skill"));
 			dat.type = int.Parse(xe.GetAttribute("type"));
-			dat.value_1 = float.Parse(xe.GetAttribute("value_1"));
-			dat.value_2 = float.Parse(xe.GetAttribute("value_2"));
-			dat.CD = float.Parse(xe.GetAttribute("CD"));
-			dat.add_1 = float.Parse(xe.GetAttribute("add_1"));
-			dat.add_2 = float.Parse(xe.GetAttribute("add_2"));
-			dat.add_CD = float.Parse(xe.GetAttribute("add_CD"));
+			dat.value_1 = float.Parse(xe.GetAttribute("value_1"), CultureInfo.InvariantCulture);
+			dat.value_2 = float.Parse(xe.GetAttribute("value_2"), CultureInfo.InvariantCulture);
+			dat.CD = float.Parse(xe.GetAttribute("CD"), CultureInfo.InvariantCulture);
+			dat.add_1 = float.Parse(xe.GetAttribute("add_1"), CultureInfo.InvariantCulture);
+			dat.add_2 = float.Parse(xe.GetAttribute("add_2"), CultureInfo.InvariantCulture);
+			dat.add_CD = float.Parse(xe.GetAttribute("add_CD"), CultureInfo.InvariantCulture);
 
 			// Cards with ids outside the array are silently dropped; a repeated id overwrites the
 			// earlier card.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class uinode
 {
@@ -822,10 +823,10 @@ public class uinode
     public void Load(ref System.Xml.XmlElement e)
     {
         mId = int.Parse(e.GetAttribute("Id"));
-        mRect.x = float.Parse(e.GetAttribute("x"));
-        mRect.y = float.Parse(e.GetAttribute("y"));
-        mRect.width = float.Parse(e.GetAttribute("w"));
-        mRect.height = float.Parse(e.GetAttribute("h"));
+        mRect.x = float.Parse(e.GetAttribute("x"), CultureInfo.InvariantCulture);
+        mRect.y = float.Parse(e.GetAttribute("y"), CultureInfo.InvariantCulture);
+        mRect.width = float.Parse(e.GetAttribute("w"), CultureInfo.InvariantCulture);
+        mRect.height = float.Parse(e.GetAttribute("h"), CultureInfo.InvariantCulture);
         mComImageId = int.Parse(e.GetAttribute("comTexId"));
         mSelectImageId = int.Parse(e.GetAttribute("selTexId"));
         mIsButton = bool.Parse(e.GetAttribute("isButton"));
@@ -854,15 +855,15 @@ public class uinode
         }
         if (e.HasAttribute("fontR"))
         { 
-            mColorR = float.Parse(e.GetAttribute("fontR"));
+            mColorR = float.Parse(e.GetAttribute("fontR"), CultureInfo.InvariantCulture);
         }
         if (e.HasAttribute("fontG"))
         {
-            mColorG = float.Parse(e.GetAttribute("fontG"));
+            mColorG = float.Parse(e.GetAttribute("fontG"), CultureInfo.InvariantCulture);
         }
         if (e.HasAttribute("fontB"))
         {
-            mColorB = float.Parse(e.GetAttribute("fontB"));
+            mColorB = float.Parse(e.GetAttribute("fontB"), CultureInfo.InvariantCulture);
         }
         if (e.HasAttribute("Anchor"))
         {

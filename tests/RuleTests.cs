@@ -79,19 +79,22 @@ public class RuleTests
     }
 
     [Fact]
-    public void ImageDecimalsReadTheSameInACommaCulture()
+    public void DataDecimalsReadTheSameInACommaCulture()
     {
         CultureInfo was = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         CImage images = new CImage();
+        CResSkill skills = new CResSkill();
         try
         {
             images.LoadData();
+            skills.Load();
         }
         finally
         {
             CultureInfo.CurrentCulture = was;
         }
         Assert.Equal(0.1f, images.GetImageData(96).frameT);
+        Assert.Equal(0.5f, skills.Get(1).add_1);
     }
 }
