@@ -906,10 +906,10 @@ public class uinode
 	{
         System.Xml.XmlElement newNode = doc.CreateElement("node");
         newNode.SetAttribute("Id", mId.ToString());
-        newNode.SetAttribute("x", mRect.x.ToString());
-        newNode.SetAttribute("y", mRect.y.ToString());
-        newNode.SetAttribute("w", mRect.width.ToString());
-        newNode.SetAttribute("h", mRect.height.ToString());
+        newNode.SetAttribute("x", mRect.x.ToString(CultureInfo.InvariantCulture));
+        newNode.SetAttribute("y", mRect.y.ToString(CultureInfo.InvariantCulture));
+        newNode.SetAttribute("w", mRect.width.ToString(CultureInfo.InvariantCulture));
+        newNode.SetAttribute("h", mRect.height.ToString(CultureInfo.InvariantCulture));
         newNode.SetAttribute("comTexId", mComImageId.ToString());
         newNode.SetAttribute("selTexId", mSelectImageId.ToString());
         newNode.SetAttribute("isButton", mIsButton.ToString());
@@ -919,9 +919,9 @@ public class uinode
         newNode.SetAttribute("isBigButton", mIsBigButton.ToString());
         newNode.SetAttribute("text", mText);
         newNode.SetAttribute("fontSize", mFontSize.ToString());
-        newNode.SetAttribute("fontR", mColorR.ToString());
-        newNode.SetAttribute("fontG", mColorG.ToString());
-        newNode.SetAttribute("fontB", mColorB.ToString());
+        newNode.SetAttribute("fontR", mColorR.ToString(CultureInfo.InvariantCulture));
+        newNode.SetAttribute("fontG", mColorG.ToString(CultureInfo.InvariantCulture));
+        newNode.SetAttribute("fontB", mColorB.ToString(CultureInfo.InvariantCulture));
         newNode.SetAttribute("Anchor", mAnchor.ToString());
         SaveCtlName();
         newNode.SetAttribute("strId", mStrId.ToString());
