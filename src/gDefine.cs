@@ -150,7 +150,7 @@ public static class gDefine
     public static ui_ChooseCard gChooseCardUI = new ui_ChooseCard();
     public static ui_ChooseCardStep1 gChooseCardStep1UI = new ui_ChooseCardStep1();
     public static ui_cardmap gCardmapUI = new ui_cardmap();
-    public static ui_31 g31UI = new ui_31();
+    public static ui_ChooseSprite gChooseSpriteUI = new ui_ChooseSprite();
     public static ui_BigTip mBigTip = new ui_BigTip();
     public static ui_buyFood mBuyFoodUI = new ui_buyFood();
     public static ui_buyCrystal gBuyCrystalUI = new ui_buyCrystal();

@@ -135,7 +135,7 @@ public class  main  : MonoBehaviour {
             gDefine.gGrowUpUI.ChangeResolution();
             gDefine.gChooseCardUI.ChangeResolution();
             gDefine.gCardmapUI.ChangeResolution();
-            gDefine.g31UI.ChangeResolution();
+            gDefine.gChooseSpriteUI.ChangeResolution();
             gDefine.mBigTip.ChangeResolution();
             gDefine.gChooseCardStep1UI.ChangeResolution();
             gDefine.mBuyFoodUI.ChangeResolution();
@@ -165,7 +165,7 @@ public class  main  : MonoBehaviour {
         gDefine.gGrowUpUI.Update();
         gDefine.gChooseCardUI.Update();
         gDefine.gCardmapUI.Update();
-        gDefine.g31UI.Update();
+        gDefine.gChooseSpriteUI.Update();
         gDefine.gChooseCardStep1UI.Update();
         gDefine.gUIManager.Update();
         gDefine.gSE.Update();
@@ -245,8 +245,8 @@ public class  main  : MonoBehaviour {
         gDefine.gChooseCardUI.Show(false);
         gDefine.gCardmapUI.Load();
         gDefine.gCardmapUI.Show(false);
-        gDefine.g31UI.Load();
-        gDefine.g31UI.Show(false);
+        gDefine.gChooseSpriteUI.Load();
+        gDefine.gChooseSpriteUI.Show(false);
         gDefine.gChooseCardStep1UI.Load();
         gDefine.gChooseCardStep1UI.Show(false);
         gDefine.mBuyFoodUI.Load();

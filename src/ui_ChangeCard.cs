@@ -44,9 +44,9 @@ public class ui_ChangeCard
         else if (id == 6)
         {
             Show(false);
-            gDefine.g31UI.ReClear();
-            gDefine.g31UI.mIsFromMain = true;
-            gDefine.g31UI.Show(true);
+            gDefine.gChooseSpriteUI.ReClear();
+            gDefine.gChooseSpriteUI.mIsFromMain = true;
+            gDefine.gChooseSpriteUI.Show(true);
         }
         else if (id == 8)
         {

@@ -17,7 +17,7 @@ public class ui_buyCrystal
 
     public bool mIsFromMain;
 
-    public bool mIsFrom31;
+    public bool mIsFromChooseSprite;
 
     public ArrayList mItemUsed = new ArrayList();
     ArrayList mItemUnUsed = new ArrayList();
@@ -35,7 +35,7 @@ public class ui_buyCrystal
         mIsFormBigTip = false;
         mIsFormLose = false;
         mIsFromMain = false;
-        mIsFrom31 = false;
+        mIsFromChooseSprite = false;
     }
     public bool IsVisible()
     {
@@ -73,9 +73,9 @@ public class ui_buyCrystal
             {
                 gDefine.mMainUI.Show(true);
             }
-            else if (mIsFrom31)
+            else if (mIsFromChooseSprite)
             {
-                gDefine.g31UI.Show(true);
+                gDefine.gChooseSpriteUI.Show(true);
             }
         }
         

@@ -121,9 +121,9 @@ public class ui_growup
 		else if(id == 7) //进阶
 		{
 			this.Show(false);
-			gDefine.g31UI.ReClear();
-			gDefine.g31UI.mIsFromLvLUp = true;
-			gDefine.g31UI.Show();
+			gDefine.gChooseSpriteUI.ReClear();
+			gDefine.gChooseSpriteUI.mIsFromLvLUp = true;
+			gDefine.gChooseSpriteUI.Show();
 		}
 		else if(id == 1) //返回
 		{

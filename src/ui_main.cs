@@ -78,9 +78,9 @@ public class ui_main
         else if (id == 29) //强化
         {
             Show(false);
-            gDefine.g31UI.ReClear();
-            gDefine.g31UI.mIsFromMain = true;
-            gDefine.g31UI.Show(true);
+            gDefine.gChooseSpriteUI.ReClear();
+            gDefine.gChooseSpriteUI.mIsFromMain = true;
+            gDefine.gChooseSpriteUI.Show(true);
         
             return;
         }

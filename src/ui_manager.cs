@@ -718,7 +718,7 @@ public class uiManager
 /// Character-select dialog: 12 and 13 step through the characters 1..3, while 4 and 40 confirm the
 /// choice and return to the screen that opened it.
 /// </summary>
-public class ui_31
+public class ui_ChooseSprite
 {
     uinode mBack;
     public uinode mNode = null;
@@ -833,7 +833,7 @@ public class ui_31
     			{
                     Show(false);
     				gDefine.gBuyCrystalUI.Clear();
-                    gDefine.gBuyCrystalUI.mIsFrom31 = true;
+                    gDefine.gBuyCrystalUI.mIsFromChooseSprite = true;
                     gDefine.gBuyCrystalUI.Show();
     			}
     			else
@@ -946,7 +946,7 @@ public class ui_31
     			{
                     Show(false);
     				gDefine.gBuyCrystalUI.Clear();
-                    gDefine.gBuyCrystalUI.mIsFrom31 = true;
+                    gDefine.gBuyCrystalUI.mIsFromChooseSprite = true;
                     gDefine.gBuyCrystalUI.Show();
     			}
     			else

@@ -65,9 +65,9 @@ public class ui_prepare
         else if (id == 6)
         {
             Show(false);
-            gDefine.g31UI.ReClear();
-            gDefine.g31UI.mIsFromPrepare = true;
-            gDefine.g31UI.Show(true);
+            gDefine.gChooseSpriteUI.ReClear();
+            gDefine.gChooseSpriteUI.mIsFromPrepare = true;
+            gDefine.gChooseSpriteUI.Show(true);
         }
         else if (id == 8)
         {
