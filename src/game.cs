@@ -103,8 +103,7 @@ public class game
             num = (1f - this.mTimeAlterT) / 0.5f;
         }
         num *= 0.5f;
-        Color32 innerColor = new Color32(255, 255, 255, (byte)(255f * num));
-        gDefine.SetTexColor(this.mTimeOverObj, innerColor);
+        gDefine.SetTexColor(this.mTimeOverObj, new Color32(255, 255, 255, (byte)(255f * num)));
     }
 
     public void AddHideState(float t)
@@ -440,8 +439,7 @@ public class game
                     {
                         if (j < num2)
                         {
-                            int num9 = j * num + i;
-                            this.mMaskObj[num9].GetComponent<Renderer>().enabled = false;
+                            this.mMaskObj[j * num + i].GetComponent<Renderer>().enabled = false;
                         }
                     }
                 }
@@ -528,8 +526,7 @@ public class game
             }
             int num2 = num / 100;
             int num3 = num % 100;
-            Vector3 position = this.mDingZi0Obj.transform.position;
-            Vector3 vector = Camera.main.WorldToScreenPoint(position);
+            Vector3 vector = Camera.main.WorldToScreenPoint(this.mDingZi0Obj.transform.position);
             // WorldToScreenPoint measures y from the bottom, while the tip takes y from the top,
             // so y is flipped. The tip is then raised 80 scaled UI units above the pin.
             vector.y = (float)Screen.height - vector.y;
@@ -737,7 +734,6 @@ public class game
         for (int i = 0; i < 100; i++)
         {
             Vector3 vector = Vector3.MoveTowards(p0, p1, (float)(8 * (i + 1)));
-            bool flag = false;
             if (vector.x >= 0f)
             {
                 if (vector.x > gDefine.mArea.width)
@@ -857,15 +853,13 @@ public class game
         if (this.mIsHideTime < 0f)
         {
             this.mIsHide = false;
-            Color32 innerColor = new Color32(255, 255, 255, 255);
-            gDefine.SetTexColor(this.mDingZi0Obj, innerColor);
+            gDefine.SetTexColor(this.mDingZi0Obj, new Color32(255, 255, 255, 255));
             return;
         }
         // Sawtooth blink that repeats every 0.4 s of remaining hide time. Example: 9.85 s → 9850 %
         // 400 = 250 → 0.625 → alpha 159.
         float num = (float)((int)(this.mIsHideTime * 1000f) % 400) / 400f;
-        Color32 innerColor2 = new Color32(255, 255, 255, (byte)(num * 255f));
-        gDefine.SetTexColor(this.mDingZi0Obj, innerColor2);
+        gDefine.SetTexColor(this.mDingZi0Obj, new Color32(255, 255, 255, (byte)(num * 255f)));
     }
     private void UpdateGameBegin()
     {
