@@ -93,17 +93,17 @@ public class game
         }
         // Triangle wave from 0 up to 1 at 0.5 s and back to 0 at 1 s. It is then halved, so alpha
         // peaks at 127. Example: 0.25 s → 0.5 × 0.5 = 0.25 → alpha 63.
-        float num = 0f;
+        float pulse = 0f;
         if (this.mTimeAlterT <= 0.5f)
         {
-            num = this.mTimeAlterT / 0.5f;
+            pulse = this.mTimeAlterT / 0.5f;
         }
         else
         {
-            num = (1f - this.mTimeAlterT) / 0.5f;
+            pulse = (1f - this.mTimeAlterT) / 0.5f;
         }
-        num *= 0.5f;
-        gDefine.SetTexColor(this.mTimeOverObj, new Color32(255, 255, 255, (byte)(255f * num)));
+        pulse *= 0.5f;
+        gDefine.SetTexColor(this.mTimeOverObj, new Color32(255, 255, 255, (byte)(255f * pulse)));
     }
 
     public void AddHideState(float t)
@@ -236,13 +236,13 @@ public class game
 
     public void AddLine(float x, float y, float x1, float y1)
     {
-        GameObject gameObject = gDefine.mObjManager.GetObj(this.mTexRed, this.mTexRed.GetHashCode(), 0.5f, 0.5f);
-        gDefine.InitLine(gameObject, x, y, x1, y1);
-        gameObject.transform.position = new Vector3(0f, 0f, gDefine.mBodyZLvL);
-        gameObject.GetComponent<Renderer>().sharedMaterial.mainTexture = this.mTexRed;
-        gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-        gameObject.GetComponent<Renderer>().enabled = true;
-        this.mLineObj.Add(gameObject);
+        GameObject line = gDefine.mObjManager.GetObj(this.mTexRed, this.mTexRed.GetHashCode(), 0.5f, 0.5f);
+        gDefine.InitLine(line, x, y, x1, y1);
+        line.transform.position = new Vector3(0f, 0f, gDefine.mBodyZLvL);
+        line.GetComponent<Renderer>().sharedMaterial.mainTexture = this.mTexRed;
+        line.transform.localScale = new Vector3(1f, 1f, 1f);
+        line.GetComponent<Renderer>().enabled = true;
+        this.mLineObj.Add(line);
     }
     /// <summary>
     /// Returns lines to the pool under the mTexRed hash they were taken with. mTexRed must
@@ -250,29 +250,29 @@ public class game
     /// </summary>
     public void ClearFrameLine()
     {
-        foreach (GameObject current in this.mLineObj)
+        foreach (GameObject line in this.mLineObj)
         {
-            gDefine.mObjManager.RebackObj(this.mTexRed.GetHashCode(), current);
-            current.GetComponent<Renderer>().enabled = false;
+            gDefine.mObjManager.RebackObj(this.mTexRed.GetHashCode(), line);
+            line.GetComponent<Renderer>().enabled = false;
         }
         this.mLineObj.Clear();
     }
     public void AddPathLine(float x, float y, float x1, float y1)
     {
-        GameObject gameObject = gDefine.mObjManager.GetObj(this.mTexRed, this.mTexRed.GetHashCode(), 0.5f, 0.5f);
-        gDefine.InitLine(gameObject, x, y, x1, y1);
-        gameObject.transform.position = new Vector3(0f, 0f, gDefine.mPathZLvL);
-        gameObject.GetComponent<Renderer>().sharedMaterial.mainTexture = this.mTexRed;
-        gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-        gameObject.GetComponent<Renderer>().enabled = true;
-        this.mPathLineObj.Add(gameObject);
+        GameObject line = gDefine.mObjManager.GetObj(this.mTexRed, this.mTexRed.GetHashCode(), 0.5f, 0.5f);
+        gDefine.InitLine(line, x, y, x1, y1);
+        line.transform.position = new Vector3(0f, 0f, gDefine.mPathZLvL);
+        line.GetComponent<Renderer>().sharedMaterial.mainTexture = this.mTexRed;
+        line.transform.localScale = new Vector3(1f, 1f, 1f);
+        line.GetComponent<Renderer>().enabled = true;
+        this.mPathLineObj.Add(line);
     }
     public void ClearPathLine()
     {
-        foreach (GameObject current in this.mPathLineObj)
+        foreach (GameObject line in this.mPathLineObj)
         {
-            gDefine.mObjManager.RebackObj(this.mTexRed.GetHashCode(), current);
-            current.GetComponent<Renderer>().enabled = false;
+            gDefine.mObjManager.RebackObj(this.mTexRed.GetHashCode(), line);
+            line.GetComponent<Renderer>().enabled = false;
         }
         this.mPathLineObj.Clear();
     }
@@ -291,14 +291,14 @@ public class game
         {
             return;
         }
-        Vector3 vector = data[data.Count - 1];
-        Vector3 vector2 = this.mDingZi0Obj.transform.position;
-        GameObject gameObject = this.mPathLineObj[this.mPathLineObj.Count - 1];
-        gDefine.InitLine(gameObject, vector.x, vector.y, vector2.x, vector2.y);
-        gameObject.transform.position = new Vector3(0f, 0f, 55f);
-        gameObject.GetComponent<Renderer>().sharedMaterial.mainTexture = this.mTexRed;
-        gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-        gameObject.GetComponent<Renderer>().enabled = true;
+        Vector3 lastPoint = data[data.Count - 1];
+        Vector3 pinPos = this.mDingZi0Obj.transform.position;
+        GameObject line = this.mPathLineObj[this.mPathLineObj.Count - 1];
+        gDefine.InitLine(line, lastPoint.x, lastPoint.y, pinPos.x, pinPos.y);
+        line.transform.position = new Vector3(0f, 0f, 55f);
+        line.GetComponent<Renderer>().sharedMaterial.mainTexture = this.mTexRed;
+        line.transform.localScale = new Vector3(1f, 1f, 1f);
+        line.GetComponent<Renderer>().enabled = true;
     }
     /// <summary>
     /// Resets all round state for a stage and starts the countdown. gGamePause stays set until the
@@ -308,13 +308,13 @@ public class game
     {
         this.mGameRelive = false;
         CSaveSprite sprite = gDefine.gPlayerData.GetSprite(gDefine.gCurSpriteId);
-        CResSpriteLvLData cResSpriteLvLData = gDefine.gResSpritelvl.Get(gDefine.gCurSpriteId, sprite.lvl);
+        CResSpriteLvLData spriteLvlData = gDefine.gResSpritelvl.Get(gDefine.gCurSpriteId, sprite.lvl);
         gDefine.gBlock.ReInit();
         gDefine.gBlock.Clear();
         this.mGameBeginStep = game.eGameBeginStep.Three;
         this.mBeginObjTime = 0f;
         gDefine.gCurStage = gDefine.gStage.Get(stageId);
-        gDefine.mBallV = cResSpriteLvLData.speed;
+        gDefine.mBallV = spriteLvlData.speed;
         this.mWinShowtime = -1f;
         gDefine.gGameDropUI.Clear();
         gDefine.gLoseUI.ClearReliveNum();
@@ -349,7 +349,7 @@ public class game
         this.mIsInGame = true;
         this.mStep = false;
         this.mMouseDown = false;
-        CLevelData byId = gDefine.mLevelManager.GetById(stageId);
+        CLevelData levelData = gDefine.mLevelManager.GetById(stageId);
         Rect rect = default(Rect);
         Texture tex = gDefine.gCImage.GetTex(1, ref rect);
         if (this.mBackTexObj == null)
@@ -381,10 +381,10 @@ public class game
         }
         // One third of the frame slice width is used as the border thickness. The frame is grown
         // by 1.4 of it and shifted back by 0.7 of it, so the picture stays centred inside.
-        float num = rect.width * (float)tex.width * 0.3333f;
-        gDefine.SetObj9PieceBig(this.mFrameObj, new Vector2(gDefine.mArea.width + num * 1.4f, gDefine.mArea.height + num * 1.4f), rect, num);
+        float border = rect.width * (float)tex.width * 0.3333f;
+        gDefine.SetObj9PieceBig(this.mFrameObj, new Vector2(gDefine.mArea.width + border * 1.4f, gDefine.mArea.height + border * 1.4f), rect, border);
         this.mFrameObj.GetComponent<Renderer>().sharedMaterial.mainTexture = tex;
-        this.mFrameObj.transform.position = new Vector3(-num * 0.7f, -num * 0.7f, gDefine.mFrameZLvL);
+        this.mFrameObj.transform.position = new Vector3(-border * 0.7f, -border * 0.7f, gDefine.mFrameZLvL);
         this.mFrameObj.GetComponent<Renderer>().enabled = true;
         this.mFrameObj.transform.localScale = new Vector3(1f, 1f, 1f);
         rect = default(Rect);
@@ -409,37 +409,37 @@ public class game
     /// </summary>
     private void CheckPlayerBox(Vector3 bworldpos, Vector3 eworldpos)
     {
-        int num = 32;
-        int num2 = 45;
-        int num3 = (int)bworldpos.x / 16;
-        int num4 = (int)bworldpos.y / 16;
-        int num5 = (int)eworldpos.x / 16;
-        int num6 = (int)eworldpos.y / 16;
+        int columns = 32;
+        int rows = 45;
+        int fromX = (int)bworldpos.x / 16;
+        int fromY = (int)bworldpos.y / 16;
+        int toX = (int)eworldpos.x / 16;
+        int toY = (int)eworldpos.y / 16;
         // Swaps the corners so the loops always run from low to high, whatever direction the drag
         // went.
-        if (num3 > num5)
+        if (fromX > toX)
         {
-            int num7 = num3;
-            num3 = num5;
-            num5 = num7;
+            int swap = fromX;
+            fromX = toX;
+            toX = swap;
         }
-        if (num4 > num6)
+        if (fromY > toY)
         {
-            int num8 = num4;
-            num4 = num6;
-            num6 = num8;
+            int swap = fromY;
+            fromY = toY;
+            toY = swap;
         }
-        for (int i = num3; i <= num5; i++)
+        for (int i = fromX; i <= toX; i++)
         {
-            for (int j = num4; j <= num6; j++)
+            for (int j = fromY; j <= toY; j++)
             {
-                if (i >= 0 && i < num)
+                if (i >= 0 && i < columns)
                 {
                     if (j >= 0)
                     {
-                        if (j < num2)
+                        if (j < rows)
                         {
-                            this.mMaskObj[j * num + i].GetComponent<Renderer>().enabled = false;
+                            this.mMaskObj[j * columns + i].GetComponent<Renderer>().enabled = false;
                         }
                     }
                 }
@@ -473,15 +473,15 @@ public class game
         {
             return;
         }
-        int num = x + y * gDefine.mPartXNum;
+        int index = x + y * gDefine.mPartXNum;
         int[] mask = gDefine.gArea.GetMask();
-        if (!this.mMaskObj[num].renderer.enabled)
+        if (!this.mMaskObj[index].renderer.enabled)
         {
             return;
         }
-        this.mMaskObj[num].renderer.enabled = false;
-        mask[num] = -1;
-        gDefine.gBombSE.Begin(this.mMaskObj[num].transform.position);
+        this.mMaskObj[index].renderer.enabled = false;
+        mask[index] = -1;
+        gDefine.gBombSE.Begin(this.mMaskObj[index].transform.position);
     }
     /// <summary>
     /// Hides every tile that is still shown but that the area mask marks as -1, with an effect and
@@ -491,7 +491,7 @@ public class game
     public void ReCalcBodyEX()
     {
         int[] mask = gDefine.gArea.GetMask();
-        bool flag = false;
+        bool anyBroken = false;
         for (int i = 0; i < gDefine.mPartXNum; i++)
         {
             for (int j = 0; j < gDefine.mPartYNum; j++)
@@ -507,31 +507,31 @@ public class game
                     {
                         this.mDelayCheckTime = 1f;
                     }
-                    flag = true;
+                    anyBroken = true;
                 }
             }
         }
         this.CheckFrame();
-        if (flag)
+        if (anyBroken)
         {
             this.mMaxMaskNum = gDefine.gArea.GetCurMaskNum();
             // Progress in hundredths of a percent: uncovered tiles divided by the number that must
             // be uncovered to win. Example: 1000 tiles, win_rate 0.2, 200 covered → 800 × 10000 /
             // (1000 × 0.8) = 10000 → "100.00%". With 600 covered it is 5000 → "50.00%".
-            int num = (int)((gDefine.mPartXNum * gDefine.mPartYNum - this.mMaxMaskNum) * 10000 / ((float)(gDefine.mPartXNum * gDefine.mPartYNum) * (1f - gDefine.gCurStage.win_rate)));
+            int progress = (int)((gDefine.mPartXNum * gDefine.mPartYNum - this.mMaxMaskNum) * 10000 / ((float)(gDefine.mPartXNum * gDefine.mPartYNum) * (1f - gDefine.gCurStage.win_rate)));
             // Progress is capped at 100%, because the win check can lag behind this count.
-            if (num > 10000)
+            if (progress > 10000)
             {
-                num = 10000;
+                progress = 10000;
             }
-            int num2 = num / 100;
-            int num3 = num % 100;
-            Vector3 vector = Camera.main.WorldToScreenPoint(this.mDingZi0Obj.transform.position);
+            int percent = progress / 100;
+            int hundredths = progress % 100;
+            Vector3 tipPos = Camera.main.WorldToScreenPoint(this.mDingZi0Obj.transform.position);
             // WorldToScreenPoint measures y from the bottom, while the tip takes y from the top,
             // so y is flipped. The tip is then raised 80 scaled UI units above the pin.
-            vector.y = (float)Screen.height - vector.y;
-            vector.y -= 80f * gDefine.CalcUIScale();
-            gDefine.gUIManager.AddTipEX("完成进度：" + num2.ToString() + "." + num3.ToString("00") + "%", vector.x, vector.y, 0.5f, 0.8f, 0.5f, 0.5f);
+            tipPos.y = (float)Screen.height - tipPos.y;
+            tipPos.y -= 80f * gDefine.CalcUIScale();
+            gDefine.gUIManager.AddTipEX("完成进度：" + percent.ToString() + "." + hundredths.ToString("00") + "%", tipPos.x, tipPos.y, 0.5f, 0.8f, 0.5f, 0.5f);
         }
     }
     /// <summary>
@@ -549,50 +549,50 @@ public class game
             this.mMaskId[i] = -1;
         }
         this.mTmpCount.Clear();
-        int num = 0;
-        int num2 = 32;
-        int num3 = 45;
+        int nextId = 0;
+        int columns = 32;
+        int rows = 45;
         // Scans column by column (x outer, y inner). So the tile below (k - 1) and the tile to the
         // left (j - 1) are always labelled before the current tile.
-        for (int j = 0; j < num2; j++)
+        for (int j = 0; j < columns; j++)
         {
-            for (int k = 0; k < num3; k++)
+            for (int k = 0; k < rows; k++)
             {
-                int num4 = k * num2 + j;
-                if (this.mMaskObj[num4].GetComponent<Renderer>().enabled)
+                int cell = k * columns + j;
+                if (this.mMaskObj[cell].GetComponent<Renderer>().enabled)
                 {
                     if (k >= 1)
                     {
-                        int num5 = (k - 1) * num2 + j;
-                        if (this.mMaskObj[num5].GetComponent<Renderer>().enabled)
+                        int below = (k - 1) * columns + j;
+                        if (this.mMaskObj[below].GetComponent<Renderer>().enabled)
                         {
-                            this.mMaskId[num4] = this.mMaskId[num5];
+                            this.mMaskId[cell] = this.mMaskId[below];
                         }
                     }
                     if (j >= 1)
                     {
-                        int num6 = k * num2 + j - 1;
-                        if (this.mMaskObj[num6].GetComponent<Renderer>().enabled)
+                        int left = k * columns + j - 1;
+                        if (this.mMaskObj[left].GetComponent<Renderer>().enabled)
                         {
-                            if (this.mMaskId[num4] == -1)
+                            if (this.mMaskId[cell] == -1)
                             {
-                                this.mMaskId[num4] = this.mMaskId[num6];
+                                this.mMaskId[cell] = this.mMaskId[left];
                             }
                             else
                             {
                                 // Two labelled groups meet here. The left neighbour's label is
                                 // rewritten everywhere to the current one, merging the groups.
-                                if (this.mMaskId[num4] != this.mMaskId[num6])
+                                if (this.mMaskId[cell] != this.mMaskId[left])
                                 {
-                                    this.ChangeMaskId(this.mMaskId[num6], this.mMaskId[num4]);
+                                    this.ChangeMaskId(this.mMaskId[left], this.mMaskId[cell]);
                                 }
                             }
                         }
                     }
                     // The tile has no labelled covered neighbour, so it starts a new group id.
-                    if (this.mMaskId[num4] == -1)
+                    if (this.mMaskId[cell] == -1)
                     {
-                        this.mMaskId[num4] = num++;
+                        this.mMaskId[cell] = nextId++;
                     }
                 }
             }
@@ -601,17 +601,17 @@ public class game
         {
             if (this.mMaskId[l] >= 0)
             {
-                bool flag = false;
+                bool found = false;
                 for (int m = 0; m < this.mTmpCount.Count; m++)
                 {
                     if (this.mTmpCount[m].index == this.mMaskId[l])
                     {
                         this.mTmpCount[m].num++;
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!found)
                 {
                     sMaskData item = new sMaskData();
                     item.index = this.mMaskId[l];
@@ -623,13 +623,13 @@ public class game
         // Picks the group with the most tiles. On a tie the first group found wins, because the
         // test is strictly greater.
         int index = -1;
-        int num7 = -1;
-        foreach (sMaskData current in this.mTmpCount)
+        int maxCount = -1;
+        foreach (sMaskData group in this.mTmpCount)
         {
-            if (current.num > num7)
+            if (group.num > maxCount)
             {
-                num7 = current.num;
-                index = current.index;
+                maxCount = group.num;
+                index = group.index;
             }
         }
         // When no tile is covered, index stays -1 and nothing is hidden.
@@ -653,16 +653,16 @@ public class game
     {
         if (gDefine.mArea.Contains(new Vector2(pos.x, pos.y)))
         {
-            int num = (int)(pos.x / gDefine.mPartSize);
-            int num2 = (int)(pos.y / gDefine.mPartSize);
-            girdx = num;
-            girdy = num2;
-            int num3 = num + num2 * gDefine.mPartXNum;
-            if (num3 >= 0)
+            int cellX = (int)(pos.x / gDefine.mPartSize);
+            int cellY = (int)(pos.y / gDefine.mPartSize);
+            girdx = cellX;
+            girdy = cellY;
+            int index = cellX + cellY * gDefine.mPartXNum;
+            if (index >= 0)
             {
-                if (num3 < this.mMaskObj.Length)
+                if (index < this.mMaskObj.Length)
                 {
-                    if (!this.mMaskObj[num3].renderer.enabled)
+                    if (!this.mMaskObj[index].renderer.enabled)
                     {
                         return false;
                     }
@@ -680,16 +680,16 @@ public class game
     {
         if (gDefine.mArea.Contains(new Vector2(pos.x, pos.y)))
         {
-            int num = (int)(pos.x / gDefine.mPartSize);
-            int num2 = (int)(pos.y / gDefine.mPartSize);
-            girdx = num;
-            girdy = num2;
-            int num3 = num + num2 * gDefine.mPartXNum;
-            if (num3 >= 0)
+            int cellX = (int)(pos.x / gDefine.mPartSize);
+            int cellY = (int)(pos.y / gDefine.mPartSize);
+            girdx = cellX;
+            girdy = cellY;
+            int index = cellX + cellY * gDefine.mPartXNum;
+            if (index >= 0)
             {
-                if (num3 < this.mMaskObj.Length)
+                if (index < this.mMaskObj.Length)
                 {
-                    if (this.mMaskObj[num3].renderer.enabled)
+                    if (this.mMaskObj[index].renderer.enabled)
                     {
                         return true;
                     }
@@ -711,16 +711,16 @@ public class game
         {
             for (int i = 0; i < data.Count - 1; i++)
             {
-                Vector3 vector = data[i];
-                Vector3 vector2 = data[i + 1];
-                this.AddPathLine(vector.x, vector.y, vector2.x, vector2.y);
+                Vector3 start = data[i];
+                Vector3 end = data[i + 1];
+                this.AddPathLine(start.x, start.y, end.x, end.y);
             }
         }
         if (data.Count > 0)
         {
-            Vector3 vector3 = data[data.Count - 1];
+            Vector3 last = data[data.Count - 1];
             Vector3 position = this.mDingZi0Obj.transform.position;
-            this.AddPathLine(vector3.x, vector3.y, position.x, position.y);
+            this.AddPathLine(last.x, last.y, position.x, position.y);
         }
     }
     /// <summary>
@@ -733,26 +733,26 @@ public class game
         p1.z = 0f;
         for (int i = 0; i < 100; i++)
         {
-            Vector3 vector = Vector3.MoveTowards(p0, p1, (float)(8 * (i + 1)));
-            if (vector.x >= 0f)
+            Vector3 point = Vector3.MoveTowards(p0, p1, (float)(8 * (i + 1)));
+            if (point.x >= 0f)
             {
-                if (vector.x > gDefine.mArea.width)
+                if (point.x > gDefine.mArea.width)
                 {
                     continue;
                 }
-                if (vector.y < 0f)
+                if (point.y < 0f)
                 {
                     continue;
                 }
-                if (vector.y > gDefine.mArea.height)
+                if (point.y > gDefine.mArea.height)
                 {
                     continue;
                 }
-                int num = 0;
-                int num2 = 0;
-                if (this.CheckLivePos(vector, ref num, ref num2))
+                int girdx = 0;
+                int girdy = 0;
+                if (this.CheckLivePos(point, ref girdx, ref girdy))
                 {
-                    return vector;
+                    return point;
                 }
             }
         }
@@ -858,8 +858,8 @@ public class game
         }
         // Sawtooth blink that repeats every 0.4 s of remaining hide time. Example: 9.85 s → 9850 %
         // 400 = 250 → 0.625 → alpha 159.
-        float num = (float)((int)(this.mIsHideTime * 1000f) % 400) / 400f;
-        gDefine.SetTexColor(this.mDingZi0Obj, new Color32(255, 255, 255, (byte)(num * 255f)));
+        float blink = (float)((int)(this.mIsHideTime * 1000f) % 400) / 400f;
+        gDefine.SetTexColor(this.mDingZi0Obj, new Color32(255, 255, 255, (byte)(blink * 255f)));
     }
     private void UpdateGameBegin()
     {
@@ -886,17 +886,17 @@ public class game
             {
                 if (this.mGameBeginStep == game.eGameBeginStep.Two)
                 {
-                    Rect rect2 = default(Rect);
-                    Texture tex2 = gDefine.gCImage.GetTex(gDefine.gTwoIcon, ref rect2);
+                    Rect rect = default(Rect);
+                    Texture tex = gDefine.gCImage.GetTex(gDefine.gTwoIcon, ref rect);
                     if (this.mBeginObj == null)
                     {
-                        this.mBeginObj = gDefine.mObjManager.GetObj(tex2, tex2.GetHashCode(), 0.5f, 0.5f);
+                        this.mBeginObj = gDefine.mObjManager.GetObj(tex, tex.GetHashCode(), 0.5f, 0.5f);
                     }
-                    gDefine.SetObjTexUV(this.mBeginObj, new Vector2(rect2.width * 90f / rect2.height, 90f), rect2, 0f, false, 0.5f, 0.5f);
+                    gDefine.SetObjTexUV(this.mBeginObj, new Vector2(rect.width * 90f / rect.height, 90f), rect, 0f, false, 0.5f, 0.5f);
                     this.mBeginObj.transform.position = new Vector3(gDefine.mArea.width * 0.5f, gDefine.mArea.height * 0.5f, -1f);
                     this.mBeginObj.renderer.enabled = true;
                     this.mBeginObj.transform.localScale = new Vector3(10f, 10f, 10f);
-                    this.mBeginObj.renderer.sharedMaterial.mainTexture = tex2;
+                    this.mBeginObj.renderer.sharedMaterial.mainTexture = tex;
                     this.mBeginObjTime = 1f;
                     this.mGameBeginStep = game.eGameBeginStep.One;
                 }
@@ -904,17 +904,17 @@ public class game
                 {
                     if (this.mGameBeginStep == game.eGameBeginStep.One)
                     {
-                        Rect rect3 = default(Rect);
-                        Texture tex3 = gDefine.gCImage.GetTex(gDefine.gOneIcon, ref rect3);
+                        Rect rect = default(Rect);
+                        Texture tex = gDefine.gCImage.GetTex(gDefine.gOneIcon, ref rect);
                         if (this.mBeginObj == null)
                         {
-                            this.mBeginObj = gDefine.mObjManager.GetObj(tex3, tex3.GetHashCode(), 0.5f, 0.5f);
+                            this.mBeginObj = gDefine.mObjManager.GetObj(tex, tex.GetHashCode(), 0.5f, 0.5f);
                         }
-                        gDefine.SetObjTexUV(this.mBeginObj, new Vector2(rect3.width * 90f / rect3.height, 90f), rect3, 0f, false, 0.5f, 0.5f);
+                        gDefine.SetObjTexUV(this.mBeginObj, new Vector2(rect.width * 90f / rect.height, 90f), rect, 0f, false, 0.5f, 0.5f);
                         this.mBeginObj.transform.position = new Vector3(gDefine.mArea.width * 0.5f, gDefine.mArea.height * 0.5f, -1f);
                         this.mBeginObj.renderer.enabled = true;
                         this.mBeginObj.transform.localScale = new Vector3(10f, 10f, 10f);
-                        this.mBeginObj.renderer.sharedMaterial.mainTexture = tex3;
+                        this.mBeginObj.renderer.sharedMaterial.mainTexture = tex;
                         this.mBeginObjTime = 1f;
                         this.mGameBeginStep = game.eGameBeginStep.Begin;
                     }
@@ -922,17 +922,17 @@ public class game
                     {
                         if (this.mGameBeginStep == game.eGameBeginStep.Begin)
                         {
-                            Rect rect4 = default(Rect);
-                            Texture tex4 = gDefine.gCImage.GetTex(gDefine.gStartIcon, ref rect4);
+                            Rect rect = default(Rect);
+                            Texture tex = gDefine.gCImage.GetTex(gDefine.gStartIcon, ref rect);
                             if (this.mBeginObj == null)
                             {
-                                this.mBeginObj = gDefine.mObjManager.GetObj(tex4, tex4.GetHashCode(), 0.5f, 0.5f);
+                                this.mBeginObj = gDefine.mObjManager.GetObj(tex, tex.GetHashCode(), 0.5f, 0.5f);
                             }
-                            gDefine.SetObjTexUV(this.mBeginObj, new Vector2(rect4.width * 90f / rect4.height, 90f), rect4, 0f, false, 0.5f, 0.5f);
+                            gDefine.SetObjTexUV(this.mBeginObj, new Vector2(rect.width * 90f / rect.height, 90f), rect, 0f, false, 0.5f, 0.5f);
                             this.mBeginObj.transform.position = new Vector3(gDefine.mArea.width * 0.5f, gDefine.mArea.height * 0.5f, -1f);
                             this.mBeginObj.renderer.enabled = true;
                             this.mBeginObj.transform.localScale = new Vector3(10f, 10f, 10f);
-                            this.mBeginObj.renderer.sharedMaterial.mainTexture = tex4;
+                            this.mBeginObj.renderer.sharedMaterial.mainTexture = tex;
                             this.mBeginObjTime = 1f;
                             this.mGameBeginStep = game.eGameBeginStep.InGame;
                         }
@@ -984,13 +984,13 @@ public class game
                 {
                     // Maps the last 0.15 s of the hold to a scale of 5 down to 1. Example: timer
                     // 1.0 → (1.0 - 0.9) / 0.15 = 0.667 → scale 1 + 4 × 0.667 ≈ 3.67.
-                    float num = (this.mBeginObjTime - 0.9f) / 0.15f;
+                    float shrink = (this.mBeginObjTime - 0.9f) / 0.15f;
                     if (this.mGameBeginStep == game.eGameBeginStep.Two)
                     {
-                        num = (this.mBeginObjTime - 1.2f) / 0.15f;
+                        shrink = (this.mBeginObjTime - 1.2f) / 0.15f;
                     }
-                    float num2 = 1f + 4f * num;
-                    this.mBeginObj.transform.localScale = new Vector3(num2, num2, num2);
+                    float scale = 1f + 4f * shrink;
+                    this.mBeginObj.transform.localScale = new Vector3(scale, scale, scale);
                 }
             }
             this.mBeginObj.renderer.enabled = true;
@@ -1011,23 +1011,23 @@ public class game
         {
             for (int j = 0; j < gDefine.mPartYNum; j++)
             {
-                int num = i + j * gDefine.mPartXNum;
-                float num2 = (float)i * gDefine.mPartSize;
-                float num3 = (float)j * gDefine.mPartSize;
-                if (this.mMaskObj[num].renderer.enabled)
+                int index = i + j * gDefine.mPartXNum;
+                float x = (float)i * gDefine.mPartSize;
+                float y = (float)j * gDefine.mPartSize;
+                if (this.mMaskObj[index].renderer.enabled)
                 {
                     if (j >= 1)
                     {
                         if (!this.mMaskObj[i + (j - 1) * gDefine.mPartXNum].renderer.enabled)
                         {
-                            this.AddLine(num2, num3, num2 + gDefine.mPartSize, num3);
+                            this.AddLine(x, y, x + gDefine.mPartSize, y);
                         }
                     }
                     if (i >= 1)
                     {
                         if (!this.mMaskObj[i - 1 + j * gDefine.mPartXNum].renderer.enabled)
                         {
-                            this.AddLine(num2, num3, num2, num3 + gDefine.mPartSize);
+                            this.AddLine(x, y, x, y + gDefine.mPartSize);
                         }
                     }
                 }
@@ -1037,14 +1037,14 @@ public class game
                     {
                         if (this.mMaskObj[i + (j - 1) * gDefine.mPartXNum].renderer.enabled)
                         {
-                            this.AddLine(num2, num3, num2 + gDefine.mPartSize, num3);
+                            this.AddLine(x, y, x + gDefine.mPartSize, y);
                         }
                     }
                     if (i >= 1)
                     {
                         if (this.mMaskObj[i - 1 + j * gDefine.mPartXNum].renderer.enabled)
                         {
-                            this.AddLine(num2, num3, num2, num3 + gDefine.mPartSize);
+                            this.AddLine(x, y, x, y + gDefine.mPartSize);
                         }
                     }
                 }
