@@ -295,7 +295,7 @@ public class game
         Vector3 pinPos = this.mDingZi0Obj.transform.position;
         GameObject line = this.mPathLineObj[this.mPathLineObj.Count - 1];
         gDefine.InitLine(line, lastPoint.x, lastPoint.y, pinPos.x, pinPos.y);
-        line.transform.position = new Vector3(0f, 0f, 55f);
+        line.transform.position = new Vector3(0f, 0f, gDefine.mPathZLvL);
         line.GetComponent<Renderer>().sharedMaterial.mainTexture = this.mTexRed;
         line.transform.localScale = new Vector3(1f, 1f, 1f);
         line.GetComponent<Renderer>().enabled = true;
