@@ -19,8 +19,7 @@ public class ui_cardmap
 	/// </summary>
 	public void OnGUI()
 	{
-		bool flag = this.mCurCardNode != null;
-		if (flag)
+		if (this.mCurCardNode != null)
 		{
 			GUI.DrawTextureWithTexCoords(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), this.mBack.mCurTex, this.mBack.mImageRect);
 			// The card is shown only for its own draw call and hidden again straight after. This
@@ -28,13 +27,11 @@ public class ui_cardmap
 			this.mCurCardNode.mVisible = true;
 			this.mCurCardNode.OnGUI(0, true);
 			this.mCurCardNode.mVisible = false;
-			bool mVisible = this.mBigCard.mVisible;
-			if (mVisible)
+			if (this.mBigCard.mVisible)
 			{
 				this.mBigCard.OnGUI(0, true);
 			}
-			uinode uinode = this.mNode.FindById(4, false);
-			uinode.OnGUI(0, true);
+			this.mNode.FindById(4, false).OnGUI(0, true);
 		}
 	}
 
@@ -69,9 +66,8 @@ public class ui_cardmap
 
 	public bool IsVisible()
 	{
-		bool flag = this.mBack == null;
 		bool result;
-		if (flag)
+		if (this.mBack == null)
 		{
 			result = false;
 		}
@@ -88,11 +84,9 @@ public class ui_cardmap
 	/// </summary>
 	public void CallBack(int id, ref uinode node)
 	{
-		bool flag = this.mCurStep != ui_cardmap.eStep.Null;
-		if (!flag)
+		if (this.mCurStep == ui_cardmap.eStep.Null)
 		{
-			bool flag2 = id == 1;
-			if (flag2)
+			if (id == 1)
 			{
 				this.Show(false);
 				gDefine.gChooseCardUI.Show(true);
@@ -110,16 +104,13 @@ public class ui_cardmap
 	/// </summary>
 	public void Show(bool visible = true)
 	{
-		bool flag = this.mNode == null;
-		if (flag)
+		if (this.mNode == null)
 		{
 			this.Load();
 		}
-		bool flag2 = this.mNode == null;
-		if (!flag2)
+		if (this.mNode != null)
 		{
-			bool flag3 = visible;
-			if (flag3)
+			if (visible)
 			{
 				this.ClearItemNode();
 				this.ReSetParam();
@@ -133,11 +124,9 @@ public class ui_cardmap
 			}
 			// On the first show, mBack must be made visible before calling Update, because Update
 			// returns early while the back node is hidden.
-			bool flag4 = !this.IsVisible();
-			if (flag4)
+			if (!this.IsVisible())
 			{
-				bool flag5 = visible;
-				if (flag5)
+				if (visible)
 				{
 					this.mBack.mVisible = visible;
 					this.Update();
@@ -212,9 +201,8 @@ public class ui_cardmap
 	/// </summary>
 	private uinode GetItemNode()
 	{
-		bool flag = this.mItemUnUsed.Count > 0;
 		uinode result;
-		if (flag)
+		if (this.mItemUnUsed.Count > 0)
 		{
 			uinode uinode = (uinode)this.mItemUnUsed[this.mItemUnUsed.Count - 1];
 			this.mItemUnUsed.RemoveAt(this.mItemUnUsed.Count - 1);
@@ -245,8 +233,7 @@ public class ui_cardmap
 		uinode.mIsDrySon = false;
 		CResCard card = gDefine.gResCard.GetCard(cardId);
 		CSaveCard card2 = gDefine.gPlayerData.GetCard(cardId);
-		bool flag = card2 == null;
-		if (flag)
+		if (card2 == null)
 		{
 			uinode uinode2 = uinode.FindById(1, true);
 			// The card is not owned. Only the quality back and an empty node 3 are shown; nodes 2
@@ -256,8 +243,7 @@ public class ui_cardmap
 			while (i <= 7)
 			{
 				uinode2 = uinode.FindById(i, true);
-				bool flag2 = i == 3;
-				if (flag2)
+				if (i == 3)
 				{
 					uinode2.mComImageId = -1;
 					uinode2.mText = string.Empty;
@@ -328,8 +314,7 @@ public class ui_cardmap
 		n.mIsDrySon = false;
 		CResCard card = gDefine.gResCard.GetCard(cardId);
 		CSaveCard card2 = gDefine.gPlayerData.GetCard(cardId);
-		bool flag = card2 == null;
-		if (flag)
+		if (card2 == null)
 		{
 			uinode uinode = n.FindById(1, true);
 			uinode.mComImageId = gDefine.GetCardBackByPinZhi(card.pinzhi);
@@ -337,8 +322,7 @@ public class ui_cardmap
 			while (i <= 7)
 			{
 				uinode = n.FindById(i, true);
-				bool flag2 = i == 3;
-				if (flag2)
+				if (i == 3)
 				{
 					uinode.mComImageId = -1;
 					uinode.mText = string.Empty;
@@ -448,8 +432,7 @@ public class ui_cardmap
 
 	public void ChangeResolution()
 	{
-		bool flag = this.mBack != null && this.mBack.mVisible;
-		if (flag)
+		if (this.mBack != null && this.mBack.mVisible)
 		{
 			this.Show(true);
 		}
@@ -461,11 +444,9 @@ public class ui_cardmap
 	/// </summary>
 	public void Update()
 	{
-		bool flag = this.mBack == null || !this.mBack.mVisible;
-		if (!flag)
+		if (this.mBack != null && this.mBack.mVisible)
 		{
-			bool flag2 = this.mChange;
-			if (flag2)
+			if (this.mChange)
 			{
 				this.mChange = false;
 				this.Show(true);
@@ -473,30 +454,24 @@ public class ui_cardmap
 			// This countdown keeps running even with nothing queued. A new sequence can therefore
 			// start on the same frame it is queued.
 			this.mWaitTime -= Time.deltaTime;
-			bool mMouseDown = this.mMouseDown;
-			if (mMouseDown)
+			if (this.mMouseDown)
 			{
 				this.mMouseT += Time.deltaTime;
 			}
-			bool mouseButtonDown = Input.GetMouseButtonDown(0);
-			if (mouseButtonDown)
+			if (Input.GetMouseButtonDown(0))
 			{
 				this.mMouseDown = true;
 				this.mMouseT = 0f;
 			}
-			bool mouseButtonUp = Input.GetMouseButtonUp(0);
-			if (mouseButtonUp)
+			if (Input.GetMouseButtonUp(0))
 			{
 				this.mMouseDown = false;
 			}
-			bool flag3 = this.mCurStep != ui_cardmap.eStep.Null && this.mWaitTime <= 0f;
-			if (flag3)
+			if (this.mCurStep != ui_cardmap.eStep.Null && this.mWaitTime <= 0f)
 			{
-				bool flag4 = true;
-				while (flag4)
+				while (true)
 				{
-					bool flag5 = this.mCurStep == ui_cardmap.eStep.Begin;
-					if (flag5)
+					if (this.mCurStep == ui_cardmap.eStep.Begin)
 					{
 						// The card id is used directly as an index into mCardMap, so it must be
 						// between 1 and 12.
@@ -511,8 +486,7 @@ public class ui_cardmap
 						this.mBigCard.mVisible = false;
 						break;
 					}
-					bool flag6 = this.mCurStep == ui_cardmap.eStep.MoveToFront;
-					if (flag6)
+					if (this.mCurStep == ui_cardmap.eStep.MoveToFront)
 					{
 						// The card is snapped to the screen centre, and the move effect is given
 						// the old offset so it animates from there.
@@ -527,8 +501,7 @@ public class ui_cardmap
 						this.mWaitTime = 0.3f;
 						break;
 					}
-					bool flag7 = this.mCurStep == ui_cardmap.eStep.ChangeBig;
-					if (flag7)
+					if (this.mCurStep == ui_cardmap.eStep.ChangeBig)
 					{
 						this.mBigCard.mVisible = true;
 						this.ReInitBigCard(this.mNewCard[0]);
@@ -536,8 +509,7 @@ public class ui_cardmap
 						// A card with no save entry takes the reveal path (SE0/SE1). An owned card
 						// takes the progress path instead.
 						CSaveCard card = gDefine.gPlayerData.GetCard(this.mNewCard[0]);
-						bool flag8 = card == null;
-						if (flag8)
+						if (card == null)
 						{
 							this.mCurStep = ui_cardmap.eStep.SE0;
 						}
@@ -548,8 +520,7 @@ public class ui_cardmap
 						this.mWaitTime = 0f;
 						break;
 					}
-					bool flag9 = this.mCurStep == ui_cardmap.eStep.SE0;
-					if (flag9)
+					if (this.mCurStep == ui_cardmap.eStep.SE0)
 					{
 						this.mBigCard.mIsDrySon = false;
 						uinode uinode = this.mBigCard.FindById(6, true);
@@ -565,8 +536,7 @@ public class ui_cardmap
 						this.mWaitTime = 1f;
 						break;
 					}
-					bool flag10 = this.mCurStep == ui_cardmap.eStep.SE1;
-					if (flag10)
+					if (this.mCurStep == ui_cardmap.eStep.SE1)
 					{
 						int cardId2 = this.mNewCard[0];
 						// The card is added to the player's data only after the reveal effect has
@@ -580,14 +550,12 @@ public class ui_cardmap
 						this.mWaitTime = 0.3f;
 						break;
 					}
-					bool flag11 = this.mCurStep == ui_cardmap.eStep.Progress;
-					if (flag11)
+					if (this.mCurStep == ui_cardmap.eStep.Progress)
 					{
 						CSaveCard card2 = gDefine.gPlayerData.GetCard(this.mNewCard[0]);
 						// At 5 stars or more, no exp is added and the sequence goes straight to
 						// shrinking.
-						bool flag12 = card2.starnum >= 5;
-						if (flag12)
+						if (card2.starnum >= 5)
 						{
 							this.mCurStep = ui_cardmap.eStep.ChangeSmall;
 							this.mWaitTime = 1f;
@@ -612,18 +580,15 @@ public class ui_cardmap
 						}
 						break;
 					}
-					bool flag13 = this.mCurStep == ui_cardmap.eStep.Star;
-					if (flag13)
+					if (this.mCurStep == ui_cardmap.eStep.Star)
 					{
 						CSaveCard card3 = gDefine.gPlayerData.GetCard(this.mNewCard[0]);
 						float num5 = (float)(card3.starnum + 1);
 						// The card gains a star once exp reaches starnum + 1; exp then resets to
 						// 0.
-						bool flag14 = (float)card3.exp >= num5;
-						if (flag14)
+						if ((float)card3.exp >= num5)
 						{
-							bool flag15 = card3.starnum < 5;
-							if (flag15)
+							if (card3.starnum < 5)
 							{
 								card3.starnum++;
 								card3.exp = 0;
@@ -651,8 +616,7 @@ public class ui_cardmap
 						}
 						break;
 					}
-					bool flag16 = this.mCurStep == ui_cardmap.eStep.StarSleep;
-					if (flag16)
+					if (this.mCurStep == ui_cardmap.eStep.StarSleep)
 					{
 						this.ReInitCard(this.mCurCardNode, this.mNewCard[0]);
 						this.mCurCardNode.UpdateState();
@@ -663,8 +627,7 @@ public class ui_cardmap
 						this.mWaitTime = 1.8f;
 						break;
 					}
-					bool flag17 = this.mCurStep == ui_cardmap.eStep.ChangeSmall;
-					if (flag17)
+					if (this.mCurStep == ui_cardmap.eStep.ChangeSmall)
 					{
 						this.ReInitCard(this.mCurCardNode, this.mNewCard[0]);
 						this.mCurCardNode.UpdateState();
@@ -673,8 +636,7 @@ public class ui_cardmap
 						this.mWaitTime = 0f;
 						break;
 					}
-					bool flag18 = this.mCurStep == ui_cardmap.eStep.MoveToBack;
-					if (flag18)
+					if (this.mCurStep == ui_cardmap.eStep.MoveToBack)
 					{
 						this.mBigCard.mVisible = false;
 						this.ReInitCard(this.mCurCardNode, this.mNewCard[0]);
@@ -689,8 +651,7 @@ public class ui_cardmap
 						this.mWaitTime = 0.5f;
 						break;
 					}
-					bool flag19 = this.mCurStep != ui_cardmap.eStep.End;
-					if (flag19)
+					if (this.mCurStep != ui_cardmap.eStep.End)
 					{
 						break;
 					}
@@ -698,8 +659,7 @@ public class ui_cardmap
 					// The finished card is dequeued. If more remain, the sequence loops straight
 					// into Begin on this same frame.
 					this.mNewCard.RemoveAt(0);
-					bool flag20 = this.mNewCard.Count <= 0;
-					if (flag20)
+					if (this.mNewCard.Count <= 0)
 					{
 						this.mCurStep = ui_cardmap.eStep.Null;
 						this.mCurCardNode.mVisible = true;
@@ -713,23 +673,19 @@ public class ui_cardmap
 			}
 			// A card tip is only opened when idle, the mouse is held, and no tip is already
 			// showing. A large scroll restarts the hold timer.
-			bool flag21 = this.mCurStep == ui_cardmap.eStep.Null && !GUI.changed && !gDefine.gUIManager.mCardTip.IsVisible() && this.mMouseDown;
-			if (flag21)
+			if (this.mCurStep == ui_cardmap.eStep.Null && !GUI.changed && !gDefine.gUIManager.mCardTip.IsVisible() && this.mMouseDown)
 			{
-				bool flag22 = Input.mouseScrollDelta.magnitude > 5f;
-				if (flag22)
+				if (Input.mouseScrollDelta.magnitude > 5f)
 				{
 					this.mMouseT = 0f;
 				}
-				bool flag23 = this.mMouseT > 0.05f;
-				if (flag23)
+				if (this.mMouseT > 0.05f)
 				{
 					Vector3 mousePosition = Input.mousePosition;
 					// Mouse y is flipped so it matches GUI coordinates, which start at the top.
 					mousePosition.y = (float)Screen.height - mousePosition.y;
 					int num6 = this.ChooseCard(mousePosition);
-					bool flag24 = num6 > 0;
-					if (flag24)
+					if (num6 > 0)
 					{
 						uinode uinode4 = this.mCardMap[num6 - 1];
 						gDefine.gUIManager.mCardTip.AddCardRef(num6, uinode4);
@@ -747,8 +703,7 @@ public class ui_cardmap
 	{
 		for (int i = 0; i < this.mCardMap.Count; i++)
 		{
-			bool flag = this.mCardMap[i].mCurRect.Contains(p);
-			if (flag)
+			if (this.mCardMap[i].mCurRect.Contains(p))
 			{
 				return i + 1;
 			}
