@@ -142,27 +142,27 @@ public class ui_cardmap
 	/// </summary>
 	private void InitGirdButton()
 	{
-		bool flag = true;
-		while (flag)
+		bool runOnce = true;
+		while (runOnce)
 		{
-			uinode uinode = this.mNode.FindById(1, false);
-			uinode.mCallBack = new CallBack(this.CallBack);
-			uinode.mIsButton = true;
-			uinode.mButtonLockLVL = 1;
+			uinode node = this.mNode.FindById(1, false);
+			node.mCallBack = new CallBack(this.CallBack);
+			node.mIsButton = true;
+			node.mButtonLockLVL = 1;
 			int i = 11;
 			while (i <= 20)
 			{
-				uinode = this.mNode.FindById(i, false);
-				uinode.mVisible = false;
+				node = this.mNode.FindById(i, false);
+				node.mVisible = false;
 				i++;
 			}
-			uinode = this.mNode.FindById(3, false);
-			uinode.mId = -1;
+			node = this.mNode.FindById(3, false);
+			node.mId = -1;
 			this.mScrollCtl = new uinode();
 			this.mScrollCtl.mId = 3;
-			uinode.AddChild(this.mScrollCtl);
-			this.mScrollCtl.mRect = new Rect(0f, 0f, uinode.mRect.width, uinode.mRect.height);
-			flag = false;
+			node.AddChild(this.mScrollCtl);
+			this.mScrollCtl.mRect = new Rect(0f, 0f, node.mRect.width, node.mRect.height);
+			runOnce = false;
 		}
 	}
 
@@ -177,10 +177,10 @@ public class ui_cardmap
 		{
 			while (enumerator.MoveNext())
 			{
-				uinode uinode = (uinode)enumerator.Current;
-				uinode.DelSelf();
-				uinode.mIsDrySon = false;
-				this.mItemUnUsed.Add(uinode);
+				uinode itemNode = (uinode)enumerator.Current;
+				itemNode.DelSelf();
+				itemNode.mIsDrySon = false;
+				this.mItemUnUsed.Add(itemNode);
 			}
 		}
 		finally
@@ -204,21 +204,21 @@ public class ui_cardmap
 		uinode result;
 		if (this.mItemUnUsed.Count > 0)
 		{
-			uinode uinode = (uinode)this.mItemUnUsed[this.mItemUnUsed.Count - 1];
+			uinode pooled = (uinode)this.mItemUnUsed[this.mItemUnUsed.Count - 1];
 			this.mItemUnUsed.RemoveAt(this.mItemUnUsed.Count - 1);
-			result = uinode;
+			result = pooled;
 		}
 		else
 		{
-			uinode uinode = gDefine.gUIManager.LoadInGame("ui_list_card_1");
-			uinode uinode2 = uinode.FindById(2, true);
-			uinode uinode3 = new uinode();
-			uinode3.mComImageId = -1;
-			uinode3.mRect = uinode2.mRect;
-			uinode3.mRect.x = 0f;
-			uinode3.mRect.y = 0f;
-			uinode2.AddChild(uinode3);
-			result = uinode;
+			uinode cardNode = gDefine.gUIManager.LoadInGame("ui_list_card_1");
+			uinode starNode = cardNode.FindById(2, true);
+			uinode starChild = new uinode();
+			starChild.mComImageId = -1;
+			starChild.mRect = starNode.mRect;
+			starChild.mRect.x = 0f;
+			starChild.mRect.y = 0f;
+			starNode.AddChild(starChild);
+			result = cardNode;
 		}
 		return result;
 	}
@@ -229,80 +229,80 @@ public class ui_cardmap
 	/// </summary>
 	private void ReInitBigCard(int cardId)
 	{
-		uinode uinode = this.mBigCard;
-		uinode.mIsDrySon = false;
+		uinode bigCard = this.mBigCard;
+		bigCard.mIsDrySon = false;
 		CResCard card = gDefine.gResCard.GetCard(cardId);
-		CSaveCard card2 = gDefine.gPlayerData.GetCard(cardId);
-		if (card2 == null)
+		CSaveCard saveCard = gDefine.gPlayerData.GetCard(cardId);
+		if (saveCard == null)
 		{
-			uinode uinode2 = uinode.FindById(1, true);
+			uinode part = bigCard.FindById(1, true);
 			// The card is not owned. Only the quality back and an empty node 3 are shown; nodes 2
 			// and 4 to 7 are hidden.
-			uinode2.mComImageId = gDefine.GetCardBackByPinZhi(card.pinzhi);
+			part.mComImageId = gDefine.GetCardBackByPinZhi(card.pinzhi);
 			int i = 2;
 			while (i <= 7)
 			{
-				uinode2 = uinode.FindById(i, true);
+				part = bigCard.FindById(i, true);
 				if (i == 3)
 				{
-					uinode2.mComImageId = -1;
-					uinode2.mText = string.Empty;
-					uinode2.mVisible = true;
+					part.mComImageId = -1;
+					part.mText = string.Empty;
+					part.mVisible = true;
 				}
 				else
 				{
-					uinode2.mVisible = false;
+					part.mVisible = false;
 				}
 				i++;
 			}
-			uinode2 = uinode.FindById(6, true);
-			uinode2.mVisible = false;
-			uinode2 = uinode.FindById(8, true);
-			uinode2.mText = string.Empty;
+			part = bigCard.FindById(6, true);
+			part.mVisible = false;
+			part = bigCard.FindById(8, true);
+			part.mText = string.Empty;
 		}
 		else
 		{
-			uinode uinode3 = uinode.FindById(1, true);
-			uinode3.mComImageId = gDefine.GetCardFrontByPinZhi(card.pinzhi);
-			uinode3.mVisible = true;
-			uinode3 = uinode.FindById(2, true);
-			uinode3.mComImageId = gDefine.GetStarIconByStarNum(card2.starnum);
-			uinode3.mVisible = true;
-			uinode3 = uinode.FindById(3, true);
-			uinode3.mComImageId = card.icon;
-			uinode3.mVisible = true;
-			uinode3 = uinode.FindById(4, true);
-			uinode3.mText = card.name;
-			uinode3.mColorR = 1f;
-			uinode3.mColorG = 248f / 255f;
-			uinode3.mColorB = 136f / 255f;
-			uinode3.mVisible = true;
-			uinode3 = uinode.FindById(5, true);
-			uinode3.mVisible = true;
-			uinode3 = uinode.FindById(6, true);
-			uinode3.mVisible = false;
-			uinode3 = uinode.FindById(7, true);
-			uinode3.mVisible = true;
-			uinode3.mIsPercX = true;
+			uinode part = bigCard.FindById(1, true);
+			part.mComImageId = gDefine.GetCardFrontByPinZhi(card.pinzhi);
+			part.mVisible = true;
+			part = bigCard.FindById(2, true);
+			part.mComImageId = gDefine.GetStarIconByStarNum(saveCard.starnum);
+			part.mVisible = true;
+			part = bigCard.FindById(3, true);
+			part.mComImageId = card.icon;
+			part.mVisible = true;
+			part = bigCard.FindById(4, true);
+			part.mText = card.name;
+			part.mColorR = 1f;
+			part.mColorG = 248f / 255f;
+			part.mColorB = 136f / 255f;
+			part.mVisible = true;
+			part = bigCard.FindById(5, true);
+			part.mVisible = true;
+			part = bigCard.FindById(6, true);
+			part.mVisible = false;
+			part = bigCard.FindById(7, true);
+			part.mVisible = true;
+			part.mIsPercX = true;
 			// The bar fill is exp divided by (starnum + 1). For example, 2 exp at 3 stars gives
 			// 2/4 = 0.5.
-			float exp = (float)card2.exp;
-			float num = (float)(card2.starnum + 1);
-			uinode3.mCurPercWidth = exp / num;
-			uinode3.mIs3Piece = false;
-			uinode3 = uinode.FindById(8, true);
-			string s = card.text;
+			float exp = (float)saveCard.exp;
+			float expForStar = (float)(saveCard.starnum + 1);
+			part.mCurPercWidth = exp / expForStar;
+			part.mIs3Piece = false;
+			part = bigCard.FindById(8, true);
+			string text = card.text;
 			// Each placeholder value is the base plus its per-star increment times starnum,
 			// truncated to int. For example, 10 + 2.5 × 3 = 17.5 is shown as 17.
-			int num2 = (int)(card.value_1 + card.add_1 * (float)card2.starnum);
-			s = s.Replace("<<value_1>>", num2.ToString());
-			int num3 = (int)(card.value_2 + card.add_2 * (float)card2.starnum);
-			s = s.Replace("<<value_2>>", num3.ToString());
-			int num4 = (int)(card.CD + card.add_CD * (float)card2.starnum);
-			s = s.Replace("<<cd>>", num4.ToString());
-			uinode3.mText = s;
+			int value1 = (int)(card.value_1 + card.add_1 * (float)saveCard.starnum);
+			text = text.Replace("<<value_1>>", value1.ToString());
+			int value2 = (int)(card.value_2 + card.add_2 * (float)saveCard.starnum);
+			text = text.Replace("<<value_2>>", value2.ToString());
+			int cd = (int)(card.CD + card.add_CD * (float)saveCard.starnum);
+			text = text.Replace("<<cd>>", cd.ToString());
+			part.mText = text;
 		}
-		uinode.mIsDrySon = true;
+		bigCard.mIsDrySon = true;
 	}
 
 	/// <summary>
@@ -313,58 +313,58 @@ public class ui_cardmap
 	{
 		n.mIsDrySon = false;
 		CResCard card = gDefine.gResCard.GetCard(cardId);
-		CSaveCard card2 = gDefine.gPlayerData.GetCard(cardId);
-		if (card2 == null)
+		CSaveCard saveCard = gDefine.gPlayerData.GetCard(cardId);
+		if (saveCard == null)
 		{
-			uinode uinode = n.FindById(1, true);
-			uinode.mComImageId = gDefine.GetCardBackByPinZhi(card.pinzhi);
+			uinode part = n.FindById(1, true);
+			part.mComImageId = gDefine.GetCardBackByPinZhi(card.pinzhi);
 			int i = 2;
 			while (i <= 7)
 			{
-				uinode = n.FindById(i, true);
+				part = n.FindById(i, true);
 				if (i == 3)
 				{
-					uinode.mComImageId = -1;
-					uinode.mText = string.Empty;
-					uinode.mVisible = true;
+					part.mComImageId = -1;
+					part.mText = string.Empty;
+					part.mVisible = true;
 				}
 				else
 				{
-					uinode.mVisible = false;
+					part.mVisible = false;
 				}
 				i++;
 			}
-			uinode = n.FindById(6, true);
-			uinode.mVisible = false;
+			part = n.FindById(6, true);
+			part.mVisible = false;
 		}
 		else
 		{
-			uinode uinode2 = n.FindById(1, true);
-			uinode2.mComImageId = gDefine.GetCardFrontByPinZhi(card.pinzhi);
-			uinode2.mVisible = true;
-			uinode2 = n.FindById(2, true);
-			uinode2.mComImageId = gDefine.GetStarIconByStarNum(card2.starnum);
-			uinode2.mVisible = true;
-			uinode2 = n.FindById(3, true);
-			uinode2.mComImageId = card.icon;
-			uinode2.mVisible = true;
-			uinode2 = n.FindById(4, true);
-			uinode2.mText = card.name;
-			uinode2.mColorR = 1f;
-			uinode2.mColorG = 248f / 255f;
-			uinode2.mColorB = 136f / 255f;
-			uinode2.mVisible = true;
-			uinode2 = n.FindById(5, true);
-			uinode2.mVisible = true;
-			uinode2 = n.FindById(6, true);
-			uinode2.mVisible = false;
-			uinode2 = n.FindById(7, true);
-			uinode2.mVisible = true;
-			uinode2.mIsPercX = true;
-			float exp = (float)card2.exp;
-			float num = (float)(card2.starnum + 1);
-			uinode2.mCurPercWidth = exp / num;
-			uinode2.mIs3Piece = false;
+			uinode part = n.FindById(1, true);
+			part.mComImageId = gDefine.GetCardFrontByPinZhi(card.pinzhi);
+			part.mVisible = true;
+			part = n.FindById(2, true);
+			part.mComImageId = gDefine.GetStarIconByStarNum(saveCard.starnum);
+			part.mVisible = true;
+			part = n.FindById(3, true);
+			part.mComImageId = card.icon;
+			part.mVisible = true;
+			part = n.FindById(4, true);
+			part.mText = card.name;
+			part.mColorR = 1f;
+			part.mColorG = 248f / 255f;
+			part.mColorB = 136f / 255f;
+			part.mVisible = true;
+			part = n.FindById(5, true);
+			part.mVisible = true;
+			part = n.FindById(6, true);
+			part.mVisible = false;
+			part = n.FindById(7, true);
+			part.mVisible = true;
+			part.mIsPercX = true;
+			float exp = (float)saveCard.exp;
+			float expForStar = (float)(saveCard.starnum + 1);
+			part.mCurPercWidth = exp / expForStar;
+			part.mIs3Piece = false;
 		}
 		n.mIsDrySon = true;
 	}
@@ -397,13 +397,13 @@ public class ui_cardmap
 		this.mBack.AddChild(this.mNode);
 		gDefine.gUIManager.AddUinode(this.mBack);
 		this.mBigCard = gDefine.gUIManager.LoadInGame("ui_list_card_2");
-		uinode uinode = this.mBigCard.FindById(2, true);
-		uinode uinode2 = new uinode();
-		uinode2.mComImageId = -1;
-		uinode2.mRect = uinode.mRect;
-		uinode2.mRect.x = 0f;
-		uinode2.mRect.y = 0f;
-		uinode.AddChild(uinode2);
+		uinode starNode = this.mBigCard.FindById(2, true);
+		uinode starChild = new uinode();
+		starChild.mComImageId = -1;
+		starChild.mRect = starNode.mRect;
+		starChild.mRect.x = 0f;
+		starChild.mRect.y = 0f;
+		starNode.AddChild(starChild);
 		this.mBigCard.mVisible = false;
 		this.InitGirdButton();
 	}
@@ -419,9 +419,9 @@ public class ui_cardmap
 		float scale = gDefine.CalcUIScale();
 		this.mNode.mCurRect = rect;
 		this.mNode.ReClcPos(scale, true, false);
-		uinode uinode = this.mNode.FindById(1, false);
-		uinode.mCurRect.y = 0f;
-		uinode.ReClcPos(gDefine.CalcUIScale(), true, true);
+		uinode closeButton = this.mNode.FindById(1, false);
+		closeButton.mCurRect.y = 0f;
+		closeButton.ReClcPos(gDefine.CalcUIScale(), true, true);
 		this.mBack.UpdateState();
 		rect = gDefine.CalcUIPos(this.mBigCard.mRect, true, true, 1f);
 		scale = gDefine.CalcUIScale();
@@ -490,13 +490,13 @@ public class ui_cardmap
 					{
 						// The card is snapped to the screen centre, and the move effect is given
 						// the old offset so it animates from there.
-						float num = (float)(Screen.width / 2) - this.mCurCardNode.mCurRect.width / 2f;
-						float num2 = (float)(Screen.height / 2) - this.mCurCardNode.mCurRect.height / 2f;
-						float p_offx = this.mCurCardNode.mCurRect.x - num;
-						float p_offy = this.mCurCardNode.mCurRect.y - num2;
-						this.mCurCardNode.mCurRect.x = num;
-						this.mCurCardNode.mCurRect.y = num2;
-						gDefine.gUIManager.mUIAction.AddEffectMove(this.mCurCardNode, 0.3f, p_offx, p_offy, null);
+						float centreX = (float)(Screen.width / 2) - this.mCurCardNode.mCurRect.width / 2f;
+						float centreY = (float)(Screen.height / 2) - this.mCurCardNode.mCurRect.height / 2f;
+						float offX = this.mCurCardNode.mCurRect.x - centreX;
+						float offY = this.mCurCardNode.mCurRect.y - centreY;
+						this.mCurCardNode.mCurRect.x = centreX;
+						this.mCurCardNode.mCurRect.y = centreY;
+						gDefine.gUIManager.mUIAction.AddEffectMove(this.mCurCardNode, 0.3f, offX, offY, null);
 						this.mCurStep = ui_cardmap.eStep.ChangeBig;
 						this.mWaitTime = 0.3f;
 						break;
@@ -508,8 +508,8 @@ public class ui_cardmap
 						this.mBigCard.UpdateState();
 						// A card with no save entry takes the reveal path (SE0/SE1). An owned card
 						// takes the progress path instead.
-						CSaveCard card = gDefine.gPlayerData.GetCard(this.mNewCard[0]);
-						if (card == null)
+						CSaveCard saveCard = gDefine.gPlayerData.GetCard(this.mNewCard[0]);
+						if (saveCard == null)
 						{
 							this.mCurStep = ui_cardmap.eStep.SE0;
 						}
@@ -523,14 +523,14 @@ public class ui_cardmap
 					if (this.mCurStep == ui_cardmap.eStep.SE0)
 					{
 						this.mBigCard.mIsDrySon = false;
-						uinode uinode = this.mBigCard.FindById(6, true);
-						uinode.mFrameImageId = gDefine.gCardMapBrowSE;
+						uinode seNode = this.mBigCard.FindById(6, true);
+						seNode.mFrameImageId = gDefine.gCardMapBrowSE;
 						Rect mFrameTexRect = new Rect();
-						uinode.mFrameTex = gDefine.gCImage.GetTex(gDefine.gCardMapBrowSE, ref mFrameTexRect);
-						uinode.mFrameTexRect = mFrameTexRect;
-						uinode.mFrameAnim = gDefine.gAnim.CreateAnim(gDefine.gCardMapBrowSE, false);
-						uinode.mFrameAnim.Begin(false);
-						uinode.mVisible = true;
+						seNode.mFrameTex = gDefine.gCImage.GetTex(gDefine.gCardMapBrowSE, ref mFrameTexRect);
+						seNode.mFrameTexRect = mFrameTexRect;
+						seNode.mFrameAnim = gDefine.gAnim.CreateAnim(gDefine.gCardMapBrowSE, false);
+						seNode.mFrameAnim.Begin(false);
+						seNode.mVisible = true;
 						this.mBigCard.mIsDrySon = true;
 						this.mCurStep = ui_cardmap.eStep.SE1;
 						this.mWaitTime = 1f;
@@ -538,12 +538,12 @@ public class ui_cardmap
 					}
 					if (this.mCurStep == ui_cardmap.eStep.SE1)
 					{
-						int cardId2 = this.mNewCard[0];
+						int cardId = this.mNewCard[0];
 						// The card is added to the player's data only after the reveal effect has
 						// played.
-						gDefine.gPlayerData.AddCard(cardId2);
-						this.ReInitCard(this.mCurCardNode, cardId2);
-						this.ReInitBigCard(cardId2);
+						gDefine.gPlayerData.AddCard(cardId);
+						this.ReInitCard(this.mCurCardNode, cardId);
+						this.ReInitBigCard(cardId);
 						this.mBigCard.UpdateState();
 						this.mCurCardNode.UpdateState();
 						this.mCurStep = ui_cardmap.eStep.StarSleep;
@@ -552,10 +552,10 @@ public class ui_cardmap
 					}
 					if (this.mCurStep == ui_cardmap.eStep.Progress)
 					{
-						CSaveCard card2 = gDefine.gPlayerData.GetCard(this.mNewCard[0]);
+						CSaveCard saveCard = gDefine.gPlayerData.GetCard(this.mNewCard[0]);
 						// At 5 stars or more, no exp is added and the sequence goes straight to
 						// shrinking.
-						if (card2.starnum >= 5)
+						if (saveCard.starnum >= 5)
 						{
 							this.mCurStep = ui_cardmap.eStep.ChangeSmall;
 							this.mWaitTime = 1f;
@@ -563,17 +563,17 @@ public class ui_cardmap
 						else
 						{
 							this.mBigCard.mIsDrySon = false;
-							float num3 = (float)card2.exp;
-							float p_toPercent = num3 + 1f;
-							float num4 = (float)(card2.starnum + 1);
-							uinode uinode2 = this.mBigCard.FindById(7, true);
-							uinode2.mIs3Piece = false;
-							uinode2.mIs9Piece = false;
+							float exp = (float)saveCard.exp;
+							float toExp = exp + 1f;
+							float expForStar = (float)(saveCard.starnum + 1);
+							uinode bar = this.mBigCard.FindById(7, true);
+							bar.mIs3Piece = false;
+							bar.mIs9Piece = false;
 							// Exp is changed in the save object itself, not on a copy. The bar
 							// animates from exp/(star+1) to (exp+1)/(star+1); for example, 1/3 to
 							// 2/3.
-							card2.exp++;
-							gDefine.gUIManager.mUIAction.AddEffectProgressBar(uinode2, num3 / num4, p_toPercent / num4, 1f);
+							saveCard.exp++;
+							gDefine.gUIManager.mUIAction.AddEffectProgressBar(bar, exp / expForStar, toExp / expForStar, 1f);
 							this.mCurStep = ui_cardmap.eStep.Star;
 							this.mWaitTime = 1f;
 							this.mBigCard.mIsDrySon = true;
@@ -582,23 +582,23 @@ public class ui_cardmap
 					}
 					if (this.mCurStep == ui_cardmap.eStep.Star)
 					{
-						CSaveCard card3 = gDefine.gPlayerData.GetCard(this.mNewCard[0]);
-						float num5 = (float)(card3.starnum + 1);
+						CSaveCard saveCard = gDefine.gPlayerData.GetCard(this.mNewCard[0]);
+						float expForStar = (float)(saveCard.starnum + 1);
 						// The card gains a star once exp reaches starnum + 1; exp then resets to
 						// 0.
-						if ((float)card3.exp >= num5)
+						if ((float)saveCard.exp >= expForStar)
 						{
-							if (card3.starnum < 5)
+							if (saveCard.starnum < 5)
 							{
-								card3.starnum++;
-								card3.exp = 0;
+								saveCard.starnum++;
+								saveCard.exp = 0;
 								this.mBigCard.mIsDrySon = false;
-								uinode uinode3 = this.mBigCard.FindById(2, true);
-								uinode3 = uinode3.child;
-								uinode3.mComImageId = gDefine.GetStarIconByStarNum(card3.starnum);
-								uinode3.mVisible = true;
-								uinode3.UpdateState();
-								gDefine.gUIManager.mUIAction.AddEffectZoomIn(uinode3, 0.4f, 4f, null);
+								uinode starNode = this.mBigCard.FindById(2, true);
+								starNode = starNode.child;
+								starNode.mComImageId = gDefine.GetStarIconByStarNum(saveCard.starnum);
+								starNode.mVisible = true;
+								starNode.UpdateState();
+								gDefine.gUIManager.mUIAction.AddEffectZoomIn(starNode, 0.4f, 4f, null);
 								this.mBigCard.mIsDrySon = true;
 								this.mCurStep = ui_cardmap.eStep.StarSleep;
 								this.mWaitTime = 0.4f;
@@ -643,10 +643,10 @@ public class ui_cardmap
 						this.mCurCardNode.UpdateState();
 						// Animates back to the grid position recorded in Begin, using the same
 						// offset trick as MoveToFront.
-						float p_offx2 = this.mCurCardNode.mCurRect.x - this.mCurCardNodeOriRect.x;
-						float p_offy2 = this.mCurCardNode.mCurRect.y - this.mCurCardNodeOriRect.y;
+						float offX = this.mCurCardNode.mCurRect.x - this.mCurCardNodeOriRect.x;
+						float offY = this.mCurCardNode.mCurRect.y - this.mCurCardNodeOriRect.y;
 						this.mCurCardNode.mCurRect = this.mCurCardNodeOriRect;
-						gDefine.gUIManager.mUIAction.AddEffectMove(this.mCurCardNode, 0.3f, p_offx2, p_offy2, null);
+						gDefine.gUIManager.mUIAction.AddEffectMove(this.mCurCardNode, 0.3f, offX, offY, null);
 						this.mCurStep = ui_cardmap.eStep.End;
 						this.mWaitTime = 0.5f;
 						break;
@@ -684,11 +684,11 @@ public class ui_cardmap
 					Vector3 mousePosition = Input.mousePosition;
 					// Mouse y is flipped so it matches GUI coordinates, which start at the top.
 					mousePosition.y = (float)Screen.height - mousePosition.y;
-					int num6 = this.ChooseCard(mousePosition);
-					if (num6 > 0)
+					int cardId = this.ChooseCard(mousePosition);
+					if (cardId > 0)
 					{
-						uinode uinode4 = this.mCardMap[num6 - 1];
-						gDefine.gUIManager.mCardTip.AddCardRef(num6, uinode4);
+						uinode cardNode = this.mCardMap[cardId - 1];
+						gDefine.gUIManager.mCardTip.AddCardRef(cardId, cardNode);
 						gDefine.gUIManager.mCardTip.Show(true);
 					}
 				}
