@@ -18,8 +18,7 @@ public class ui_chapter
 		gDefine.gCurChapter = gDefine.gStage.GetCurChapter(chapterId);
 		this.mChapterIndex = chapterId;
 		this.mChapterMaxCount = gDefine.gStage.GetChapterNum();
-		bool flag = gDefine.gCurStage == null || gDefine.gCurStage.chapter != chapterId;
-		if (flag)
+		if (gDefine.gCurStage == null || gDefine.gCurStage.chapter != chapterId)
 		{
 			gDefine.gCurStage = gDefine.gCurChapter[0];
 		}
@@ -27,9 +26,8 @@ public class ui_chapter
 
 	public bool IsVisible()
 	{
-		bool flag = this.mBack == null;
 		bool result;
-		if (flag)
+		if (this.mBack == null)
 		{
 			result = false;
 		}
@@ -42,8 +40,7 @@ public class ui_chapter
 
 	public void CallBack(int id, ref uinode node)
 	{
-		bool flag = id == 1;
-		if (flag)
+		if (id == 1)
 		{
 			gDefine.mGame.mIsInGame = false;
 			this.Show(false);
@@ -51,8 +48,7 @@ public class ui_chapter
 		}
 		else
 		{
-			bool flag2 = id == 3;
-			if (flag2)
+			if (id == 3)
 			{
 				this.Show(false);
 				gDefine.gStageUI.ReInit(gDefine.gCurStage.id);
@@ -60,12 +56,10 @@ public class ui_chapter
 			}
 			else
 			{
-				bool flag3 = id == 4;
-				if (flag3)
+				if (id == 4)
 				{
 					// Paging is limited to chapters 1 through mChapterMaxCount, the highest chapter.
-					bool flag4 = this.mChapterIndex > 1;
-					if (flag4)
+					if (this.mChapterIndex > 1)
 					{
 						this.mChapterIndex--;
 						this.mChange = true;
@@ -73,11 +67,9 @@ public class ui_chapter
 				}
 				else
 				{
-					bool flag5 = id == 5;
-					if (flag5)
+					if (id == 5)
 					{
-						bool flag6 = this.mChapterIndex < this.mChapterMaxCount;
-						if (flag6)
+						if (this.mChapterIndex < this.mChapterMaxCount)
 						{
 							this.mChapterIndex++;
 							this.mChange = true;
@@ -90,16 +82,13 @@ public class ui_chapter
 
 	public void Show(bool visible = true)
 	{
-		bool flag = this.mNode == null;
-		if (flag)
+		if (this.mNode == null)
 		{
 			this.Load();
 		}
-		bool flag2 = this.mNode == null;
-		if (!flag2)
+		if (this.mNode != null)
 		{
-			bool flag3 = visible;
-			if (flag3)
+			if (visible)
 			{
 				this.ReSetParam();
 				this.ResetPos();
@@ -119,73 +108,66 @@ public class ui_chapter
 	/// </summary>
 	private void InitGirdButton()
 	{
-		bool flag = true;
-		while (flag)
+		bool firstPass = true;
+		while (firstPass)
 		{
-			uinode uinode = this.mNode.FindById(3, false);
-			uinode.mCallBack = new CallBack(this.CallBack);
-			uinode.mIsButton = true;
-			uinode.mButtonLockLVL = 1;
-			uinode = this.mNode.FindById(1, false);
-			uinode.mCallBack = new CallBack(this.CallBack);
-			uinode.mIsButton = true;
-			uinode.mButtonLockLVL = 1;
-			uinode = this.mNode.FindById(4, false);
-			uinode.mCallBack = new CallBack(this.CallBack);
-			uinode.mIsButton = true;
-			uinode.mButtonLockLVL = 1;
-			uinode = this.mNode.FindById(5, false);
-			uinode.mCallBack = new CallBack(this.CallBack);
-			uinode.mIsButton = true;
-			uinode.mButtonLockLVL = 1;
-			flag = false;
+			uinode button = this.mNode.FindById(3, false);
+			button.mCallBack = new CallBack(this.CallBack);
+			button.mIsButton = true;
+			button.mButtonLockLVL = 1;
+			button = this.mNode.FindById(1, false);
+			button.mCallBack = new CallBack(this.CallBack);
+			button.mIsButton = true;
+			button.mButtonLockLVL = 1;
+			button = this.mNode.FindById(4, false);
+			button.mCallBack = new CallBack(this.CallBack);
+			button.mIsButton = true;
+			button.mButtonLockLVL = 1;
+			button = this.mNode.FindById(5, false);
+			button.mCallBack = new CallBack(this.CallBack);
+			button.mIsButton = true;
+			button.mButtonLockLVL = 1;
+			firstPass = false;
 		}
 	}
 
 	private void ReSetParam()
 	{
-		uinode uinode = this.mNode.FindById(11, false);
-		uinode.mVisible = false;
-		uinode = this.mNode.FindById(2, false);
-		uinode.mText = "选择章节";
+		uinode node = this.mNode.FindById(11, false);
+		node.mVisible = false;
+		node = this.mNode.FindById(2, false);
+		node.mText = "选择章节";
 		// Each page arrow is hidden on the first or last chapter and shown otherwise.
-		bool flag = this.mChapterIndex <= 1;
-		uinode = this.mNode.FindById(4, false);
-		uinode.mVisible = !flag;
-		bool flag2 = this.mChapterIndex >= this.mChapterMaxCount;
-		uinode = this.mNode.FindById(5, false);
-		uinode.mVisible = !flag2;
+		bool atFirstChapter = this.mChapterIndex <= 1;
+		node = this.mNode.FindById(4, false);
+		node.mVisible = !atFirstChapter;
+		bool atLastChapter = this.mChapterIndex >= this.mChapterMaxCount;
+		node = this.mNode.FindById(5, false);
+		node.mVisible = !atLastChapter;
 		// There are at most ten dot nodes (ids 21 to 30). Only the first mChapterMaxCount of them
 		// are shown.
 		for (int i = 0; i < 10; i++)
 		{
-			uinode = this.mNode.FindById(21 + i, false);
-			bool flag3 = i < this.mChapterMaxCount;
-			if (flag3)
+			node = this.mNode.FindById(21 + i, false);
+			if (i < this.mChapterMaxCount)
 			{
-				uinode.mVisible = true;
-				uinode.mComImageId = gDefine.gYellowDarkIcon;
+				node.mVisible = true;
+				node.mComImageId = gDefine.gYellowDarkIcon;
 			}
 			else
 			{
-				uinode.mVisible = false;
+				node.mVisible = false;
 			}
 		}
 		// The dot for the current chapter is id 20 + index; for example, index 1 gives node 21.
-		uinode uinode2 = this.mNode.FindById(20 + this.mChapterIndex, false);
-		uinode2.mComImageId = gDefine.gYellowLightIcon;
-		uinode = this.mNode.FindById(14, false);
-		uinode uinode3 = uinode;
+		this.mNode.FindById(20 + this.mChapterIndex, false).mComImageId = gDefine.gYellowLightIcon;
+		node = this.mNode.FindById(14, false);
 		int curChapterNum = gDefine.gPlayerData.GetCurChapterNum();
-		string left = curChapterNum.ToString();
-		string text = "/";
-		int num = gDefine.gCurChapter.Length;
-		uinode3.mText = left + text + num.ToString();
-		uinode = this.mNode.FindById(13, false);
-		uinode uinode4 = uinode;
+		node.mText = curChapterNum.ToString() + "/" + gDefine.gCurChapter.Length.ToString();
+		node = this.mNode.FindById(13, false);
 		int curStarNum = gDefine.gPlayerData.GetCurStarNum(this.mChapterIndex);
-		uinode4.mText = curStarNum.ToString() + "/100";
-		uinode.mColorB = (uinode.mColorG = (uinode.mColorR = 1f));
+		node.mText = curStarNum.ToString() + "/100";
+		node.mColorB = (node.mColorG = (node.mColorR = 1f));
 	}
 
 	public void Load()
@@ -209,17 +191,16 @@ public class ui_chapter
 		float scale = gDefine.CalcUIScale();
 		this.mNode.mCurRect = rect;
 		this.mNode.ReClcPos(scale, true, false);
-		uinode uinode = this.mNode.FindById(1, false);
-		uinode.mCurRect.y = 0f;
-		uinode.mIsButton = true;
-		uinode.ReClcPos(gDefine.CalcUIScale(), true, true);
+		uinode backButton = this.mNode.FindById(1, false);
+		backButton.mCurRect.y = 0f;
+		backButton.mIsButton = true;
+		backButton.ReClcPos(gDefine.CalcUIScale(), true, true);
 		this.mBack.UpdateState();
 	}
 
 	public void ChangeResolution()
 	{
-		bool flag = this.mBack != null && this.mBack.mVisible;
-		if (flag)
+		if (this.mBack != null && this.mBack.mVisible)
 		{
 			this.Show(true);
 		}
@@ -227,11 +208,9 @@ public class ui_chapter
 
 	public void Update()
 	{
-		bool flag = this.mBack == null || !this.mBack.mVisible;
-		if (!flag)
+		if (this.mBack != null && this.mBack.mVisible)
 		{
-			bool flag2 = this.mChange;
-			if (flag2)
+			if (this.mChange)
 			{
 				this.mChange = false;
 				this.ReInit(this.mChapterIndex);
