@@ -187,8 +187,7 @@ public class ui_buyCrystal
         }
         else
         {
-            uinode son = gDefine.gUIManager.LoadInGame("ui_buy_diamond_1");
-            return son;
+            return gDefine.gUIManager.LoadInGame("ui_buy_diamond_1");
         }
     }
 
@@ -199,46 +198,46 @@ public class ui_buyCrystal
 
         if (isMoney)
         {
-            int num = moneyNum * 100;
-            if (num >= 1000)
+            int crystalNum = moneyNum * 100;
+            if (crystalNum >= 1000)
             {
-                int i3 = num / 1000;
-                num -= i3 * 1000;
-                int i2 = num / 100;
-                num -= i2 * 100;
-                int i1 = num / 10;
-                num -= i1 * 10;
-                int i0 = num;
+                int thousands = crystalNum / 1000;
+                crystalNum -= thousands * 1000;
+                int hundreds = crystalNum / 100;
+                crystalNum -= hundreds * 100;
+                int tens = crystalNum / 10;
+                crystalNum -= tens * 10;
+                int ones = crystalNum;
 
                 son = n.FindById(11, true);
-                son.mComImageId = gDefine.GetNumIcon(i3);
+                son.mComImageId = gDefine.GetNumIcon(thousands);
 
                 son = n.FindById(12, true);
-                son.mComImageId = gDefine.GetNumIcon(i2);
+                son.mComImageId = gDefine.GetNumIcon(hundreds);
 
                 son = n.FindById(13, true);
-                son.mComImageId = gDefine.GetNumIcon(i1);
+                son.mComImageId = gDefine.GetNumIcon(tens);
 
                 son = n.FindById(14, true);
-                son.mComImageId = gDefine.GetNumIcon(i0);
+                son.mComImageId = gDefine.GetNumIcon(ones);
             }
             else
             {
-                int i2 = num / 100;
-                num -= i2 * 100;
-                int i1 = num / 10;
-                num -= i1 * 10;
-                int i0 = num;
+                int hundreds = crystalNum / 100;
+                crystalNum -= hundreds * 100;
+                int tens = crystalNum / 10;
+                crystalNum -= tens * 10;
+                int ones = crystalNum;
 
 
                 son = n.FindById(11, true);
-                son.mComImageId = gDefine.GetNumIcon(i2);
+                son.mComImageId = gDefine.GetNumIcon(hundreds);
 
                 son = n.FindById(12, true);
-                son.mComImageId = gDefine.GetNumIcon(i1);
+                son.mComImageId = gDefine.GetNumIcon(tens);
 
                 son = n.FindById(13, true);
-                son.mComImageId = gDefine.GetNumIcon(i0);
+                son.mComImageId = gDefine.GetNumIcon(ones);
 
                 son = n.FindById(14, true);
                 son.mComImageId = -1;
@@ -256,18 +255,18 @@ public class ui_buyCrystal
         }
         else
         {
-            int i2 = 2;
-            int i1 = 0;
-            int i0 = 0;
+            int hundreds = 2;
+            int tens = 0;
+            int ones = 0;
 
             son = n.FindById(11, true);
-            son.mComImageId = gDefine.GetNumIcon(i2);
+            son.mComImageId = gDefine.GetNumIcon(hundreds);
 
             son = n.FindById(12, true);
-            son.mComImageId = gDefine.GetNumIcon(i1);
+            son.mComImageId = gDefine.GetNumIcon(tens);
 
             son = n.FindById(13, true);
-            son.mComImageId = gDefine.GetNumIcon(i0);
+            son.mComImageId = gDefine.GetNumIcon(ones);
 
             son = n.FindById(14, true);
             son.mComImageId = -1;
