@@ -51,13 +51,13 @@ public class CSpeed
 		if (Input.GetMouseButtonUp (0)) {
 			mForce0 = false;
 		}
-		bool flag = false;
+		bool anyExpired = false;
 		for (int i = 0; i < mSkill.Count; i++) {
 			mSkill [i].t -= t;
 			if (mSkill [i].t < 0) {
 				mSkill.RemoveAt (i);
 				i--;
-				flag = true;
+				anyExpired = true;
 			}
 		}
 		for (int i = 0; i < mCard.Count; i++) {
@@ -65,10 +65,10 @@ public class CSpeed
 			if (mCard [i].t < 0) {
 				mCard.RemoveAt (i);
 				i--;
-				flag = true;
+				anyExpired = true;
 			}
 		}
-		if (flag) {
+		if (anyExpired) {
 			RecalcSpeed ();
 		}
 	}

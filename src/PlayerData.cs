@@ -117,17 +117,17 @@ public class PlayerData
 
 	public int GetCurStarNum(int chapterId)
 	{
-		int num = 0;
+		int starCount = 0;
 		for(int i = 0; i < mStageDict.Count; i ++)
 		{
 			// Every saved stage id must exist in gStage.
 			CStageData data = gDefine.gStage.Get(mStageDict[i].stageId);
 			if(data.chapter == chapterId)
 			{
-				num += mStageDict[i].starNum;	
+				starCount += mStageDict[i].starNum;	
 			}
 		}
-		return num;
+		return starCount;
 	}
 	
 	public bool IsCardAlreadyUsed(int cardid)
@@ -370,14 +370,14 @@ public class PlayerData
 	/// </summary>
 	public int GetCurChapterNum()
 	{
-		int num = 0;
+		int chapterCount = 0;
 		for(int i = 0; i < gDefine.gCurChapter.Length; i ++)
 		{
 			if(GetStageSaveData(gDefine.gCurChapter[i].id) != null)
 			{
-				num ++;	
+				chapterCount ++;	
 			}
 		}
-		return num;
+		return chapterCount;
 	}
 }
