@@ -167,10 +167,10 @@ public class CImage
 							mData [id].uv.x /= (mData [id].width);
 							mData [id].uv.width /= (mData [id].width);
 							
-							mData [id].uv.height /= (float)(mData [id].height);
+							mData [id].uv.height /= (mData [id].height);
 							// Flips y from top-left to Unity's bottom-left origin. Example: height
 							// 256, y 64, region height 32 gives 1 - (0.25 + 0.125) = 0.625.
-							mData [id].uv.y = 1 - (mData [id].uv.y / (float)(mData [id].height) + mData [id].uv.height);
+							mData [id].uv.y = 1 - (mData [id].uv.y / (mData [id].height) + mData [id].uv.height);
 						} else {
 							// No declared sheet size, so the loaded texture's own pixel size is
 							// used.
@@ -187,8 +187,8 @@ public class CImage
 									frame.uv.x /= (mData [id].width);
 									frame.uv.width /= (mData [id].width);
 									
-									frame.uv.height /= (float)(mData [id].height);
-									frame.uv.y = 1 - (frame.uv.y / (float)(mData [id].height) + frame.uv.height);
+									frame.uv.height /= (mData [id].height);
+									frame.uv.y = 1 - (frame.uv.y / (mData [id].height) + frame.uv.height);
 								} else {
 									frame.uv.x /= (mData [id].tex.width);
 									frame.uv.width /= (mData [id].tex.width);
