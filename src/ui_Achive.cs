@@ -24,8 +24,8 @@ public class ui_Achive
                     continue;
                 }
 
-                int num = gDefine.gPlayerData.GetChapterStar(gDefine.gResAchive.mData[i].value_1);
-                if (num >= gDefine.gResAchive.mData[i].value_2)
+                int chapterStars = gDefine.gPlayerData.GetChapterStar(gDefine.gResAchive.mData[i].value_1);
+                if (chapterStars >= gDefine.gResAchive.mData[i].value_2)
                 {
                     return true;
                 }
@@ -152,7 +152,7 @@ public class ui_Achive
     {
         n.mIsDrySon = false;
 
-        int num = gDefine.gPlayerData.GetChapterStar(data.value_1);
+        int chapterStars = gDefine.gPlayerData.GetChapterStar(data.value_1);
         uinode son = n.FindById(3);
         son.mText = data.name;
 
@@ -164,9 +164,9 @@ public class ui_Achive
         
 
         son = n.FindById(6);
-        son.mText = num.ToString() + "/" + data.value_2.ToString();
+        son.mText = chapterStars.ToString() + "/" + data.value_2.ToString();
 
-        float per = ((float)num)/(float)(data.value_2);
+        float per = ((float)chapterStars)/(float)(data.value_2);
 
         son = n.FindById(6);
         son.mIsPercX = true;
@@ -192,7 +192,7 @@ public class ui_Achive
             son.mIsButton = false;
 
         }
-        else if (num >= data.value_2)
+        else if (chapterStars >= data.value_2)
         {
             son = n.FindById(8, true);
             son.mVisible = false;
