@@ -234,22 +234,22 @@ public class ui_fightup
     /// </summary>
     public void CardCallBack(int id, ref uinode node)
     {
-        int num = 1;
-        if(id == 14) { num = 2; }
-        else if(id == 17) { num = 3; }
-        CSaveSolt cs = gDefine.gPlayerData.GetSlot(num);
-        if(cs.used == true && cs.cardid > 0  && mCardCoolDown[num - 1] <= 0)
+        int slot = 1;
+        if(id == 14) { slot = 2; }
+        else if(id == 17) { slot = 3; }
+        CSaveSolt cs = gDefine.gPlayerData.GetSlot(slot);
+        if(cs.used == true && cs.cardid > 0  && mCardCoolDown[slot - 1] <= 0)
         {
             CResCard card = gDefine.gResCard.GetCard(cs.cardid);
             if (card.pinzhi >= 4)
             {
                 gDefine.UseCard(cs.cardid);
                 CSaveCard csc = gDefine.gPlayerData.GetCard(cs.cardid);
-                mCardCoolDown[num - 1] = gDefine.GetCardCoolDown(card, csc.starnum);
+                mCardCoolDown[slot - 1] = gDefine.GetCardCoolDown(card, csc.starnum);
 
                 // Overwrites the ref argument, so the caller receives the frame node rather than
                 // the tapped button.
-                node = mNode.FindById(41 + num - 1, false);
+                node = mNode.FindById(41 + slot - 1, false);
                 node.mVisible = true;
                 node.mFrameImageId = gDefine.gZhuDongSEImage;
                 node.mFrameTexRect = node.mCurRect;
