@@ -530,15 +530,15 @@ public class ui_win
 					int aaa = aa / 5;
 					aa = aa - aaa * 5;
 
-					node.mRect.x = (float)(this.mDropBack.mRect.width * 0.05f + aa * this.mDropBack.mRect.width * 0.8f / 5f);
-					node.mRect.y = (float)(this.mDropBack.mRect.height * 0.05f + aaa * this.mDropBack.mRect.height * 0.8f / 5f);
+					node.mRect.x = this.mDropBack.mRect.width * 0.05f + aa * this.mDropBack.mRect.width * 0.8f / 5f;
+					node.mRect.y = this.mDropBack.mRect.height * 0.05f + aaa * this.mDropBack.mRect.height * 0.8f / 5f;
 				}
 				else
 				{
 					// Once the preset slots run out, the drop is placed at random, kept at least
 					// one node size away from each edge of the drop area.
-					node.mRect.x = (float)UnityEngine.Random.Range( node.mRect.width, this.mDropBack.mRect.width - node.mRect.width);
-					node.mRect.y = (float)UnityEngine.Random.Range( node.mRect.height, this.mDropBack.mRect.height - node.mRect.height);
+					node.mRect.x = UnityEngine.Random.Range( node.mRect.width, this.mDropBack.mRect.width - node.mRect.width);
+					node.mRect.y = UnityEngine.Random.Range( node.mRect.height, this.mDropBack.mRect.height - node.mRect.height);
 				}
 				node.ReClcPos( gDefine.CalcUIScale ());
                 node.UpdateState();

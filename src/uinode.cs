@@ -772,7 +772,7 @@ public class uinode
         int imageW = (int)(tex.width * imageRect.width);
         int imageH = (int)(tex.height * imageRect.height);
 
-        int p1 = (int)((int)(imageW * 0.4));
+        int p1 = (int)(imageW * 0.4);
         if (imageW > mCurRect.width)
         {
             p1 = (int)(mCurRect.width * 0.4f);
